@@ -1,7 +1,6 @@
 // Stand-in for the native media SDK WinXYSDK (capture, codecs, rendering, SIP call signalling):
 // this machine has no such device or renderer. Callback interfaces the SDK calls back through.
 
-
 namespace WinXYSDK
 {
     public interface IWinXYSDKCallbacks

@@ -1,7 +1,6 @@
 // Stand-in for the native media SDK WinXYSDK (capture, codecs, rendering, SIP call signalling):
 // this machine has no such device or renderer. Enums; where the library and the client name one value in two ways, both names are here.
 
-
 namespace WinXYSDK
 {
     public enum CallStateManaged
@@ -21,7 +20,7 @@ namespace WinXYSDK
     public enum CallModeManaged
     {
         CALL_MODE_NEMO,
-        eModeManagedNormal
+        eModeManagedNormal = CALL_MODE_NEMO
     }
 
     public enum CallEventTypeManaged
