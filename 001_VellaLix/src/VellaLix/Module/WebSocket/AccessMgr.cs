@@ -145,7 +145,7 @@ namespace VellaLix.Module.WebSocket
 
             // Handlers are stored once so closeWebSocket can unsubscribe the same delegates from
             // an old socket, and late events from a replaced socket do not reach this object.
-            mOpenVH = new EventHandler(onWebSocketOpened);
+            mOpenVH = ConnectedEventArgs.withLocalAddress(onWebSocketOpened);
             mErrorVH = new EventHandler<ErrorEventArgs>(onWebSocketError);
             mCloseVH = new EventHandler(onWebSocketClosed);
             mMessageReceivedVH = new EventHandler<MessageReceivedEventArgs>(onWebSocketMessageReceived);
@@ -607,7 +607,7 @@ namespace VellaLix.Module.WebSocket
             System.Net.EndPoint proxyEP  = createProxyEndpoint();
             if (proxyEP != null)
             {
-                HttpConnectProxy connectProxy = new HttpConnectProxy(proxyEP, mProxyRecvBufferSize);
+                HttpConnectProxy connectProxy = new HttpConnectProxy(proxyEP, mProxyRecvBufferSize, mUri.Host);
                 mWebSocket.Proxy = connectProxy;
             }
 

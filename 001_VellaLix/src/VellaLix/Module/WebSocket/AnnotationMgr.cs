@@ -131,7 +131,7 @@ namespace VellaLix.Module.WebSocket
             updatePhysicalAdapters();
             NetworkChange.NetworkAddressChanged += this.onNetworkAddressChanged;
 
-            mOpenVH = new EventHandler(onWebSocketOpened);
+            mOpenVH = ConnectedEventArgs.withLocalAddress(onWebSocketOpened);
             mErrorVH = new EventHandler<ErrorEventArgs>(onWebSocketError);
             mCloseVH = new EventHandler(onWebSocketClosed);
             mMessageReceivedVH = new EventHandler<MessageReceivedEventArgs>(onWebSocketMessageReceived);
@@ -417,7 +417,7 @@ namespace VellaLix.Module.WebSocket
             EndPoint proxyEp = createProxyEndpoint();
             if (proxyEp != null)
             {
-                var httpConnectProxy = new HttpConnectProxy(proxyEp, mProxyRecvBufferSize);
+                var httpConnectProxy = new HttpConnectProxy(proxyEp, mProxyRecvBufferSize, mUri.Host);
                 mWebSocket.Proxy = httpConnectProxy;
             }
 

@@ -95,7 +95,7 @@ namespace VellaLix.Module.WebSocket
                 new NetworkAddressChangedEventHandler(onNetworkAddressChanged);
 
             //监听ws事件
-            mOpenVH = onWebSocketOpened;
+            mOpenVH = ConnectedEventArgs.withLocalAddress(onWebSocketOpened);
             mErrorVH = onWebSocketError;
             mCloseVH = onWebSocketClosed;
             mMessageReceivedVH = onWebSocketMessageReceived;
@@ -371,7 +371,7 @@ namespace VellaLix.Module.WebSocket
             System.Net.EndPoint sockProxyEp = createProxyEndpoint();
             if (sockProxyEp != null)
             {
-                var proxy = new HttpConnectProxy(sockProxyEp, mProxyRecvBufferSize);
+                var proxy = new HttpConnectProxy(sockProxyEp, mProxyRecvBufferSize, mUri.Host);
                 mWebSocket.Proxy = proxy;
             }
 
