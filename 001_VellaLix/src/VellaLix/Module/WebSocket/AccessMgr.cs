@@ -174,14 +174,14 @@ namespace VellaLix.Module.WebSocket
         {
             mPhysicalAdapters = new List<Dictionary<string, string>>();
 
-            var query = new SelectQuery(
-                @"SELECT * 
+            try
+            {
+                var query = new SelectQuery(
+                    @"SELECT * 
                                      FROM   Win32_NetworkAdapter 
                                      WHERE  Manufacturer != 'Microsoft' 
                                             AND NOT PNPDeviceID LIKE 'ROOT\\%'");
 
-            try
-            {
                 var searcher = new System.Management.ManagementObjectSearcher(query);
                 var devList = searcher.Get();
                 //enumerate elements in collection

@@ -886,14 +886,14 @@ namespace VellaLix.Module.WebSocket
             mPhysicalAdapters = new List<Dictionary<string, string>>();
             // Excludes adapters whose manufacturer is Microsoft and root-enumerated devices,
             // leaving hardware adapters keyed by GUID.
-            SelectQuery query =
-                new SelectQuery(
-                    @"SELECT * 
+            try
+            {
+                SelectQuery query =
+                    new SelectQuery(
+                        @"SELECT * 
                                      FROM   Win32_NetworkAdapter 
                                      WHERE  Manufacturer != 'Microsoft' 
                                             AND NOT PNPDeviceID LIKE 'ROOT\\%'");
-            try
-            {
                 var searcher = new ManagementObjectSearcher(query);
                 var adapters = searcher.Get();
                 foreach (var adapter in adapters)

@@ -850,9 +850,9 @@ namespace VellaLix.Module.WebSocket
                                      FROM   Win32_NetworkAdapter 
                                      WHERE  Manufacturer != 'Microsoft' 
                                             AND NOT PNPDeviceID LIKE 'ROOT\\%'";
-            var selectQuery = new SelectQuery(query);
             try
             {
+                var selectQuery = new SelectQuery(query);
                 ManagementObjectSearcher searcher = new ManagementObjectSearcher(selectQuery);
                 ManagementObjectCollection adapters = searcher.Get();
                 foreach (var adapter in adapters)
