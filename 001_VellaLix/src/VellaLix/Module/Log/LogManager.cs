@@ -12,7 +12,6 @@ using System.Device.Location;
 using System.Management;
 
 using VellaLix.Service.Types;
-using VellaLix.Module.ConfigCenter;
 
 namespace VellaLix.Module.Log
 {

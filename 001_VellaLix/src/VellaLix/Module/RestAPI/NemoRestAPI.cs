@@ -1,8 +1,3 @@
-using VellaLix.Module.RestAPI;
-using VellaLix.Utils.Common;
-using WinXYSDK;
-using VellaLix.Service.Types;
-using log4net;
 
 namespace VellaLix.Module.RestAPI
 {

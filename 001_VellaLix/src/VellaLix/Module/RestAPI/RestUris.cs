@@ -2,7 +2,6 @@
 using System.Linq;
 using System.Text;
 using VellaLix.Service.Types;
-using VellaLix.AccountAPI;
 using VellaLix.Utils;
 using log4net;
 using VellaLix.Utils.Common;

@@ -1,8 +1,6 @@
-using WinXYSDK;
 
 namespace VellaLix.Module.WebSocket
 {
-    using DrawLineResponseData = WhiteboardResponse.DataClass.DrawLineResponseData;
     using WSConnectionStatus = VellaLix.Service.Types.WSConnectionStatus;
     using WSError = VellaLix.Service.Types.WSError;
 
