@@ -29,6 +29,9 @@ namespace NemoClient.View
         public CallSessionWindow()
         {
             InitializeComponent();
+            // Handed over at once, not on Loaded: AppUIState fills the window (onCalling,
+            // onIncomingCallUrlInfo, onValidatPassword) right after Show, before Loaded is raised.
+            ViewModelLocator.Instance.CallSessionVM.LoadedCommand.Execute(this);
         }   
         
         /// <summary>
@@ -301,6 +304,37 @@ namespace NemoClient.View
             return contentRect;
         }
 
+
+        /// <summary>
+        /// The edge rectangles resize the window through the view model's resize commands.
+        /// </summary>
+        private void ResizeRect_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            ViewModelLocator.Instance.CallSessionVM.Resize.Execute(e);
+        }
+
+        private void ResizeRect_MouseMove(object sender, MouseEventArgs e)
+        {
+            ViewModelLocator.Instance.CallSessionVM.DisplayResizeCursor.Execute(e);
+        }
+
+        private void ResizeRect_MouseLeave(object sender, MouseEventArgs e)
+        {
+            ViewModelLocator.Instance.CallSessionVM.ResetCursor.Execute(e);
+        }
+
+        /// <summary>
+        /// Enter sends the meeting password the call asks for.
+        /// </summary>
+        private void passwordBox_KeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.Key == Key.Enter)
+            {
+                ViewModelLocator.Instance.CallSessionVM.Password = passwordBox.Password;
+                ViewModelLocator.Instance.CallSessionVM.ValidatePassword.Execute(null);
+                passwordBox.Clear();
+            }
+        }
 
         private void Window_Unloaded(object sender, RoutedEventArgs e)
         {
