@@ -11,8 +11,6 @@ using System.Management;
 
 using VellaLix.Service.Types;
 using VellaLix.Utils.Common;
-using VellaLix.Module.ConferenceCenter;
-using VellaLix.Module.InstanceCenter;
 
 using DataTypeEnum = ADOX.DataTypeEnum;
 
@@ -1493,7 +1491,7 @@ namespace VellaLix.Module.DataCenter {
             }
         }
 
-        public void updateGalvelioRoomConfig(DBGalvelioRoomConfig config, bool waitDone = false) {
+        public void updateNemoRoomConfig(DBNemoRoomConfig config, bool waitDone = false) {
             if (waitDone) {
                 mHandler.sendAction(() => {
                     updateGalvelioRoomConfig_priv(config, true);
@@ -1505,7 +1503,7 @@ namespace VellaLix.Module.DataCenter {
             }
         }
 
-        private void updateGalvelioRoomConfig_priv(DBGalvelioRoomConfig config, bool clearCallRecord = true)
+        private void updateGalvelioRoomConfig_priv(DBNemoRoomConfig config, bool clearCallRecord = true)
         {
             try
             {
@@ -1517,7 +1515,7 @@ namespace VellaLix.Module.DataCenter {
                 if (isOld)
                 {
                     sql = "update " + tablename + " set [swversion]='" + escapeSql(config.mSwVersion) + "',[hwversion]='" + escapeSql(config.mHwVersion) + "',[devicename]='" + escapeSql(config.mDeviceName) + "',[devicenumber]='" + escapeSql(config.mDeviceNumber) + "',[serverAddress]='" + escapeSql(config.mServerAddress) + "',[videoinputDev]='" + escapeSql(config.mVideoInputDev) + "',[audioinputDev]='" + escapeSql(config.mAudioInputDev) + "',[audiooutputDev]='" + escapeSql(config.mAudioOutputDev) + "',[language]='" + escapeSql(config.mLanguage) + "',[autoanswer]=" + config.mAutoAnswer + "" +
-                      ",[isdhcp]=" + config.mIsDhcp + ",[ipaddress]='" + escapeSql(config.mIpAddress) + "',[gateway]='" + escapeSql(config.mGateway) + "',[submask]=" + config.mSubMask + ",[dns1]='" + escapeSql(config.mDns1) + "',[dns2]='" + escapeSql(config.mDns2) + "',[volume]=" + config.mVolmueValue + ",[oobflag]=" + config.mOOBFlag + ",[cameraAutoSwitchFlag]=" + config.mCameraAutoSwitchFlag + ",[dotDisturbIncall]=" + config.mDotDisturbIncall + ",[feccClosed]=" + config.mFeccControlOpened + ",[Screenoffset_left]=" + config.mScreenoffset_left + ",[Screenoffset_top]=" + config.mScreenoffset_top + ",[Screenoffset_width]=" + config.mScreenoffset_width + ",[Screenoffset_height]=" + config.mScreenoffset_height + ",[layoutmode]='" + escapeSql(config.mLayoutmodeCount) + "',[layoutbasemode]=" + config.mLayoutBaseMode + ",[mIsProxySet]=" + config.mIsProxySet + ",[mProxyDomain]='" + escapeSql(config.mProxyDomain) + "',[mProxyPort]=" + config.mProxyPort + ",[mProxyAuthMode]='" + escapeSql(config.mProxyAuthMode) + "',[mIsUdpForwardSet]=" + config.mIsUdpForwardSet + ",[mForwardDomain]='" + escapeSql(config.mForwardDomain) + "',[mForwarPort]=" + config.mForwarPort + ",[mDVIorVGA]='" + escapeSql(config.mDVIorVGA) + "',[mMainWindowScreenIndex]=" + config.mMainWindowScreenIndex + ",[mMEHardSupportTouch]=" + config.mMEHardSupportTouch + ",[mSoftKeyboradOpen]=" + config.mSoftKeyboradOpen + ",[mStartupOnReboot]=" + config.mStartupOnReboot + ",[mEnabledAEDumper]=" + config.mEnabledAEDumper + ",[mLocalViewMirror]=" + config.mLocalViewMirror + ",[mSysSleepTime]=" + config.mSysSleepTime + ",[mScreenSaversTime]=" + config.mScreenSaversTime + ",[mOpen4KTest]=" + config.mOpen4KTest + ",[mInput1ECEnable]=" + config.mInput1ECEnable + ",[mInput1MusicEnable]=" + config.mInput1MusicEnable + ",[mInput2Open]=" + config.mInput2Open + ",[mInput2MusicEnable]=" + config.mInput2MusicEnable + ",[mInput2MixOutput]=" + config.mInput2MixOutput + ",[mCustomerServiceGalvelio]='" + escapeSql(config.mCustomerServiceGalvelio) + "',[mCustomerServicePhone]='" + escapeSql(config.mCustomerServicePhone) +
+                      ",[isdhcp]=" + config.mIsDhcp + ",[ipaddress]='" + escapeSql(config.mIpAddress) + "',[gateway]='" + escapeSql(config.mGateway) + "',[submask]=" + config.mSubMask + ",[dns1]='" + escapeSql(config.mDns1) + "',[dns2]='" + escapeSql(config.mDns2) + "',[volume]=" + config.mVolmueValue + ",[oobflag]=" + config.mOOBFlag + ",[cameraAutoSwitchFlag]=" + config.mCameraAutoSwitchFlag + ",[dotDisturbIncall]=" + config.mDotDisturbIncall + ",[feccClosed]=" + config.mFeccControlOpened + ",[Screenoffset_left]=" + config.mScreenoffset_left + ",[Screenoffset_top]=" + config.mScreenoffset_top + ",[Screenoffset_width]=" + config.mScreenoffset_width + ",[Screenoffset_height]=" + config.mScreenoffset_height + ",[layoutmode]='" + escapeSql(config.mLayoutmodeCount) + "',[layoutbasemode]=" + config.mLayoutBaseMode + ",[mIsProxySet]=" + config.mIsProxySet + ",[mProxyDomain]='" + escapeSql(config.mProxyDomain) + "',[mProxyPort]=" + config.mProxyPort + ",[mProxyAuthMode]='" + escapeSql(config.mProxyAuthMode) + "',[mIsUdpForwardSet]=" + config.mIsUdpForwardSet + ",[mForwardDomain]='" + escapeSql(config.mForwardDomain) + "',[mForwarPort]=" + config.mForwarPort + ",[mDVIorVGA]='" + escapeSql(config.mDVIorVGA) + "',[mMainWindowScreenIndex]=" + config.mMainWindowScreenIndex + ",[mMEHardSupportTouch]=" + config.mMEHardSupportTouch + ",[mSoftKeyboradOpen]=" + config.mSoftKeyboradOpen + ",[mStartupOnReboot]=" + config.mStartupOnReboot + ",[mEnabledAEDumper]=" + config.mEnabledAEDumper + ",[mLocalViewMirror]=" + config.mLocalViewMirror + ",[mSysSleepTime]=" + config.mSysSleepTime + ",[mScreenSaversTime]=" + config.mScreenSaversTime + ",[mOpen4KTest]=" + config.mOpen4KTest + ",[mInput1ECEnable]=" + config.mInput1ECEnable + ",[mInput1MusicEnable]=" + config.mInput1MusicEnable + ",[mInput2Open]=" + config.mInput2Open + ",[mInput2MusicEnable]=" + config.mInput2MusicEnable + ",[mInput2MixOutput]=" + config.mInput2MixOutput + ",[mCustomerServiceGalvelio]='" + escapeSql(config.mCustomerServiceNemo) + "',[mCustomerServicePhone]='" + escapeSql(config.mCustomerServicePhone) +
                       "',[mRecordingNotify]=" + config.mRecordingNotify + ",[mAPPassword]='" + escapeSql(config.mAPPassword) + "',[mAPIsOpened]=" + config.mAPIsOpened +
                       ",[mIsSocks5ProxySet]=" + config.mIsSocks5ProxySet + ",[mSock5ProxyDomain]='" + escapeSql(config.mSock5ProxyDomain) + "',[mSock5ProxyPort]=" + config.mSock5ProxyPort + ",[mSock5Username]='" + escapeSql(config.mSock5Username) + "',[mSock5Password]='" + escapeSql(config.mSock5Password) + "',[mOnlyShowChairman]=" + config.mOnlyShowChairman + ",[mDisplayNameSizeIndex]=" + config.mDisplayNameSizeIndex + " where SN='" + escapeSql(id) + "'";
                 }
@@ -1590,7 +1588,7 @@ namespace VellaLix.Module.DataCenter {
                 command.Parameters.AddWithValue("@mInput2Open", config.mInput2Open);
                 command.Parameters.AddWithValue("@mInput2MusicEnable", config.mInput2MusicEnable);
                 command.Parameters.AddWithValue("@mInput2MixOutput", config.mInput2MixOutput);
-                command.Parameters.AddWithValue("@mCustomerServiceGalvelio", config.mCustomerServiceGalvelio);
+                command.Parameters.AddWithValue("@mCustomerServiceGalvelio", config.mCustomerServiceNemo);
                 command.Parameters.AddWithValue("@mCustomerServicePhone", config.mCustomerServicePhone);
                 command.Parameters.AddWithValue("@mRecordingNotify", config.mRecordingNotify);
                 command.Parameters.AddWithValue("@mAPPassword", config.mAPPassword);
@@ -1619,7 +1617,7 @@ namespace VellaLix.Module.DataCenter {
 
 
 
-        public DBGalvelioRoomConfig getGalvelioRoomConfig()
+        public DBNemoRoomConfig getNemoRoomConfig()
         {
             try
             {
@@ -1632,7 +1630,7 @@ namespace VellaLix.Module.DataCenter {
                 if (ds.Tables[galvelioRoomConfigTableName].Rows.Count > 0)
                 {
                     DataRow dr = ds.Tables[galvelioRoomConfigTableName].Rows[0];
-                    DBGalvelioRoomConfig info = new DBGalvelioRoomConfig();
+                    DBNemoRoomConfig info = new DBNemoRoomConfig();
                     bool isNewVersion = false;
                     try
                     {
@@ -1824,7 +1822,7 @@ namespace VellaLix.Module.DataCenter {
                         }
                         if (dr.Table.Columns.Contains("mCustomerServiceGalvelio"))
                         {
-                            info.mCustomerServiceGalvelio = (string)dr["mCustomerServiceGalvelio"];
+                            info.mCustomerServiceNemo = (string)dr["mCustomerServiceGalvelio"];
                             info.mCustomerServicePhone = (string)dr["mCustomerServicePhone"];
                         }
                         else
