@@ -1546,7 +1546,7 @@ namespace NemoClient
             mLoginWindow.Show();
         }
 
-        private void CheckProxyConfig()
+        public void CheckProxyConfig()
         {
             string proxyJson = NemoServiceFactory.getNemoService().dbGetProxyInfo();
             // An empty string means no proxy is saved. Each proxy kind is applied only when its
