@@ -131,7 +131,7 @@ namespace VellaLix.Module.WebSocket
             updatePhysicalAdapters();
             NetworkChange.NetworkAddressChanged += this.onNetworkAddressChanged;
 
-            mOpenVH = new EventHandler(onWebSocketOpened);
+            mOpenVH = ConnectedEventArgs.withLocalAddress(onWebSocketOpened);
             mErrorVH = new EventHandler<ErrorEventArgs>(onWebSocketError);
             mCloseVH = new EventHandler(onWebSocketClosed);
             mMessageReceivedVH = new EventHandler<MessageReceivedEventArgs>(onWebSocketMessageReceived);
@@ -417,7 +417,7 @@ namespace VellaLix.Module.WebSocket
             EndPoint proxyEp = createProxyEndpoint();
             if (proxyEp != null)
             {
-                var httpConnectProxy = new HttpConnectProxy(proxyEp, mProxyRecvBufferSize);
+                var httpConnectProxy = new HttpConnectProxy(proxyEp, mProxyRecvBufferSize, mUri.Host);
                 mWebSocket.Proxy = httpConnectProxy;
             }
 
@@ -886,14 +886,14 @@ namespace VellaLix.Module.WebSocket
             mPhysicalAdapters = new List<Dictionary<string, string>>();
             // Excludes adapters whose manufacturer is Microsoft and root-enumerated devices,
             // leaving hardware adapters keyed by GUID.
-            SelectQuery query =
-                new SelectQuery(
-                    @"SELECT * 
+            try
+            {
+                SelectQuery query =
+                    new SelectQuery(
+                        @"SELECT * 
                                      FROM   Win32_NetworkAdapter 
                                      WHERE  Manufacturer != 'Microsoft' 
                                             AND NOT PNPDeviceID LIKE 'ROOT\\%'");
-            try
-            {
                 var searcher = new ManagementObjectSearcher(query);
                 var adapters = searcher.Get();
                 foreach (var adapter in adapters)
