@@ -1,0 +1,279 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.NetworkInformation;
+using System.Reflection;
+using System.Runtime.Remoting;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using System.Threading;
+using Newtonsoft.Json.Linq;
+using VellaLix.Module.DataCenter;
+using VellaLix.Module.Log;
+using VellaLix.Module.RestAPI;
+using VellaLix.Module.WebSocket;
+using VellaLix.Service.Types;
+using Xunit;
+
+namespace VellaLix.Tests
+{
+    /// <summary>
+    /// The push channel: AccessMgr (with its NotificationMgr) joined to RestAPI, LogUploader and
+    /// DatabaseMgr as NemoServiceImpl joins them, signed in to the cloud stand-in.
+    /// </summary>
+    [Collection(CloudCollection.Name)]
+    public class PushChannelTests
+    {
+        private readonly CloudServerFixture mCloud;
+
+        public PushChannelTests(CloudServerFixture cloud)
+        {
+            mCloud = cloud;
+        }
+
+        [Fact]
+        public void ConnectsRegistersAndReportsConnected()
+        {
+            using (var device = new PushDevice(mCloud, mCloud.NewAccount()))
+            {
+                device.Access.connect(device.Rest.getPushServerUri());
+
+                Recorder.Call connected = device.Events.WaitFor("onAccessServerConnChanged", a => PushDevice.Status(a).IsConnected);
+                Assert.Equal("127.0.0.1", PushDevice.Status(connected.Args).LocalIP);
+                Assert.True(Wait.Until(() => (int)device.PushState()["registrations"] == 1));
+            }
+        }
+
+        [Fact]
+        public void NotificationReachesItsCallbackAndIsAcked()
+        {
+            using (var device = new PushDevice(mCloud, mCloud.NewAccount()))
+            {
+                device.ConnectAndRegister();
+                long floor = device.Notify(new JObject
+                {
+                    ["subtype"] = "DEVICE_CONFIG_CHANGED",
+                    ["content"] = new JObject { ["deviceId"] = "7", ["config"] = new JObject { ["autoAnswer"] = "1", ["enableWhiteboard"] = false } },
+                });
+
+                var configs = (DeviceConfigs)device.Events.WaitFor("onAccessServerDeviceConfigChangedNotify").Args[0];
+                Assert.Equal("1", configs.config.autoAnswer);
+                Assert.False(configs.config.enableWhiteboard);
+                // The floor is kept in the database, and the server hears the ACK.
+                Assert.True(Wait.Until(() => device.Db.getNotificationFloor() == floor));
+                Assert.True(Wait.Until(() => (int)device.PushState()["acks"] == 1));
+            }
+        }
+
+        [Fact]
+        public void LoginElsewhereKicksOutWithoutReconnect()
+        {
+            CloudAccount account = mCloud.NewAccount();
+            using (var first = new PushDevice(mCloud, account))
+            using (var second = new PushDevice(mCloud, account))
+            {
+                first.ConnectAndRegister();
+                second.ConnectAndRegister();
+
+                Recorder.Call kicked = first.Events.WaitFor("onAccessServerConnChanged",
+                    a => PushDevice.Status(a).ErrorCode == WSError.E_LOGIN_FROM_OTHER_DEVICE);
+                // A retry would come 5 s later and take the channel back from the second device.
+                Thread.Sleep(6000);
+                Assert.Null(first.Events.Find("onAccessServerConnChanged", a => PushDevice.Status(a).IsConnected, kicked.Seq));
+                Assert.True((bool)second.PushState()["connected"]);
+            }
+        }
+
+        [Fact]
+        public void DroppedConnectionReconnects()
+        {
+            using (var device = new PushDevice(mCloud, mCloud.NewAccount()))
+            {
+                device.ConnectAndRegister();
+                mCloud.Post("/stub/push/" + device.UserId + "/drop");
+
+                Recorder.Call dropped = device.Events.WaitFor("onAccessServerConnChanged", a => !PushDevice.Status(a).IsConnected);
+                device.Events.WaitFor("onAccessServerConnChanged", a => PushDevice.Status(a).IsConnected, dropped.Seq, 30000);
+                Assert.True(Wait.Until(() => (int)device.PushState()["registrations"] == 2));
+            }
+        }
+    }
+
+    /// <summary>
+    /// One client signed in to the cloud stand-in: DatabaseMgr and RestAPI created and joined as
+    /// NemoServiceImpl does, reporting to one Recorder.
+    /// </summary>
+    internal class SignedInClient : IDisposable
+    {
+        public readonly Recorder Events = new Recorder();
+        public readonly CloudServerFixture Cloud;
+        public readonly string Dir;
+        public readonly DatabaseMgr Db;
+        public readonly RestAPI Rest;
+
+        public SignedInClient(CloudServerFixture cloud, CloudAccount account)
+        {
+            Cloud = cloud;
+            Dir = Path.Combine(Path.GetTempPath(), "vellalix-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Dir);
+            Db = new DatabaseMgr(Events.As<IDatabaseMgrCallbacks>(), Dir);
+            Rest = new RestAPI(Events.As<IRestAPICallBacks>(), Db, WinDeviceType.PC_CLIENT);
+            Rest.setServerAddress(cloud.BaseUrl);
+            Rest.Login(account.Phone, account.Password);
+            Events.WaitFor("onRestServerConfigChanged");
+        }
+
+        public long UserId
+        {
+            get { return Rest.loginData.userProfile.id; }
+        }
+
+        public virtual void Dispose()
+        {
+            Db.shutdown();
+        }
+    }
+
+    /// <summary>A signed-in client with its LogUploader and AccessMgr, joined as NemoServiceImpl does.</summary>
+    internal class PushDevice : SignedInClient
+    {
+        public readonly LogUploader Log;
+        public readonly AccessMgr Access;
+
+        public PushDevice(CloudServerFixture cloud, CloudAccount account) : base(cloud, account)
+        {
+            Log = new LogUploader(Rest, Events.As<ILogUploaderCallbacks>(), Dir, WinDeviceType.PC_CLIENT);
+            Access = new AccessMgr(Rest, Log, Db, Events.As<IAccessMgrCallbacks>(), WinDeviceType.PC_CLIENT);
+            TreatAdaptersAsPhysical(Access);
+        }
+
+        /// <summary>
+        /// The managers reconnect only while WMI lists a physical adapter; Mono's WMI lists none, so
+        /// the adapters that are up here stand in for its answer.
+        /// </summary>
+        public static void TreatAdaptersAsPhysical(object manager)
+        {
+            var adapters = NetworkInterface.GetAllNetworkInterfaces()
+                .Where(n => n.OperationalStatus == OperationalStatus.Up && n.NetworkInterfaceType != NetworkInterfaceType.Loopback)
+                .Select(n => new Dictionary<string, string> { ["GUID"] = n.Id, ["Description"] = n.Description })
+                .ToList();
+            manager.GetType().GetField("mPhysicalAdapters", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(manager, adapters);
+        }
+
+        public static WSConnectionStatus Status(object[] args)
+        {
+            return (WSConnectionStatus)args[0];
+        }
+
+        public void ConnectAndRegister()
+        {
+            int registrations = (int)PushState()["registrations"];
+            Access.connect(Rest.getPushServerUri());
+            Events.WaitFor("onAccessServerConnChanged", a => Status(a).IsConnected);
+            Assert.True(Wait.Until(() => (int)PushState()["registrations"] > registrations));
+        }
+
+        public JObject PushState()
+        {
+            return JObject.Parse(Cloud.Get("/stub/push/" + UserId));
+        }
+
+        public long Notify(JObject notification)
+        {
+            return (long)JObject.Parse(Cloud.Post("/stub/push/" + UserId + "/notify", notification.ToString()))["floor"];
+        }
+
+        public override void Dispose()
+        {
+            Access.shutdown();
+            base.Dispose();
+        }
+    }
+
+    /// <summary>
+    /// Stands behind every callback interface the modules are given: each call is recorded with its
+    /// arguments, and value-returning members answer their default.
+    /// </summary>
+    internal class Recorder : RealProxy, IRemotingTypeInfo
+    {
+        public class Call
+        {
+            public int Seq;
+            public string Name;
+            public object[] Args;
+        }
+
+        private readonly List<Call> mCalls = new List<Call>();
+
+        public Recorder() : base(typeof(IDisposable))
+        {
+        }
+
+        public string TypeName { get; set; }
+
+        public bool CanCastTo(Type fromType, object o)
+        {
+            return fromType.IsInterface;
+        }
+
+        public T As<T>()
+        {
+            return (T)GetTransparentProxy();
+        }
+
+        public override IMessage Invoke(IMessage msg)
+        {
+            var call = (IMethodCallMessage)msg;
+            lock (mCalls)
+            {
+                mCalls.Add(new Call { Seq = mCalls.Count, Name = call.MethodName, Args = call.Args });
+                Monitor.PulseAll(mCalls);
+            }
+            Type returns = ((MethodInfo)call.MethodBase).ReturnType;
+            object result = returns.IsValueType && returns != typeof(void) ? Activator.CreateInstance(returns) : null;
+            return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
+        }
+
+        public Call Find(string name, Func<object[], bool> match = null, int afterSeq = -1)
+        {
+            lock (mCalls)
+            {
+                return mCalls.FirstOrDefault(c => c.Seq > afterSeq && c.Name == name && (match == null || match(c.Args)));
+            }
+        }
+
+        public Call WaitFor(string name, Func<object[], bool> match = null, int afterSeq = -1, int timeoutMs = 10000)
+        {
+            DateTime end = DateTime.UtcNow.AddMilliseconds(timeoutMs);
+            lock (mCalls)
+            {
+                while (true)
+                {
+                    Call found = mCalls.FirstOrDefault(c => c.Seq > afterSeq && c.Name == name && (match == null || match(c.Args)));
+                    if (found != null)
+                        return found;
+                    TimeSpan left = end - DateTime.UtcNow;
+                    if (left <= TimeSpan.Zero)
+                        throw new TimeoutException("no " + name + " within " + timeoutMs + " ms; got " + string.Join(", ", mCalls.Select(c => c.Name)));
+                    Monitor.Wait(mCalls, left);
+                }
+            }
+        }
+    }
+
+    internal static class Wait
+    {
+        public static bool Until(Func<bool> condition, int timeoutMs = 10000)
+        {
+            DateTime end = DateTime.UtcNow.AddMilliseconds(timeoutMs);
+            while (!condition())
+            {
+                if (DateTime.UtcNow > end)
+                    return false;
+                Thread.Sleep(50);
+            }
+            return true;
+        }
+    }
+}
