@@ -2494,7 +2494,7 @@ namespace NemoClient
             // null response, and the fallback above fills it from the call itself.
             if (callSession.mCallInfoManaged.remoteDeviceType == "H323")
             {
-                onRestCallUrlInfo(CallInfoType.Incoming_Call, null, RestAPIResults.SUCCESS);
+                onRestCallUrlInfo(CallInfoType.INCOMING, null, RestAPIResults.NoError);
             }
             else
             {
@@ -3008,14 +3008,14 @@ namespace NemoClient
             log.Info("onAccessServerScheduleMeetingNotify type: " + type.ToString());
             mAppDispatcher.BeginInvoke(new Action(() =>
             {
-                if (type == ScheduledEventType.SCHEDULED_EVENT_ADD ||
-                type == ScheduledEventType.SCHEDULED_EVENT_UPDATE ||
-                type == ScheduledEventType.SCHEDULED_EVENT_DELETE)
+                if (type == ScheduledEventType.Create ||
+                type == ScheduledEventType.Update ||
+                type == ScheduledEventType.Cancel)
                 {
                     if (this.MainWindowLabel != MainWindowRoute.ConferencesPage || ConfPageLabel != ConfPageRoute.ConfMeetingPage)
                         DataManager.GetInstance().HaveNewConf = true;
                 }
-                else if (type == ScheduledEventType.SCHEDULED_EVENT_REMINDER)
+                else if (type == ScheduledEventType.Reminder)
                 {
                     // Notify: Meeting for something is coming
                     if (mCallSessionWindow == null && mContentRecvWindow == null)
@@ -3041,7 +3041,7 @@ namespace NemoClient
                 getIntance().CallSessionMode = UICallSessionMode.CallOnly;
                 getIntance().IsScheduledMeeetingControl = true;
                 getIntance().ScheduledMeeetingId = String.Empty;
-                onCallUrlInfo_priv(callInfo, RestAPIResults.SUCCESS);
+                onCallUrlInfo_priv(callInfo, RestAPIResults.NoError);
 
             }));
 
@@ -3277,11 +3277,11 @@ namespace NemoClient
                 NemoServiceFactory.getNemoService().notifyNetworkChanged("", NetworkTypeManaged.NET_WORK_TYPE_UNAVAILABLE,"WSCONN");
                 switch (status.ErrorCode)
                 {
-                    case WSError.WSE_OK:
+                    case WSError.E_NOERROR:
                         break;
                     // Being kicked out closes every call and the main window and returns to login.
                     // The host variant also closes live hosting and tells the login view.
-                    case WSError.WSE_KICKOUT:
+                    case WSError.E_INVALIDATE_SECURITY_KEY:
                         {
                             this.CloseCallSessionWindow();
                             this.CloseContentRecvWindow();
@@ -3292,7 +3292,7 @@ namespace NemoClient
                             this.OpenLoginWindow();
                         }
                         break;
-                    case WSError.WSE_KICKOUT_HOST:
+                    case WSError.E_LOGIN_FROM_OTHER_DEVICE:
                         this.CloseHostLiveWindow();
                         this.CloseCallSessionWindow();
                         this.CloseContentRecvWindow();
@@ -3354,7 +3354,7 @@ namespace NemoClient
             mAppDispatcher.BeginInvoke(new Action(() =>
             {
                 // The login flag is set before the anonymous and normal paths split.
-                if (result == RestAPIResults.SUCCESS)
+                if (result == RestAPIResults.NoError)
                 mIsLoginSuccessed = true;
                 if (mAnonymousLogin)
                     onRestAnonLoginResult_priv(result);
@@ -3366,7 +3366,7 @@ namespace NemoClient
         private void onRestLoginResult_priv(RestAPIResults result)
         {
 
-            if (result == RestAPIResults.SUCCESS)
+            if (result == RestAPIResults.NoError)
             {
                 mLoginWindow.Hide();
                 Boolean isUpgradeActived = false;
@@ -3386,7 +3386,7 @@ namespace NemoClient
 
         private void onRestAnonLoginResult_priv(RestAPIResults result)
         {
-            if (result == RestAPIResults.SUCCESS)
+            if (result == RestAPIResults.NoError)
             {
                 mLoginWindow.Hide();
                 mAnonNeedCall = true;
@@ -3441,7 +3441,7 @@ namespace NemoClient
         public void onRestUserDeviceListChanged(List<UserDevice> devices, RestAPIResults result)
         {
             log.Info(String.Format("onRestUserDeviceListChanged RestAPIResults: {0}", result));
-            if (result != RestAPIResults.SUCCESS)
+            if (result != RestAPIResults.NoError)
                 return;
 
             mAppDispatcher.BeginInvoke(new Action(() =>
@@ -3526,15 +3526,15 @@ namespace NemoClient
 
                 switch (type)
                 {
-                    case CallInfoType.Normal_Call:
+                    case CallInfoType.NORMAL:
                         onCallUrlInfo_priv(urlInfo, result);
                         break;
-                    case CallInfoType.Incoming_Call:
+                    case CallInfoType.INCOMING:
                          CallSession session = DataManager.GetInstance().IncomingCallSession;
                         //
                         // Incoming TC conference call, not in local address book, H323...
                         // 优先使用呼叫方提供的信息填充呼叫界面
-                        if ((result != RestAPIResults.SUCCESS || urlInfo == null) && IsIncomingCall && session != null)
+                        if ((result != RestAPIResults.NoError || urlInfo == null) && IsIncomingCall && session != null)
                         {
                             if (urlInfo == null)
                             {
@@ -3544,12 +3544,12 @@ namespace NemoClient
                                 urlInfo.displayName = session.mCallInfoManaged.remoteName;
                                 urlInfo.numberType = session.mCallInfoManaged.remoteDeviceType;
                             }
-                            result = RestAPIResults.SUCCESS;
+                            result = RestAPIResults.NoError;
                         }
 
                         onIncomingCallUrlInfo_priv(urlInfo, result);
                         break;
-                    case CallInfoType.Anonymous_Call:
+                    case CallInfoType.ANONYMOUS:
                         onAnonymousCallUrlInfo_priv(urlInfo, result);
                         break;
                     default:
@@ -3626,7 +3626,7 @@ namespace NemoClient
             {
                 mCallSessionWindow.onCallUrlInfo(urlInfo, result);
             }
-            else if (result == RestAPIResults.SUCCESS && mCallSessionWindow == null
+            else if (result == RestAPIResults.NoError && mCallSessionWindow == null
                 && mCallState != CallStateManaged.CALL_STATE_CONNECTED
                 && urlInfo != null)
                 DataManager.GetInstance().onCallUrlInfo(urlInfo, CallType, result);
@@ -3648,7 +3648,7 @@ namespace NemoClient
 
         private void onValidatePasswordResult_priv(RestAPIResults result)
         {
-            if (result == RestAPIResults.SUCCESS)
+            if (result == RestAPIResults.NoError)
             {
                 if (CallType == UIDialType.AudioVideo && mCallSessionWindow != null)
                 {
@@ -4131,7 +4131,7 @@ namespace NemoClient
             log.Info("onRestChangedPasswordResult RestAPIResults: " + result);
             mAppDispatcher.BeginInvoke(new Action(() =>
             {
-                if (result == RestAPIResults.SUCCESS)
+                if (result == RestAPIResults.NoError)
                     LoginPassword = newPass;
 
                 if (mLoginWindow != null && mLoginWindow.IsActive)
@@ -4208,7 +4208,7 @@ namespace NemoClient
             log.Info("onLogUploadResult RestAPIResults: " + result + ", errorCode: " + errorCode);
   
             // Upload audio AECDumper's log again aftr onLogUploadResult
-            if (result == false && type == LogType.AEC_DEBUG_LOG
+            if (result == false && type == LogType.LOG_TYPE_AE_DUMPER
                 && Directory.Exists(AppPathUtils.GetAppDataPath() + @"//AEDumperUpload"))
             {
                 // A failed echo-debug upload is retried at idle priority while the upload folder
@@ -4216,15 +4216,15 @@ namespace NemoClient
                 mAppDispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.ApplicationIdle, new Action(() =>
                 {
                     NemoServiceFactory.getNemoService().restUploadAudioEnhancement(
-                       DataManager.GetInstance().AEDumperUploadPath, LogType.AEC_DEBUG_LOG.ToString());
+                       DataManager.GetInstance().AEDumperUploadPath, LogType.LOG_TYPE_AE_DUMPER.ToString());
                 }));
             }
             
-            if (result == true && type == LogType.AEC_DEBUG_LOG)
+            if (result == true && type == LogType.LOG_TYPE_AE_DUMPER)
             {
                 mAppDispatcher.BeginInvoke(new Action(() =>
                 {
-                    if (LogType.AEC_DEBUG_LOG == type)
+                    if (LogType.LOG_TYPE_AE_DUMPER == type)
                     {
                         NemoClient.Controls.PopupUpload uc = AppUIState.getIntance().PopUploadUC;
                         uc.setFinished();
@@ -4239,7 +4239,7 @@ namespace NemoClient
             log.Info("onLogUploadProgress: type: " + type + ", progress: " + progress);
             mAppDispatcher.BeginInvoke(new Action(() =>
             {
-                if (LogType.AEC_DEBUG_LOG == type)
+                if (LogType.LOG_TYPE_AE_DUMPER == type)
                 {
                     NemoClient.Controls.PopupUpload uc = AppUIState.getIntance().PopUploadUC;
                     uc.setProgress(progress);

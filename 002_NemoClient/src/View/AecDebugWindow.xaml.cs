@@ -41,7 +41,7 @@ namespace NemoClient.View
         {
             UploadBtn.IsEnabled = false;
             NemoServiceFactory.getNemoService().restUploadAudioEnhancement(
-                DataManager.GetInstance().AEDumperUploadPath, LogType.AEC_DEBUG_LOG.ToString());
+                DataManager.GetInstance().AEDumperUploadPath, LogType.LOG_TYPE_AE_DUMPER.ToString());
             this.Close();
         }
 

@@ -112,7 +112,7 @@ namespace NemoClient.View
         {
             // Second step of binding, after modifyEmail_Click or verifyEmail_Click: the format
             // check must pass before restBindEmail is sent with the current text box content.
-            if (result == RestAPIResults.success)
+            if (result == RestAPIResults.NoError)
             {
                 NemoServiceFactory.getNemoService().restBindEmail(tbEmail.Text);
                 verifiedStatusTB.Text = (string)Application.Current.FindResource("generalNotVerified");
@@ -129,7 +129,7 @@ namespace NemoClient.View
         // restbindemail
         public void onRestBindEmailResult(RestAPIResults result)
         {
-            if (result == RestAPIResults.success)
+            if (result == RestAPIResults.NoError)
             {
                 // The profile e-mail is updated only after the server accepts the binding.
                 // mIsModifyEmail tells the verify window which flow started it.
@@ -140,7 +140,7 @@ namespace NemoClient.View
                 verifyWin.Owner = AppUIState.getIntance().MainControlWindow;
                 verifyWin.Show();
             }
-            else if (result == RestAPIResults.emailAlreadyExist)
+            else if (result == RestAPIResults.E_40X_600001_EmailExist)
                 emailInputErrorHint.Text = (string)Application.Current.FindResource("TBEmailExistErrorHint");
         }
         public void onAccessServerValidateMailSuccessed()

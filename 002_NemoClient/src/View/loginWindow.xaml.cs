@@ -597,7 +597,7 @@ namespace NemoClient.View
         /// <param name="result"></param>
         public void onRestChangedPasswordResult(RestAPIResults result)
         {
-            if (result == RestAPIResults.Succ)  // succ
+            if (result == RestAPIResults.NoError)  // succ
             {
                 // 自动登录
                 (this.DataContext as LoginViewModel).LoginByRegister(AppUIState.getIntance().LoginPassword);
@@ -605,7 +605,7 @@ namespace NemoClient.View
             }
             else
             {
-                if (result == RestAPIResults.VerifyCodeError)
+                if (result == RestAPIResults.E_403_2034_VertifyCodeError)
                 {
                     // 错误的手机验证码
                     tbVerificationCodeInputErrorHint.Visibility = System.Windows.Visibility.Visible;
@@ -624,7 +624,7 @@ namespace NemoClient.View
         public void onRestGetVerificationCodeResult(RestAPIResults result)
         {
             // result为Succ时表示获取验证码请求成功
-            if (result == RestAPIResults.Succ)
+            if (result == RestAPIResults.NoError)
             {
                 RegisterStep1.Visibility = System.Windows.Visibility.Collapsed;
                 RegisterStep2.Visibility = System.Windows.Visibility.Visible;
@@ -633,27 +633,27 @@ namespace NemoClient.View
             else
             {
                 // result为除了Succ以外的值，表示失败
-                if (result == RestAPIResults.DecryptMobileFail)
+                if (result == RestAPIResults.E_403_2030_PhoneNumberError)
                 {
                     // 手机号码格式错误
                     tbCellphoneInputErrorHint.Text = (string)Application.Current.FindResource("TBCellphoneInputErrorHint");
                 }
-                else if (result == RestAPIResults.Registed)
+                else if (result == RestAPIResults.E_403_2032_AlreadyRegistered)
                 {
                     // 帐号已经被注册
                     tbCellphoneInputErrorHint.Text = (string)Application.Current.FindResource("TBVerificationCodeErrorAlreadyExistedHint"); 
                 }
-                else if (result == RestAPIResults.MissingRequireParam)
+                else if (result == RestAPIResults.E_403_2033_PhoneNumberNull)
                 {
                     // 服务器判断手机号码为空
                     tbCellphoneInputErrorHint.Text = (string)Application.Current.FindResource("TBVerificationCodeErrorNumberNullHint");
                 }
-                else if (result == RestAPIResults.NumberInvalid)
+                else if (result == RestAPIResults.E_403_2036_NotRegistered)
                 {
                     tbCellphoneInputErrorHint.Text = (string)Application.Current.FindResource("TBVerificationCodeErrorNotRegisteredHint");
                 }
-                else if ((result == RestAPIResults.SendSmsOverMaxNumber) ||
-                    (result == RestAPIResults.VerifyCodeExpriuTime))
+                else if ((result == RestAPIResults.E_403_2035_MaxRequestTimes) ||
+                    (result == RestAPIResults.E_403_4101_MaxRequestTimes))
                 {
                     tbCellphoneInputErrorHint.Text = (string)Application.Current.FindResource("TBVerificationCodeErrorMaxTimesHint");
                 }
@@ -668,7 +668,7 @@ namespace NemoClient.View
         /// <param name="result"></param>
         public void onRestVerifyVerificationCodeResult(RestAPIResults result)
         {
-            if (result == RestAPIResults.Succ)
+            if (result == RestAPIResults.NoError)
             {
                 RegisterStep2.Visibility = System.Windows.Visibility.Collapsed;
                 RegisterStep3.Visibility = System.Windows.Visibility.Visible;
@@ -685,7 +685,7 @@ namespace NemoClient.View
         /// <param name="result"></param>
         public void onRestRegisterResult(RestAPIResults result)
         {
-            if (result == RestAPIResults.Succ)  // succ
+            if (result == RestAPIResults.NoError)  // succ
             {
                 // 自动登录
                 (this.DataContext as LoginViewModel).LoginByRegister();
@@ -693,11 +693,11 @@ namespace NemoClient.View
             }
             else
             {
-                if (result == RestAPIResults.DecryptPwdFail)       // 密码解密失败
+                if (result == RestAPIResults.E_403_2001_InvalidAccountPsw)       // 密码解密失败
                 {
                     tbRegisterPasswordErrorHint.Visibility = System.Windows.Visibility.Visible;
                 }
-                else if (result == RestAPIResults.EmailIsRigisted)        // 邮箱已经被注册
+                else if (result == RestAPIResults.E_40X_600001_EmailExist)        // 邮箱已经被注册
                 {
                     tbEmailInputErrorHint.Text = (string)Application.Current.FindResource("TBEmailExistErrorHint");
                     tbEmailInputErrorHint.Visibility = System.Windows.Visibility.Visible;
@@ -716,7 +716,7 @@ namespace NemoClient.View
         /// <param name="result"></param>
         public void onRestCheckRegisterFormatResult(RestAPIResults result)
         {
-            if (result == RestAPIResults.Succ)
+            if (result == RestAPIResults.NoError)
             {
                 (this.DataContext as LoginViewModel).RegisterAccountFuc();
             }

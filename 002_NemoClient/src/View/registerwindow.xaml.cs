@@ -46,7 +46,7 @@ namespace NemoClient.View
         /// </summary>
         public void onRestChangedPasswordResult(RestAPIResults result)
         {
-            if (result == RestAPIResults.OPERATION_SUCCESS)
+            if (result == RestAPIResults.NoError)
             {
                 if (DataManager.GetInstance().IsForgotStat)
                     this.Close();
@@ -69,7 +69,7 @@ namespace NemoClient.View
         /// </summary>
         public void onRestGetVerificationCodeResult(RestAPIResults result)
         {
-            if (result == RestAPIResults.OPERATION_SUCCESS)
+            if (result == RestAPIResults.NoError)
             {
                 this.RegisterStep1.Visibility = Visibility.Collapsed;
                 this.RegisterStep2.Visibility = Visibility.Visible;
@@ -77,13 +77,13 @@ namespace NemoClient.View
             }
             else
             {
-                if (result == RestAPIResults.VERIFICATION_CODE_ERROR_CELLPHONE_NULL)
+                if (result == RestAPIResults.E_403_2030_PhoneNumberError)
                     tbCellphoneInputErrorHint.Text = (string)Application.Current.FindResource("TBCellphoneInputErrorHint");
-                else if (result == RestAPIResults.VERIFICATION_CODE_ERROR_CELLPHONE_ALREADY_EXISTED)
+                else if (result == RestAPIResults.E_403_2032_AlreadyRegistered)
                     tbCellphoneInputErrorHint.Text = (string)Application.Current.FindResource("TBVerificationCodeErrorAlreadyExistedHint");
-                else if (result == RestAPIResults.VERIFICATION_CODE_ERROR_NUMBER_NULL)
+                else if (result == RestAPIResults.E_403_2033_PhoneNumberNull)
                     tbCellphoneInputErrorHint.Text = (string)Application.Current.FindResource("TBVerificationCodeErrorNumberNullHint");
-                else if (result == RestAPIResults.VERIFICATION_CODE_ERROR_LOGIN_MAX_TIMES || result == RestAPIResults.SEL_PHONE_NUMBER_MORE_TIMES)
+                else if (result == RestAPIResults.E_403_2035_MaxRequestTimes || result == RestAPIResults.E_403_4101_MaxRequestTimes)
                     tbCellphoneInputErrorHint.Text = (string)Application.Current.FindResource("TBVerificationCodeErrorMaxTimesHint");
 
                 // The hint is shown for every failure, including results that matched none of the
@@ -94,7 +94,7 @@ namespace NemoClient.View
 
         public void onRestVerifyVerificationCodeResult(RestAPIResults result)
         {
-            if (result == RestAPIResults.OPERATION_SUCCESS)
+            if (result == RestAPIResults.NoError)
             {
                 this.RegisterStep2.Visibility = Visibility.Collapsed;
                 this.RegisterStep3.Visibility = Visibility.Visible;
@@ -112,7 +112,7 @@ namespace NemoClient.View
         /// </summary>
         public void onRestRegisterResult(RestAPIResults result)
         {
-            if (result == RestAPIResults.OPERATION_SUCCESS)
+            if (result == RestAPIResults.NoError)
             {
                 this.RegisterStep3.Visibility = Visibility.Collapsed;
                 this.RegisterStep4.Visibility = Visibility.Visible;

@@ -521,7 +521,7 @@ namespace NemoClient.ViewModel
             // other windows.
             Topmost = true;
             Topmost = false;
-            if (result != RestAPIResults.eSucceed)
+            if (result != RestAPIResults.NoError)
             {
                 log.Info("onIncomingCallUrlInfo info is null ");
                 State = CallSessionState.eCallFailure;
@@ -632,7 +632,7 @@ namespace NemoClient.ViewModel
             VellaLix.Module.RestAPI.RestAPIResults result)
         {
             log.Info("onChargeStorageResult result: " + result + " available: " + chargeStorage.available);
-            if (result == RestAPIResults.eSucceed)
+            if (result == RestAPIResults.NoError)
             {
                 // An available=false reply on success does nothing, so the record button keeps its
                 // current state.
@@ -646,11 +646,11 @@ namespace NemoClient.ViewModel
                 // Failure codes are passed as resource keys, which HintMessageShow is given
                 // directly.
                 AdjustRecordBtnVisibility();
-                if (result == RestAPIResults.ePermissionDenied)
+                if (result == RestAPIResults.E_403_2018_NotEnterpriseUser)
                 {
                     HintMessageShow("recordNotInEnterprise", MsgIncallShowState.MsgIncallShow);
                 }
-                else if (result == RestAPIResults.eNoData)
+                else if (result == RestAPIResults.E_400_3904_NoStorageSpace)
                 {
                     HintMessageShow("recordNoStorageSpace", MsgIncallShowState.MsgIncallShow);
                 }

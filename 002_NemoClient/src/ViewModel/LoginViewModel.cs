@@ -591,7 +591,7 @@ namespace NemoClient.ViewModel
             // On success, the account is saved to the history and the database, and call records
             // and user data are requested. Every failure code maps to a state and either a dialog
             // or LoginErrorText, and the method returns false.
-            if (RestAPIResults.I_RESULT_SUCCESS == err)
+            if (RestAPIResults.NoError == err)
             {
                 LoginState = ELoginState.E_LOGIN_SUCCUSS;
                 UserLoginInfo userInfo = new UserLoginInfo();
@@ -618,52 +618,52 @@ namespace NemoClient.ViewModel
             }
             else
             {
-                if (RestAPIResults.I_PASSWORD_NEED_RESET == err)
+                if (RestAPIResults.E_400_2030_PasswordExpired == err)
                 {
                     LoginState = ELoginState.E_LOGIN_FAIL_USER_PASSWORD;
                     PasswordExpireWindow passwordExpireWindow = new PasswordExpireWindow();
 
                     passwordExpireWindow.ShowDialog();
                 }
-                else if (RestAPIResults.I_RESULT_PASSWORD_ERROR == err)
+                else if (RestAPIResults.E_403_UserPasswordError == err)
                 {
                     LoginState = ELoginState.E_LOGIN_FAIL_USER_PASSWORD;
                     UserPasswordErrorWindow userPasswordErrorWindow = new UserPasswordErrorWindow();
 
                     userPasswordErrorWindow.ShowDialog();
                 }
-                else if (RestAPIResults.I_RESULT_NO_EXIST == err)
+                else if (RestAPIResults.E_403_2036_NotRegistered == err)
                 {
                     LoginState = ELoginState.E_LOGIN_FAIL_USER_PASSWORD;
                     UserPasswordErrorWindow userPasswordErrorWindow = new UserPasswordErrorWindow();
 
                     userPasswordErrorWindow.ShowDialog();
                 }
-                else if (RestAPIResults.I_RESULT_USER_NO_BELONG_TO_ENTERPRISE == err)
+                else if (RestAPIResults.E_403_2018_NotEnterpriseUser == err)
                 {
                     LoginState = ELoginState.E_LOGIN_FAIL_NOT_ENTERPRISE;
                     string strResourceName = (string)System.Windows.Application.Current.FindResource("loginFailureBy2018");
                     UserLoginErrorHintWindow loginFailureWindow = new UserLoginErrorHintWindow(strResourceName);
                 }
-                else if (RestAPIResults.I_RESULT_LICENSE_OVERLOAD == err)
+                else if (RestAPIResults.E_403_4103_PswErrorOver5Times == err)
                 { 
                     LoginState = ELoginState.E_LOGIN_FAIL_NOT_ENTERPRISE;
                     string strResourceName = (string)System.Windows.Application.Current.FindResource("loginFailureBy4103");
                     UserLoginErrorHintWindow loginFailureWindow = new UserLoginErrorHintWindow(strResourceName);
                 }
-                else if (RestAPIResults.I_RESULT_CONCURRENT_OVERLOAD == err)
+                else if (RestAPIResults.E_403_4104_PasswordError == err)
                 {
                     LoginState = ELoginState.E_LOGIN_FAIL_NOT_ENTERPRISE;
                     string strResourceName = (string)System.Windows.Application.Current.FindResource("loginFailureBy4104");
                     UserLoginErrorHintWindow loginFailureWindow = new UserLoginErrorHintWindow(strResourceName);
                 }
-                else if (RestAPIResults.I_RESULT_SESSION_TICKOUT == err)
+                else if (RestAPIResults.E_403_2009_TooManyCountCode == err)
                 {
                     LoginState = ELoginState.E_LOGIN_FAIL_NOT_ENTERPRISE;
                     string strResourceName = (string)System.Windows.Application.Current.FindResource("loginFailureBy2009");
                     UserLoginErrorHintWindow loginFailureWindow = new UserLoginErrorHintWindow(strResourceName);
                 }
-                else if (RestAPIResults.I_PARAM_INVALID == err)
+                else if (RestAPIResults.E_410_VersionTooLow == err)
                 {
                     // This code is reported with the version-too-low text. Any other unlisted code
                     // is reported as a timeout.
