@@ -254,12 +254,12 @@ namespace CloudServer
                 return room == null ? Http.Error(400, 0, "no such meeting room") : Http.Json(RoomJson(room));
             }));
 
-            app.MapMethods(P + "cloudMeetingRooms/{id}", Any, async (HttpContext ctx, long id) =>
+            app.MapMethods(P + "cloudMeetingRooms/{id}", Any, async (HttpContext ctx, string id) =>
             {
                 JsonNode body = await Http.Body(ctx);
                 return WithKey(cloud, ctx, a =>
                 {
-                    MeetingRoom room = cloud.Rooms.FirstOrDefault(r => r.Id == id);
+                    MeetingRoom room = cloud.Rooms.FirstOrDefault(r => r.Id.ToString() == id);
                     if (room == null)
                         return Http.Error(400, 0, "no such meeting room");
                     if (room.OwnerId != a.Id)
@@ -447,7 +447,7 @@ namespace CloudServer
                         return Http.Error(400, 0, "extId is empty");
                     string number = "7" + cloud.NextId();
                     MeetingRoom room = cloud.AddRoom(number, Http.Str(body, "meetingName") != "" ? Http.Str(body, "meetingName") : "Conference " + number, Http.Str(body, "password"), 0);
-                    return Http.Json(new { meetingNumber = room.Number, meetingRoomNumber = room.Number, callUrl = room.Number + "@CONFNO", password = room.Password });
+                    return Http.Json(new { meetingNumber = room.Number, callUrl = room.Number + "@CONFNO", password = room.Password });
                 }
             });
 
@@ -555,7 +555,7 @@ namespace CloudServer
 
         private static object RoomJson(MeetingRoom r)
         {
-            return new { id = r.Id, meetingRoomNumber = r.Number, name = r.Name, password = r.Password, ownerId = r.OwnerId };
+            return new { id = r.Id.ToString(), meetingNumber = r.Number, name = r.Name, password = r.Password };
         }
 
         private static JsonObject DefaultDeviceConfig()
@@ -587,7 +587,6 @@ namespace CloudServer
                     avatar = "",
                     deviceId = room.Id,
                     alias = new string[0],
-                    needPassword = room.Password != "",
                 });
             }
             Account a = cloud.Accounts.Values.FirstOrDefault(x => x.Kind != "ANONYMOUS" && number != "" && (x.Number == number || x.Phone == number));
@@ -604,7 +603,6 @@ namespace CloudServer
                 avatar = "",
                 deviceId = a.Id,
                 alias = new string[0],
-                needPassword = false,
             });
         }
 

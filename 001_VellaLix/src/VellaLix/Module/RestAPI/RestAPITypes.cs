@@ -295,7 +295,16 @@ namespace VellaLix.Module.RestAPI
         /// can be called again later to refresh the count after monitors change.
         /// </summary>
         public void  updateScreenCount(){
-            Screen[] screens = Screen.AllScreens;
+            Screen[] screens = null;
+            try
+            {
+                screens = Screen.AllScreens;
+            }
+            catch (Exception ex)
+            {
+                // With no display to ask (a headless run), the count stays as it was.
+                log.Warn("Failed to get screens:ex=" + ex.Message);
+            }
             if(screens!=null){
                 screenNum=screens.Length;
             }
