@@ -7,7 +7,8 @@ namespace NemoClient.View
     /// <summary>
     /// Incoming-call prompt: shows who calls (AppUIState.SelectedDevice, filled from the caller's
     /// URL info, and the portrait in DataManager.IncomingDeviceImage) and answers or declines the
-    /// call held in DataManager.IncomingCallSession through AppUIState.
+    /// call held in DataManager.IncomingCallSession through AppUIState (AnswerCall,
+    /// RejectCall).
     /// </summary>
     public partial class IncomingCallWindow : Window
     {
@@ -48,14 +49,9 @@ namespace NemoClient.View
 
         private void btnReject_Click(object sender, RoutedEventArgs e)
         {
-            AppUIState uiState = AppUIState.getIntance();
-            CallSession session = DataManager.GetInstance().IncomingCallSession;
-            uiState.StopPlayRing();
-            uiState.CloseIncomingCallWindow();
-            if (session != null)
-            {
-                uiState.RejectCall(session.mCallIndex, session.mCallInfoManaged.remoteURI);
-            }
+            // Closes this prompt and rejects the call through AppUIState.RejectCall.
+            AppUIState.getIntance().StopPlayRing();
+            DataManager.GetInstance().DropIncomingCallExecute();
         }
 
         private void Window_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
