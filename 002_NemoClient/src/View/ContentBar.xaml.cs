@@ -5,13 +5,11 @@ namespace NemoClient.View
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Ink;
-    using Control;
     using System.Windows.Media.Animation;
     using WinXYSDK;
     using VellaLix.Service;
     using NemoClient.Locator;
     using NemoClient.ViewModel;
-    using STUCore;
     using System.Windows.Threading;
 
     /// <summary>

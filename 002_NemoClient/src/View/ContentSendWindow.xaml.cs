@@ -4,7 +4,6 @@ namespace NemoClient.View
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Media.Animation;
-    using STUCore;
     using VellaLix.Service;
     using WinXYSDK;
     using Locator;

@@ -6,8 +6,6 @@ using System.Windows.Interop;
 using System.Threading;
 using NemoClient.View.Common;
 using NemoClient.ViewModel;
-using QuanoLia;
-using NemoClient.View.Windows;
 using log4net;
 using System.Web.Services;
 using System.Web.Script.Services;

@@ -14,7 +14,6 @@ using System.Text.RegularExpressions;
 
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Messaging;
-using NemoClient.Anim;
 using NemoClient.Common.Auth;
 using NemoClient.Controls;
 using NemoClient.Locator;
@@ -23,7 +22,6 @@ using NemoClient.ViewModel;
 
 using NemoClient.View.Common;
 
-using VellaLix.Config;
 using VellaLix.Module.RestAPI;
 using VellaLix.Service;
 using log4net;

@@ -18,7 +18,7 @@ using System.Windows.Resources;
 using System.Windows.Interop;
 using NemoClient.View;
 using Microsoft.Win32;
-using NemoClient.View.PopupNotify;
+using static NemoClient.View.PopupNotify;
 using NemoClient.View.Utils;
 using VellaLix.Module.RestAPI;
 

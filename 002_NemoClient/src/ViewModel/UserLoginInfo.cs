@@ -1,5 +1,3 @@
-using NemoAPI;
-using NemoClient.Model.MessageInfo;
 using System;
 using System.Collections.Concurrent;
 

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Threading;
-using NemoClient.Business;
 using NemoClient.Locator;
 using NemoClient.View;
 using System.Timers;
@@ -12,7 +11,6 @@ using NemoClient.Controls.Animation;
 using log4net;
 using System.Windows.Media.Animation;
 using System.Runtime.Remoting.Messaging;
-using NemoClient.Models;
 
 namespace NemoClient.Controls.UserControl
 {
