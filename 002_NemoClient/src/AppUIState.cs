@@ -1629,6 +1629,7 @@ namespace NemoClient
             ConfigHandle.CheckCommonDebugConfigFile();
 
             String title = CheckCustomerKey();
+            DataManager.GetInstance().BusinessName = title;
             CheckProxyConfig();
             CheckServerAddress();
 
