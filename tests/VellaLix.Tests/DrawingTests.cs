@@ -16,7 +16,7 @@ namespace VellaLix.Tests
     /// (on a thread that runs a Dispatcher loop, as the client's UI thread does), on one board of
     /// the cloud stand-in.
     /// </summary>
-    [Collection(CloudCollection.Name)]
+    [Collection("CloudServer")]
     public class DrawingTests
     {
         private readonly CloudServerFixture mCloud;
@@ -30,8 +30,8 @@ namespace VellaLix.Tests
         public void WhiteboardLinesReachTheOtherMemberAndClearEmptiesTheBoard()
         {
             string url = mCloud.BaseUrl.Replace("http://", "ws://") + "/whiteboard?board=" + Guid.NewGuid().ToString("N");
-            using (var host = new SignedInClient(mCloud, mCloud.NewAccount()))
-            using (var guest = new SignedInClient(mCloud, mCloud.NewAccount()))
+            using (var host = new SignedInClient(mCloud, SignedInClient.NewAccount(mCloud)))
+            using (var guest = new SignedInClient(mCloud, SignedInClient.NewAccount(mCloud)))
             {
                 var hostBoard = OnDispatcherThread(() => new WhiteboardMgr(host.Rest, host.Events.As<IWhiteboardMgrCallbacks>(), WinDeviceType.PC_CLIENT));
                 var guestBoard = OnDispatcherThread(() => new WhiteboardMgr(guest.Rest, guest.Events.As<IWhiteboardMgrCallbacks>(), WinDeviceType.PC_CLIENT));
@@ -41,6 +41,7 @@ namespace VellaLix.Tests
                 host.Events.WaitFor("onWhiteboardOpened");
                 hostBoard.startDrawing("#FF0000", 4, Points(10, 20));
                 hostBoard.continueDrawing(Points(30, 40), true);
+                Assert.True(Wait.Until(() => LinesKept("whiteboard", url) == 2));
 
                 // A member joining later gets the lines drawn before, then new ones as they come.
                 guestBoard.onWhiteboardStateChanged(new WhiteboardStateInfoManaged { data = start }, false);
@@ -49,12 +50,12 @@ namespace VellaLix.Tests
                 Assert.Equal(new[] { 10, 20, 30, 40 }, new[] { existing.p[0].x, existing.p[1].x, existing.p[2].x, existing.p[3].x });
                 hostBoard.startDrawing("#00FF00", 2, Points(50, 60));
                 hostBoard.continueDrawing(Points(70), true);
-                var live = guest.Events.WaitFor("onWhiteboardLineDrawed", a => ((DrawLineResponseData)a[0]).seq != existing.seq);
-                Assert.Equal(70, ((DrawLineResponseData)live.Args[0]).p[2].x);
+                var live = (DrawLineResponseData)guest.Events.WaitFor("onWhiteboardLineDrawed", a => Line(a).seq != existing.seq && Line(a).IsLineEnd()).Args[0];
+                Assert.Equal(70, live.p[live.p.Length - 1].x);
 
                 hostBoard.clearAllLines();
                 guest.Events.WaitFor("onWhiteboardAllLinesCleared");
-                Assert.Equal(0, (int)JObject.Parse(mCloud.Get("/stub/board/whiteboard/" + url.Substring(url.IndexOf('=') + 1)))["lines"]);
+                Assert.Equal(0, LinesKept("whiteboard", url));
                 hostBoard.shutdown();
                 guestBoard.shutdown();
             }
@@ -64,8 +65,8 @@ namespace VellaLix.Tests
         public void AnnotationLinesReachTheOtherMemberAndClearEmptiesTheBoard()
         {
             string url = mCloud.BaseUrl.Replace("http://", "ws://") + "/annotation?board=" + Guid.NewGuid().ToString("N");
-            using (var sender = new SignedInClient(mCloud, mCloud.NewAccount()))
-            using (var viewer = new SignedInClient(mCloud, mCloud.NewAccount()))
+            using (var sender = new SignedInClient(mCloud, SignedInClient.NewAccount(mCloud)))
+            using (var viewer = new SignedInClient(mCloud, SignedInClient.NewAccount(mCloud)))
             {
                 var senderBoard = OnDispatcherThread(() => new AnnotationMgr(sender.Rest, sender.Events.As<IAnnotationMgrCallbacks>(), WinDeviceType.PC_CLIENT));
                 var viewerBoard = OnDispatcherThread(() => new AnnotationMgr(viewer.Rest, viewer.Events.As<IAnnotationMgrCallbacks>(), WinDeviceType.PC_CLIENT));
@@ -78,16 +79,27 @@ namespace VellaLix.Tests
 
                 senderBoard.startDrawing("#0000FF", 3, Points(1, 2));
                 senderBoard.continueDrawing(Points(3), true);
-                var line = (DrawLineResponseData)viewer.Events.WaitFor("onAnnotationLineDrawed").Args[0];
+                var line = (DrawLineResponseData)viewer.Events.WaitFor("onAnnotationLineDrawed", a => Line(a).IsLineEnd()).Args[0];
                 Assert.Equal(sender.UserId + "@DESK", line.id);
-                Assert.True(line.IsLineEnd());
+                Assert.Equal(3, line.p[line.p.Length - 1].x);
 
                 senderBoard.clearAllLines();
                 viewer.Events.WaitFor("onAnnotationAllLinesCleared");
-                Assert.Equal(0, (int)JObject.Parse(mCloud.Get("/stub/board/annotation/" + url.Substring(url.IndexOf('=') + 1)))["lines"]);
+                Assert.Equal(0, LinesKept("annotation", url));
                 senderBoard.shutdown();
                 viewerBoard.shutdown();
             }
+        }
+
+        /// <summary>Line segments the stand-in keeps for the board's current page.</summary>
+        private int LinesKept(string kind, string url)
+        {
+            return (int)JObject.Parse(CloudHttp.Get(mCloud, "/stub/board/" + kind + "/" + url.Substring(url.IndexOf('=') + 1)))["lines"];
+        }
+
+        private static DrawLineResponseData Line(object[] args)
+        {
+            return (DrawLineResponseData)args[0];
         }
 
         private static List<Point> Points(params int[] xs)

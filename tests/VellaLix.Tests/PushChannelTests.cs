@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.NetworkInformation;
 using System.Reflection;
 using System.Runtime.Remoting;
@@ -22,7 +23,7 @@ namespace VellaLix.Tests
     /// The push channel: AccessMgr (with its NotificationMgr) joined to RestAPI, LogUploader and
     /// DatabaseMgr as NemoServiceImpl joins them, signed in to the cloud stand-in.
     /// </summary>
-    [Collection(CloudCollection.Name)]
+    [Collection("CloudServer")]
     public class PushChannelTests
     {
         private readonly CloudServerFixture mCloud;
@@ -35,7 +36,7 @@ namespace VellaLix.Tests
         [Fact]
         public void ConnectsRegistersAndReportsConnected()
         {
-            using (var device = new PushDevice(mCloud, mCloud.NewAccount()))
+            using (var device = new PushDevice(mCloud, SignedInClient.NewAccount(mCloud)))
             {
                 device.Access.connect(device.Rest.getPushServerUri());
 
@@ -48,7 +49,7 @@ namespace VellaLix.Tests
         [Fact]
         public void NotificationReachesItsCallbackAndIsAcked()
         {
-            using (var device = new PushDevice(mCloud, mCloud.NewAccount()))
+            using (var device = new PushDevice(mCloud, SignedInClient.NewAccount(mCloud)))
             {
                 device.ConnectAndRegister();
                 long floor = device.Notify(new JObject
@@ -69,9 +70,9 @@ namespace VellaLix.Tests
         [Fact]
         public void LoginElsewhereKicksOutWithoutReconnect()
         {
-            CloudAccount account = mCloud.NewAccount();
-            using (var first = new PushDevice(mCloud, account))
-            using (var second = new PushDevice(mCloud, account))
+            string phone = SignedInClient.NewAccount(mCloud);
+            using (var first = new PushDevice(mCloud, phone))
+            using (var second = new PushDevice(mCloud, phone))
             {
                 first.ConnectAndRegister();
                 second.ConnectAndRegister();
@@ -88,10 +89,10 @@ namespace VellaLix.Tests
         [Fact]
         public void DroppedConnectionReconnects()
         {
-            using (var device = new PushDevice(mCloud, mCloud.NewAccount()))
+            using (var device = new PushDevice(mCloud, SignedInClient.NewAccount(mCloud)))
             {
                 device.ConnectAndRegister();
-                mCloud.Post("/stub/push/" + device.UserId + "/drop");
+                CloudHttp.Post(mCloud, "/stub/push/" + device.UserId + "/drop");
 
                 Recorder.Call dropped = device.Events.WaitFor("onAccessServerConnChanged", a => !PushDevice.Status(a).IsConnected);
                 device.Events.WaitFor("onAccessServerConnChanged", a => PushDevice.Status(a).IsConnected, dropped.Seq, 30000);
@@ -112,7 +113,7 @@ namespace VellaLix.Tests
         public readonly DatabaseMgr Db;
         public readonly RestAPI Rest;
 
-        public SignedInClient(CloudServerFixture cloud, CloudAccount account)
+        public SignedInClient(CloudServerFixture cloud, string phone)
         {
             Cloud = cloud;
             Dir = Path.Combine(Path.GetTempPath(), "vellalix-" + Guid.NewGuid().ToString("N"));
@@ -120,7 +121,7 @@ namespace VellaLix.Tests
             Db = new DatabaseMgr(Events.As<IDatabaseMgrCallbacks>(), Dir);
             Rest = new RestAPI(Events.As<IRestAPICallBacks>(), Db, WinDeviceType.PC_CLIENT);
             Rest.setServerAddress(cloud.BaseUrl);
-            Rest.Login(account.Phone, account.Password);
+            Rest.Login(phone, "secret1");
             Events.WaitFor("onRestServerConfigChanged");
         }
 
@@ -128,6 +129,24 @@ namespace VellaLix.Tests
         {
             get { return Rest.loginData.userProfile.id; }
         }
+
+        /// <summary>Registers a fresh account (password "secret1") and returns its phone.</summary>
+        public static string NewAccount(CloudServerFixture cloud)
+        {
+            string phone = "+86-137" + Interlocked.Increment(ref sPhone);
+            CloudHttp.Post(cloud, "/api/rest/v3/en/verificationCode?action=register", new JObject { ["phone"] = phone }.ToString());
+            string line = cloud.WaitForOutput(l => l.Contains("verification code for " + phone + " "));
+            var register = new JObject
+            {
+                ["user"] = new JObject { ["cellPhone"] = phone, ["displayName"] = phone },
+                ["verificationCode"] = line.Substring(line.LastIndexOf(' ') + 1),
+                ["password"] = "secret1",
+            };
+            CloudHttp.Post(cloud, "/api/rest/v3/en/register", register.ToString());
+            return phone;
+        }
+
+        private static int sPhone = new Random().Next(1000, 9000) * 1000;
 
         public virtual void Dispose()
         {
@@ -141,7 +160,7 @@ namespace VellaLix.Tests
         public readonly LogUploader Log;
         public readonly AccessMgr Access;
 
-        public PushDevice(CloudServerFixture cloud, CloudAccount account) : base(cloud, account)
+        public PushDevice(CloudServerFixture cloud, string phone) : base(cloud, phone)
         {
             Log = new LogUploader(Rest, Events.As<ILogUploaderCallbacks>(), Dir, WinDeviceType.PC_CLIENT);
             Access = new AccessMgr(Rest, Log, Db, Events.As<IAccessMgrCallbacks>(), WinDeviceType.PC_CLIENT);
@@ -176,12 +195,12 @@ namespace VellaLix.Tests
 
         public JObject PushState()
         {
-            return JObject.Parse(Cloud.Get("/stub/push/" + UserId));
+            return JObject.Parse(CloudHttp.Get(Cloud, "/stub/push/" + UserId));
         }
 
         public long Notify(JObject notification)
         {
-            return (long)JObject.Parse(Cloud.Post("/stub/push/" + UserId + "/notify", notification.ToString()))["floor"];
+            return (long)JObject.Parse(CloudHttp.Post(Cloud, "/stub/push/" + UserId + "/notify", notification.ToString()))["floor"];
         }
 
         public override void Dispose()
@@ -258,6 +277,24 @@ namespace VellaLix.Tests
                         throw new TimeoutException("no " + name + " within " + timeoutMs + " ms; got " + string.Join(", ", mCalls.Select(c => c.Name)));
                     Monitor.Wait(mCalls, left);
                 }
+            }
+        }
+    }
+
+    internal static class CloudHttp
+    {
+        public static string Get(CloudServerFixture cloud, string path)
+        {
+            using (var web = new WebClient())
+                return web.DownloadString(cloud.BaseUrl + path);
+        }
+
+        public static string Post(CloudServerFixture cloud, string path, string body = "")
+        {
+            using (var web = new WebClient())
+            {
+                web.Headers[HttpRequestHeader.ContentType] = "application/json";
+                return web.UploadString(cloud.BaseUrl + path, body);
             }
         }
     }
