@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Net.Sockets;
 using System.Text;
-using System.Threading.Tasks;
 using log4net;
 using VellaLix.Module.DataCenter;
 using VellaLix.Service.Types;
@@ -12,7 +11,7 @@ using VellaLix.Utils.http;
 namespace VellaLix.Module.RestAPI
 {
     /// <summary>
-    /// The REST client. Every network call runs off the caller's thread and reports through
+    /// The REST client. Every network call runs on its own thread and reports through
     /// IRestAPICallBacks; every address comes from RestUris. After a login the security key, user id
     /// and device id are filled into RestUris, and after the server config is read it is kept there
     /// too, so the push, log and page addresses follow from it.
@@ -27,6 +26,7 @@ namespace VellaLix.Module.RestAPI
         private RestUris mRestUris;
         private Provision mProvision;
         private string mDeviceSn = string.Empty;
+        private Handler mHandler = new Handler("RestAPIThread");
 
         public LoginResponse loginData = null;
 
@@ -857,9 +857,13 @@ namespace VellaLix.Module.RestAPI
 
         #region wire
 
+        /// <summary>
+        /// Requests run one after another on the RestAPI thread, so a logout or a lookup never
+        /// overtakes the login sequence before it.
+        /// </summary>
         private void run(Action action)
         {
-            Task.Run(() =>
+            mHandler.postAction(() =>
             {
                 try
                 {
