@@ -120,8 +120,7 @@ namespace NemoClient.ViewModel
         }
 
         /// <summary>
-        /// The number called for a contact found by a contacts call resolved: the call goes on
-        /// as any call placed from the client.
+        /// What a called number resolved to: the call goes on as any call placed from the client.
         /// </summary>
         public void onCallUrlInfo(CallUrlInfoResponse urlInfo, UIDialType dialType, RestAPIResults err)
         {

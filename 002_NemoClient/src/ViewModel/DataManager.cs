@@ -265,10 +265,10 @@ namespace NemoClient.ViewModel
         }
 
         /// <summary>
-        /// Handles what a number resolved to, for a call placed from the sign-in window or the
-        /// contacts page: the resolved party becomes the selected device, and the call is placed
-        /// (after the meeting password check when the link carried a password). A failed lookup
-        /// is reported to the user.
+        /// Handles what a number resolved to, for a call placed from the sign-in window, the main
+        /// window or the contacts page: the resolved party becomes the selected device, and the
+        /// call is placed, to a meeting room after its password check; for meeting control the
+        /// meeting's control page opens instead. A failed lookup is reported to the user.
         /// </summary>
         public void onCallUrlInfo(CallUrlInfoResponse urlInfo, UIDialType dialType, RestAPIResults result)
         {
@@ -284,12 +284,24 @@ namespace NemoClient.ViewModel
             }
 
             CallUrlInfo = urlInfo;
+
+            // Hosting a meeting from a web page: the meeting's control page opens, no call is made.
+            if (dialType == UIDialType.MeetingMgr)
+            {
+                uiState.SetMeetingMgrDisplayName(urlInfo.displayName);
+                uiState.SetMeetingRoomNumber(!string.IsNullOrEmpty(urlInfo.callNumber) ? urlInfo.callNumber : urlInfo.number);
+                uiState.OpenMeetingMgrWindow(false, true);
+                return;
+            }
+
             DeviceInfo target = new DeviceInfo(string.Format("{0}", urlInfo.deviceId), urlInfo.displayName, urlInfo.number,
                 urlInfo.avatar, urlInfo.numberType, urlInfo.callUrl, false);
             uiState.SelectedDevice = target;
             uiState.CallType = dialType;
 
-            if (uiState.SchemeCallHasPwd)
+            // A meeting room may be protected by a password, which the server checks before the
+            // call is placed: the call window asks for it (or sends the one a link carried).
+            if (target.Type == EDeviceType.EDTCloudMeetingRoom)
             {
                 uiState.onValidatePassword(target, urlInfo.callUrl);
                 return;
@@ -307,8 +319,6 @@ namespace NemoClient.ViewModel
         public void onIncomingCallUrlInfo(CallUrlInfoResponse urlInfo, RestAPIResults result)
         {
             AppUIState uiState = AppUIState.getIntance();
-            if (result == RestAPIResults.NoError && urlInfo != null)
-                CallUrlInfo = urlInfo;
             mIncomingDeviceImage = null;
             RaisePropertyChanged("IncomingDeviceImage");
 
