@@ -2915,7 +2915,7 @@ namespace NemoClient
 
                     DataManager.GetInstance().ShowRecordInCall = uiCfg.showRecordInCall ;
                     DataManager.GetInstance().ShowInviteCall = uiCfg.showInviteCall ;
-                    DataManager.GetInstance().ShowWhiteboard = uiCfg.showInviteCall ;
+                    DataManager.GetInstance().ShowWhiteboard = uiCfg.showWhiteboard ;
                     DataManager.GetInstance().ShowImageShare = uiCfg.showImageShare ;
 
                     DataManager.GetInstance().ShowUserName = uiCfg.showUserName ;
