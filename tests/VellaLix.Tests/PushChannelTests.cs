@@ -47,23 +47,27 @@ namespace VellaLix.Tests
         }
 
         [Fact]
-        public void NotificationReachesItsCallbackAndIsAcked()
+        public void NotificationsReachTheirCallbacksAndAreAcked()
         {
             using (var device = new PushDevice(mCloud, SignedInClient.NewAccount(mCloud)))
             {
                 device.ConnectAndRegister();
-                long floor = device.Notify(new JObject
+                device.Notify(new JObject
                 {
                     ["subtype"] = "DEVICE_CONFIG_CHANGED",
                     ["content"] = new JObject { ["deviceId"] = "7", ["config"] = new JObject { ["autoAnswer"] = "1", ["enableWhiteboard"] = false } },
                 });
-
                 var configs = (DeviceConfigs)device.Events.WaitFor("onAccessServerDeviceConfigChangedNotify").Args[0];
                 Assert.Equal("1", configs.config.autoAnswer);
                 Assert.False(configs.config.enableWhiteboard);
-                // The floor is kept in the database, and the server hears the ACK.
-                Assert.True(Wait.Until(() => device.Db.getNotificationFloor() == floor));
                 Assert.True(Wait.Until(() => (int)device.PushState()["acks"] == 1));
+
+                long floor = device.Notify(new JObject { ["subtype"] = "HAND_DOWN" });
+                device.Events.WaitFor("onAccessServerHandDownNotify");
+                // The floor is kept in the database, and each ACK carries it to the server.
+                Assert.True(Wait.Until(() => (int)device.PushState()["acks"] == 2));
+                Assert.Equal(floor, (long)device.PushState()["ackedFloor"]);
+                Assert.Equal(floor, device.Db.getNotificationFloor());
             }
         }
 

@@ -2437,7 +2437,8 @@ namespace VellaLix.Module.DataCenter {
         }
 
         public void updateNotificationFloor(long floor) {
-            mHandler.postAction(() => {
+            // Written before returning: AccessMgr reads the floor back at once for the ACK.
+            mHandler.sendAction(() => {
                 updateNotificationFloor_priv(floor);
             });
         }
