@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
 using log4net;
+using NemoClient.Locator;
 using NemoClient.View.Utils;
 using NemoClient.ViewModel;
 using VellaLix.Service;
@@ -221,6 +222,9 @@ namespace NemoClient.View
         {
             mIncallTimer.Stop();
             VM.CloseCaptionNotifyPopWin();
+            // The session is over; the next content-only session starts with a fresh view model,
+            // as the call window does with CallSessionVM.
+            ViewModelLocator.Instance.ContentRecvVM = null;
         }
     }
 }

@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Input;
 using log4net;
-using NemoClient.ViewModel;
+using NemoClient.View.Utils;
 using VellaLix.Service;
 using WinXYSDK;
 
