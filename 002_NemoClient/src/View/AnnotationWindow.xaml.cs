@@ -129,6 +129,11 @@ namespace NemoClient.View
             ClearAllLines();
         }
 
+        private void btnHide_Click(object sender, RoutedEventArgs e)
+        {
+            SwithToolbar();
+        }
+
         /// <summary>
         /// The sharing side ends the annotation it started.
         /// </summary>
