@@ -242,8 +242,8 @@ namespace CloudServer
                 return Results.Text(ui.ToJsonString(), "application/json; charset=utf-8");
             }));
 
-            app.MapMethods(P + "user/{id}/nemos", Any, (HttpContext ctx) => WithKey(cloud, ctx, a =>
-                Http.Json(cloud.Accounts.Values.Where(d => d.Kind == "BRUCE").Select(UserDevice).ToList())));
+            // Room systems sign in by serial number and are bound to no user here.
+            app.MapMethods(P + "user/{id}/nemos", Any, (HttpContext ctx) => WithKey(cloud, ctx, a => Http.Json(new object[0])));
 
             app.MapMethods(P + "user/{id}/cloudMeetingRooms", Any, (HttpContext ctx) => WithKey(cloud, ctx, a =>
                 Http.Json(cloud.Rooms.Where(r => r.OwnerId == a.Id).Select(RoomJson).ToList())));
