@@ -155,6 +155,7 @@ namespace VellaLix.Tests
         public virtual void Dispose()
         {
             Db.shutdown();
+            try { Directory.Delete(Dir, true); } catch (IOException) { }
         }
     }
 
