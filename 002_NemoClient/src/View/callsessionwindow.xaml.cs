@@ -1,9 +1,7 @@
 using log4net;
 using NemoClient.Locator;
 using NemoClient.ViewModel;
-using NemoClient.ViewModel.CallWindow;
 using VellaLix.Module.RestAPI;
-using VellaLix.Module.UISession;
 using VellaLix.Service;
 using System;
 using System.Windows;

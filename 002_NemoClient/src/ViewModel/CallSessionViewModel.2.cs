@@ -8,8 +8,6 @@ using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using WinXYSDK;
 using System.Windows.Controls;
-using VellaLix.Models.CallModel;
-using VellaLix.Communicator.CallStateCommunicator;
 using GalaSoft.MvvmLight.Threading;
 using System.Windows.Interop;
 

@@ -1,6 +1,5 @@
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
-using NemoClient.ViewModel.Common;
 using System;
 using System.Collections.Generic;
 using System.Windows;

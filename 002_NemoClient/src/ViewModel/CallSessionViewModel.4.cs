@@ -12,19 +12,14 @@ using WinXYSDK;
 using VellaLix.Module;
 using NemoClient.View;
 using VellaLix.Service;
-using VellaLix.Global;
-using VellaLix.Module.JSONModel;
 using VellaLix.Utils.Common;
 using NemoClient.Locator;
 using System.Windows.Interop;
 using log4net;
-using Config = VellaLix.Global.Config;
 using System.Windows.Threading;
 using NemoClient.View.Utils;
-using NemoClient.ViewModel.ConfViewModel;
 using System.Windows.Media.Animation;
 using GalaSoft.MvvmLight.Threading;
-using NemoGlobal = VellaLix.Global;
 using System.Net.NetworkInformation;
 namespace NemoClient.ViewModel
 {

@@ -1,15 +1,9 @@
 using log4net;
 using NemoClient.Controls.Animation;
 using NemoClient.Locator;
-using NemoClient.Services;
-using NemoClient.Utils;
 using NemoClient.View;
-using NemoClient.View.PopupNotify;
 using NemoClient.View.Utils;
-using NemoClient.ViewModel.Native;
 using VellaLix.Service;
-using VellaLix.Service.Config;
-using NemoLinkMgr;
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
