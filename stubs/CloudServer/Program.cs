@@ -12,5 +12,7 @@ var cloud = new Cloud();
 app.UseWebSockets();
 RestEndpoints.Map(app, cloud);
 LogEndpoints.Map(app, cloud);
+app.MapPushChannel(key => { lock (cloud.Lock) return cloud.ByKey(key)?.Id.ToString(); });
+app.MapDrawingSockets();
 
 app.Run();
