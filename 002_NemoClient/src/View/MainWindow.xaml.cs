@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using log4net;
+using NemoClient.Locator;
 using NemoClient.ViewModel;
 using VellaLix.Module.RestAPI;
 using VellaLix.Service;
@@ -371,7 +372,16 @@ namespace NemoClient.View
         /// </summary>
         public void onRestChangedPasswordResult(RestAPIResults result)
         {
-            string msg = result == RestAPIResults.NoError ? "The password has been changed." : "The password could not be changed.";
+            string msg = "The password could not be changed.";
+            if (result == RestAPIResults.NoError)
+            {
+                msg = "The password has been changed.";
+                // AppUIState holds the new password now; the stored sign-in entry (used by
+                // automatic sign-in) gets it too.
+                UserLoginInfo userInfo = AppUIState.getIntance().LoginUserInfo;
+                userInfo.Password = AppUIState.getIntance().LoginPassword;
+                ViewModelLocator.Instance.LoginVM.updateUserList(userInfo);
+            }
             AppUIState.getIntance().popupNotify(msg, this);
         }
 
