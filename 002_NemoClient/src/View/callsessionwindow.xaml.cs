@@ -304,6 +304,17 @@ namespace NemoClient.View
 
 
         /// <summary>
+        /// The window draws its own title bar, so dragging it moves the window.
+        /// </summary>
+        private void TitleBar_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            if (e.ClickCount == 1 && e.LeftButton == MouseButtonState.Pressed)
+            {
+                DragMove();
+            }
+        }
+
+        /// <summary>
         /// The edge rectangles resize the window through the view model's resize commands.
         /// </summary>
         private void ResizeRect_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
