@@ -267,6 +267,17 @@ namespace VellaLix.Tests
             }
         }
 
+        private readonly Dictionary<string, int> mTaken = new Dictionary<string, int>();
+
+        /// <summary>The arguments of the next call of that name after the one Next gave before, waiting for it.</summary>
+        public object[] Next(string name, int timeoutMs = 15000)
+        {
+            int after;
+            Call call = WaitFor(name, null, mTaken.TryGetValue(name, out after) ? after : -1, timeoutMs);
+            mTaken[name] = call.Seq;
+            return call.Args;
+        }
+
         public Call WaitFor(string name, Func<object[], bool> match = null, int afterSeq = -1, int timeoutMs = 10000)
         {
             DateTime end = DateTime.UtcNow.AddMilliseconds(timeoutMs);

@@ -46,11 +46,11 @@ namespace VellaLix.Tests
             return dir;
         }
 
-        private RestAPI NewRestAPI(RestObserver observer)
+        private RestAPI NewRestAPI(Recorder observer)
         {
-            DatabaseMgr db = new DatabaseMgr(observer, TempDir());
+            DatabaseMgr db = new DatabaseMgr(observer.As<IDatabaseMgrCallbacks>(), TempDir());
             mDbs.Add(db);
-            RestAPI rest = new RestAPI(observer, db, WinDeviceType.PC_CLIENT);
+            RestAPI rest = new RestAPI(observer.As<IRestAPICallBacks>(), db, WinDeviceType.PC_CLIENT);
             rest.setServerAddress(mCloud.BaseUrl);
             return rest;
         }
@@ -66,19 +66,19 @@ namespace VellaLix.Tests
         private string Register(string password)
         {
             string phone = "+86-139" + Interlocked.Increment(ref sPhone);
-            RestObserver o = new RestObserver();
+            Recorder o = new Recorder();
             RestAPI rest = NewRestAPI(o);
             rest.getVerficationCode(phone, true);
-            Assert.Equal(RestAPIResults.NoError, o.Wait("onRestGetVerficationCodeResult")[0]);
+            Assert.Equal(RestAPIResults.NoError, o.Next("onRestGetVerficationCodeResult")[0]);
             rest.registerAccount(phone, "User " + phone, password, "", VerificationCode(phone));
-            Assert.Equal(RestAPIResults.NoError, o.Wait("onRestRegisterResult")[0]);
+            Assert.Equal(RestAPIResults.NoError, o.Next("onRestRegisterResult")[0]);
             return phone;
         }
 
-        private LoginResponse Login(RestAPI rest, RestObserver o, string phone, string password)
+        private LoginResponse Login(RestAPI rest, Recorder o, string phone, string password)
         {
             rest.Login(phone, password);
-            object[] r = o.Wait("onRestLoginResult");
+            object[] r = o.Next("onRestLoginResult");
             Assert.Equal(RestAPIResults.NoError, r[1]);
             return (LoginResponse)r[0];
         }
@@ -87,17 +87,17 @@ namespace VellaLix.Tests
         public void Register_then_login_opens_a_session_whose_addresses_follow_the_server_config()
         {
             string phone = Register("secret1");
-            RestObserver o = new RestObserver();
+            Recorder o = new Recorder();
             RestAPI rest = NewRestAPI(o);
 
             LoginResponse login = Login(rest, o, phone, "secret1");
 
-            Assert.Equal(phone, ((UserProfile)o.Wait("onRestUserProfileChanged")[0]).cellPhone);
-            ServerConfigResponse config = (ServerConfigResponse)o.Wait("onRestServerConfigChanged")[0];
+            Assert.Equal(phone, ((UserProfile)o.Next("onRestUserProfileChanged")[0]).cellPhone);
+            ServerConfigResponse config = (ServerConfigResponse)o.Next("onRestServerConfigChanged")[0];
             Assert.StartsWith("ws://127.0.0.1", config.accessServer);
             Assert.Equal("ws" + mCloud.BaseUrl.Substring(4) + "/websocket/message?securityKey=" + login.securityKey + "&deviceType=5", rest.getPushServerUri().ToString());
             Assert.Equal(mCloud.BaseUrl, rest.getLogServer());
-            Assert.NotNull(((DeviceConfigs)o.Wait("onRestDeviceConfigResponse")[0]).config);
+            Assert.NotNull(((DeviceConfigs)o.Next("onRestDeviceConfigResponse")[0]).config);
             Assert.Same(login, rest.loginData);
             Assert.Equal(login.userDevice.id + "@DESK", rest.getProvision().uri);
         }
@@ -106,12 +106,12 @@ namespace VellaLix.Tests
         public void Login_with_a_wrong_password_is_refused()
         {
             string phone = Register("secret1");
-            RestObserver o = new RestObserver();
+            Recorder o = new Recorder();
             RestAPI rest = NewRestAPI(o);
 
             rest.Login(phone, "wrong");
 
-            object[] r = o.Wait("onRestLoginResult");
+            object[] r = o.Next("onRestLoginResult");
             Assert.Null(r[0]);
             Assert.Equal(RestAPIResults.E_403_4104_PasswordError, r[1]);
             Assert.Null(rest.loginData);
@@ -120,80 +120,80 @@ namespace VellaLix.Tests
         [Fact]
         public void Logout_ends_the_session_on_the_server()
         {
-            RestObserver o = new RestObserver();
+            Recorder o = new Recorder();
             RestAPI rest = NewRestAPI(o);
             Login(rest, o, Register("secret1"), "secret1");
 
             rest.Logout("");
-            Assert.Equal(RestAPIResults.NoError, o.Wait("onRestLogoutResult")[0]);
+            Assert.Equal(RestAPIResults.NoError, o.Next("onRestLogoutResult")[0]);
             Assert.Null(rest.getPushServerUri());
 
             rest.getEnterpriseContacts();
-            Assert.Equal(RestAPIResults.E_403_UserPasswordError, o.Wait("onRestEnterpriseContactsResult")[1]);
+            Assert.Equal(RestAPIResults.E_403_UserPasswordError, o.Next("onRestEnterpriseContactsResult")[1]);
         }
 
         [Fact]
         public void Verification_code_is_checked_by_the_server()
         {
             string phone = "+86-137" + Interlocked.Increment(ref sPhone);
-            RestObserver o = new RestObserver();
+            Recorder o = new Recorder();
             RestAPI rest = NewRestAPI(o);
             rest.getVerficationCode(phone, true);
-            Assert.Equal(RestAPIResults.NoError, o.Wait("onRestGetVerficationCodeResult")[0]);
+            Assert.Equal(RestAPIResults.NoError, o.Next("onRestGetVerficationCodeResult")[0]);
             string code = VerificationCode(phone);
 
             rest.vertifyVerficationCode(phone, code == "111111" ? "222222" : "111111");
-            Assert.Equal(RestAPIResults.E_403_2034_VertifyCodeError, o.Wait("onRestVerifyVerficationCodeResult")[0]);
+            Assert.Equal(RestAPIResults.E_403_2034_VertifyCodeError, o.Next("onRestVerifyVerficationCodeResult")[0]);
             rest.vertifyVerficationCode(phone, code);
-            Assert.Equal(RestAPIResults.NoError, o.Wait("onRestVerifyVerficationCodeResult")[0]);
+            Assert.Equal(RestAPIResults.NoError, o.Next("onRestVerifyVerficationCodeResult")[0]);
         }
 
         [Fact]
         public void An_empty_verification_code_is_refused_without_asking_the_server()
         {
-            RestObserver o = new RestObserver();
+            Recorder o = new Recorder();
             RestAPI rest = NewRestAPI(o);
             rest.setServerAddress("http://127.0.0.1:1");
 
             rest.vertifyVerficationCode("+86-13900000000", "");
 
-            Assert.Equal(RestAPIResults.E_403_2034_VertifyCodeError, o.Wait("onRestVerifyVerficationCodeResult")[0]);
+            Assert.Equal(RestAPIResults.E_403_2034_VertifyCodeError, o.Next("onRestVerifyVerficationCodeResult")[0]);
         }
 
         [Fact]
         public void Changed_password_is_the_one_that_logs_in()
         {
             string phone = Register("secret1");
-            RestObserver o = new RestObserver();
+            Recorder o = new Recorder();
             RestAPI rest = NewRestAPI(o);
 
             rest.changePassword("secret1", "secret2", phone, "");
-            object[] r = o.Wait("onRestChangedPasswordResult");
+            object[] r = o.Next("onRestChangedPasswordResult");
             Assert.Equal("secret2", r[0]);
             Assert.Equal(RestAPIResults.NoError, r[1]);
 
             rest.Login(phone, "secret1");
-            Assert.Equal(RestAPIResults.E_403_4104_PasswordError, o.Wait("onRestLoginResult")[1]);
+            Assert.Equal(RestAPIResults.E_403_4104_PasswordError, o.Next("onRestLoginResult")[1]);
             Login(rest, o, phone, "secret2");
         }
 
         [Fact]
         public void Call_url_lookup_resolves_users_and_meeting_rooms()
         {
-            RestObserver other = new RestObserver();
+            Recorder other = new Recorder();
             LoginResponse callee = Login(NewRestAPI(other), other, Register("secret1"), "secret1");
-            RestObserver o = new RestObserver();
+            Recorder o = new Recorder();
             RestAPI rest = NewRestAPI(o);
             Login(rest, o, Register("secret1"), "secret1");
 
             rest.getCallUrlInfo(callee.userDevice.nemoNumber);
-            object[] user = o.Wait("onRestCallUrlInfo");
+            object[] user = o.Next("onRestCallUrlInfo");
             Assert.Equal(RestAPIResults.NoError, user[2]);
             Assert.Equal(callee.userDevice.id + "@DESK", ((CallUrlInfoResponse)user[1]).callUrl);
             Assert.Equal("APP", ((CallUrlInfoResponse)user[1]).numberType);
 
             rest.getCallUrlInfo("9009");
-            CallUrlInfoResponse room = (CallUrlInfoResponse)o.Wait("onRestCallUrlInfo")[1];
+            CallUrlInfoResponse room = (CallUrlInfoResponse)o.Next("onRestCallUrlInfo")[1];
             Assert.Equal("CONFERENCE", room.numberType);
             Assert.Equal("9009@CONFNO", room.callUrl);
         }
@@ -201,20 +201,35 @@ namespace VellaLix.Tests
         [Fact]
         public void Meeting_password_is_validated_by_the_server()
         {
-            RestObserver o = new RestObserver();
+            Recorder o = new Recorder();
             RestAPI rest = NewRestAPI(o);
             Login(rest, o, Register("secret1"), "secret1");
 
             rest.validateCalleePassword("9009", "4321");
-            Assert.Equal(RestAPIResults.E_401_InvalidConfPassword, o.Wait("onRestValidatePasswordResult")[0]);
+            Assert.Equal(RestAPIResults.E_401_InvalidConfPassword, o.Next("onRestValidatePasswordResult")[0]);
             rest.validateCalleePassword("9009", "1234");
-            Assert.Equal(RestAPIResults.NoError, o.Wait("onRestValidatePasswordResult")[0]);
+            Assert.Equal(RestAPIResults.NoError, o.Next("onRestValidatePasswordResult")[0]);
+        }
+
+        [Fact]
+        public void Refused_recording_checks_still_answer_with_a_reply()
+        {
+            // The in-call view reads the reply's fields whatever the result.
+            Recorder o = new Recorder();
+            RestAPI rest = NewRestAPI(o);
+
+            rest.checkRecordAuth("9000");
+            object[] auth = o.Next("onRestRecordAuthResult");
+            Assert.Equal(RestAPIResults.E_403_UserPasswordError, auth[1]);
+            Assert.False(((RecordAuthor)auth[0]).authorize);
+            rest.checkChargeStorage("9000");
+            Assert.False(((ChargeStorage)o.Next("onRestChargeStorageResult")[0]).available);
         }
 
         [Fact]
         public void Enterprise_contacts_list_the_registered_accounts_with_their_display_names()
         {
-            RestObserver o = new RestObserver();
+            Recorder o = new Recorder();
             RestAPI rest = NewRestAPI(o);
             LoginResponse me = Login(rest, o, Register("secret1"), "secret1");
 
@@ -222,7 +237,7 @@ namespace VellaLix.Tests
             Assert.NotNull(mCloud.WaitForOutput(l => l.Contains("display name of " + me.id + ": ")));
             rest.getEnterpriseContacts();
 
-            object[] r = o.Wait("onRestEnterpriseContactsResult");
+            object[] r = o.Next("onRestEnterpriseContactsResult");
             Assert.Equal(RestAPIResults.NoError, r[1]);
             UserItem self = ((EntContResponse)r[0]).enterprises[0].add.users.Single(u => u.id == me.id.ToString());
             Assert.Equal("Renamed " + me.id, self.name);
@@ -231,7 +246,7 @@ namespace VellaLix.Tests
         [Fact]
         public void Call_history_is_stored_for_the_user()
         {
-            RestObserver o = new RestObserver();
+            Recorder o = new Recorder();
             RestAPI rest = NewRestAPI(o);
             LoginResponse me = Login(rest, o, Register("secret1"), "secret1");
 
@@ -244,26 +259,26 @@ namespace VellaLix.Tests
         public void Device_config_upload_comes_back_at_the_next_login()
         {
             string phone = Register("secret1");
-            RestObserver o = new RestObserver();
+            Recorder o = new Recorder();
             RestAPI rest = NewRestAPI(o);
             LoginResponse me = Login(rest, o, phone, "secret1");
-            Assert.Equal("0", ((DeviceConfigs)o.Wait("onRestDeviceConfigResponse")[0]).config.autoAnswer);
+            Assert.Equal("0", ((DeviceConfigs)o.Next("onRestDeviceConfigResponse")[0]).config.autoAnswer);
 
             rest.updateDeviceConfigToServer("{\"autoAnswer\":\"1\"}");
             Assert.NotNull(mCloud.WaitForOutput(l => l.Contains("device config of " + me.id + ": ")));
 
-            RestObserver o2 = new RestObserver();
+            Recorder o2 = new Recorder();
             Login(NewRestAPI(o2), o2, phone, "secret1");
-            Assert.Equal("1", ((DeviceConfigs)o2.Wait("onRestDeviceConfigResponse")[0]).config.autoAnswer);
+            Assert.Equal("1", ((DeviceConfigs)o2.Next("onRestDeviceConfigResponse")[0]).config.autoAnswer);
         }
 
         [Fact]
         public void Version_check_answers_with_the_latest_version()
         {
-            RestObserver o = new RestObserver();
+            Recorder o = new Recorder();
             NewRestAPI(o).getLatestVersion("desktop_pc");
 
-            object[] r = o.Wait("onRestUpgradeEvent");
+            object[] r = o.Next("onRestUpgradeEvent");
             Assert.Equal(RestAPIResults.NoError, r[1]);
             Assert.Equal("desktop_pc", ((VersionResponse)r[0]).platform);
             Assert.Matches(@"^\d+\.\d+\.\d+\.\d+$", ((VersionResponse)r[0]).versionName);
@@ -272,10 +287,10 @@ namespace VellaLix.Tests
         [Fact]
         public void Licence_activation_is_refused()
         {
-            RestObserver o = new RestObserver();
+            Recorder o = new Recorder();
             NewRestAPI(o).NemoRoomTouchLicenseActive("machine-1", "ACTIVATE-ME");
 
-            object[] r = o.Wait("onRestLicenseActiveResult");
+            object[] r = o.Next("onRestLicenseActiveResult");
             Assert.Null(r[0]);
             Assert.Equal(RestAPIResults.E_400_700001_TouchLicenseInvalid, r[1]);
         }
@@ -283,100 +298,23 @@ namespace VellaLix.Tests
         [Fact]
         public void Logs_are_zipped_and_arrive_at_the_log_server()
         {
-            RestObserver o = new RestObserver();
+            Recorder o = new Recorder();
             RestAPI rest = NewRestAPI(o);
             LoginResponse me = Login(rest, o, Register("secret1"), "secret1");
-            o.Wait("onRestServerConfigChanged");
+            o.Next("onRestServerConfigChanged");
             string appData = TempDir();
             Directory.CreateDirectory(Path.Combine(appData, "log"));
             File.WriteAllText(Path.Combine(appData, "log", "client.log"), "a log line");
-            LogUploader uploader = new LogUploader(rest, o, appData, WinDeviceType.PC_CLIENT);
+            LogUploader uploader = new LogUploader(rest, o.As<ILogUploaderCallbacks>(), appData, WinDeviceType.PC_CLIENT);
 
             uploader.updateLogServer(rest.getLogServer());
             uploader.uploadLog("it froze", false);
 
-            object[] r = o.Wait("onLogUploadResult");
+            object[] r = o.Next("onLogUploadResult");
             Assert.Equal(LogType.LOG_TYPE_APP, r[0]);
             Assert.Equal(true, r[1]);
             Assert.NotNull(mCloud.WaitForOutput(l => l.Contains("log upload /api/rest/v3/en/debugLogUpload from " + me.id + ": ")
                 && l.Contains("entries: log/client.log") && l.Contains("comments: it froze")));
         }
-    }
-
-    /// <summary>
-    /// Records every callback with its arguments; Wait takes the next one of a name.
-    /// </summary>
-    internal class RestObserver : IRestAPICallBacks, ILogUploaderCallbacks, IDatabaseMgrCallbacks
-    {
-        private readonly List<KeyValuePair<string, object[]>> mEvents = new List<KeyValuePair<string, object[]>>();
-
-        public object[] Wait(string name, int timeoutMs = 15000)
-        {
-            DateTime end = DateTime.UtcNow.AddMilliseconds(timeoutMs);
-            lock (mEvents)
-            {
-                while (true)
-                {
-                    int i = mEvents.FindIndex(e => e.Key == name);
-                    if (i >= 0)
-                    {
-                        object[] args = mEvents[i].Value;
-                        mEvents.RemoveAt(i);
-                        return args;
-                    }
-                    int left = (int)(end - DateTime.UtcNow).TotalMilliseconds;
-                    if (left <= 0)
-                        throw new TimeoutException("no " + name + "; got: " + string.Join(", ", mEvents.Select(e => e.Key)));
-                    Monitor.Wait(mEvents, left);
-                }
-            }
-        }
-
-        private void Add(string name, params object[] args)
-        {
-            lock (mEvents)
-            {
-                mEvents.Add(new KeyValuePair<string, object[]>(name, args));
-                Monitor.PulseAll(mEvents);
-            }
-        }
-
-        public void onRestLoginResult(object resp, RestAPIResults result) { Add(nameof(onRestLoginResult), resp, result); }
-        public void onRestLogoutResult(RestAPIResults result) { Add(nameof(onRestLogoutResult), result); }
-        public void onRestLicenseActiveResult(object resp, RestAPIResults result) { Add(nameof(onRestLicenseActiveResult), resp, result); }
-        public void onRestCallUrlInfo(CallInfoType type, CallUrlInfoResponse urlInfo, RestAPIResults result) { Add(nameof(onRestCallUrlInfo), type, urlInfo, result); }
-        public void onRestNemoNumberChanged(string number, RestAPIResults result) { Add(nameof(onRestNemoNumberChanged), number, result); }
-        public void onRestUserDeviceListChanged(List<UserDevice> devices, RestAPIResults result) { Add(nameof(onRestUserDeviceListChanged), devices, result); }
-        public void onRestCloudMeetingListChanged(List<CloudMeetingRoom> rooms, RestAPIResults result) { Add(nameof(onRestCloudMeetingListChanged), rooms, result); }
-        public void onRestCloudMeetingConfigResult(CloudMeetingRoom config, RestAPIResults result) { Add(nameof(onRestCloudMeetingConfigResult), config, result); }
-        public void onRestHtml5UrlChanged(Html5Urls h5Urls) { Add(nameof(onRestHtml5UrlChanged), h5Urls); }
-        public void onRestServerConfigChanged(ServerConfigResponse serverConfig) { Add(nameof(onRestServerConfigChanged), serverConfig); }
-        public void onRestUpgradeEvent(VersionResponse version, RestAPIResults result) { Add(nameof(onRestUpgradeEvent), version, result); }
-        public void onRestUserProfileChanged(UserProfile userProfile, bool isEnterprise, UserDevice userDevice) { Add(nameof(onRestUserProfileChanged), userProfile, isEnterprise, userDevice); }
-        public void onRestValidatePasswordResult(RestAPIResults result) { Add(nameof(onRestValidatePasswordResult), result); }
-        public void onRestEnterpriseContactsResult(EntContResponse enterpriseContacts, RestAPIResults result) { Add(nameof(onRestEnterpriseContactsResult), enterpriseContacts, result); }
-        public void onRestRecordAuthResult(RecordAuthor recordAuthor, RestAPIResults result) { Add(nameof(onRestRecordAuthResult), recordAuthor, result); }
-        public void onRestChargeStorageResult(ChargeStorage chargeStorage, RestAPIResults result) { Add(nameof(onRestChargeStorageResult), chargeStorage, result); }
-        public void onRestLocalTimeError(RestAPIResults result) { Add(nameof(onRestLocalTimeError), result); }
-        public void onRestChangedPasswordResult(string newPass, RestAPIResults result) { Add(nameof(onRestChangedPasswordResult), newPass, result); }
-        public void onRestVerifyVerficationCodeResult(RestAPIResults result) { Add(nameof(onRestVerifyVerficationCodeResult), result); }
-        public void onRestGetVerficationCodeResult(RestAPIResults result) { Add(nameof(onRestGetVerficationCodeResult), result); }
-        public void onRestRegisterResult(RestAPIResults result) { Add(nameof(onRestRegisterResult), result); }
-        public void onRestBindEmailResult(RestAPIResults result) { Add(nameof(onRestBindEmailResult), result); }
-        public void onRestCheckRegisterFormatResult(RestAPIResults result) { Add(nameof(onRestCheckRegisterFormatResult), result); }
-        public void onRestSDKUserResponse(SDKUserResponse resp, RestAPIResults err) { Add(nameof(onRestSDKUserResponse), resp, err); }
-        public void onRestSDKConferenceResponse(SDKConferenceResponse resp, RestAPIResults err) { Add(nameof(onRestSDKConferenceResponse), resp, err); }
-        public void onRestDeviceConfigResponse(DeviceConfigs configs) { Add(nameof(onRestDeviceConfigResponse), configs); }
-        public void onRestCustomConfigResponse(CustomConfigs customCfg) { Add(nameof(onRestCustomConfigResponse), customCfg); }
-        public void onRestUICustomConfigResponsse(UICustomizationConfigs uiCfg) { Add(nameof(onRestUICustomConfigResponsse), uiCfg); }
-        public void onRestReportConnectionTestResponse(RestAPIResults result) { Add(nameof(onRestReportConnectionTestResponse), result); }
-
-        public void onLogUploadResult(LogType type, bool result, int errorCode) { Add(nameof(onLogUploadResult), type, result, errorCode); }
-        public void onLogUploadProgress(LogType type, int progress) { Add(nameof(onLogUploadProgress), type, progress); }
-
-        public void onDBGetLoginUserListResult(List<DBLoginUserInfo> userList) { }
-        public void onDBGetLoginUserResult(DBLoginUserInfo userInfo) { }
-        public void onDBGetCallRecordInfoListResult(List<DBCallRecordInfo> callRecordList) { }
-        public void onDBScheduleInfoListResult(List<DBScheduleInfo> scheduleInfoList) { }
     }
 }

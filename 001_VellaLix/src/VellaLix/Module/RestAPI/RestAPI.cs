@@ -515,7 +515,9 @@ namespace VellaLix.Module.RestAPI
             {
                 string resp;
                 RestAPIResults result = send("GET", mRestUris.getRecordAuthorUrl(conferenceNo), null, out resp);
-                RecordAuthor author = result == RestAPIResults.NoError ? (RecordAuthor)JsonUtil.toObject(resp, typeof(RecordAuthor)) : null;
+                // The receivers read the answer's fields whatever the result, so a failure
+                // answers with an empty one (no permission).
+                RecordAuthor author = (result == RestAPIResults.NoError ? (RecordAuthor)JsonUtil.toObject(resp, typeof(RecordAuthor)) : null) ?? new RecordAuthor();
                 mCallbacks.onRestRecordAuthResult(author, result);
             });
         }
@@ -526,7 +528,7 @@ namespace VellaLix.Module.RestAPI
             {
                 string resp;
                 RestAPIResults result = send("GET", mRestUris.getChargeStorageUrl(recordingUrl), null, out resp);
-                ChargeStorage storage = result == RestAPIResults.NoError ? (ChargeStorage)JsonUtil.toObject(resp, typeof(ChargeStorage)) : null;
+                ChargeStorage storage = (result == RestAPIResults.NoError ? (ChargeStorage)JsonUtil.toObject(resp, typeof(ChargeStorage)) : null) ?? new ChargeStorage();
                 mCallbacks.onRestChargeStorageResult(storage, result);
             });
         }

@@ -144,8 +144,6 @@ namespace VellaLix.Utils.Common
                 {
                     HttpResponse result = new HttpResponse();
                     result.StatusCode = (int)response.StatusCode;
-                    result.Reason = response.StatusDescription;
-                    result.ContentType = response.ContentType;
                     using (Stream s = response.GetResponseStream())
                     using (MemoryStream ms = new MemoryStream())
                     {

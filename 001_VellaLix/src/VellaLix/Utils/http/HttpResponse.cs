@@ -6,9 +6,6 @@ namespace VellaLix.Utils.http
     public class HttpResponse
     {
         public int StatusCode { get; set; }
-        /// <summary>The reason from the status line.</summary>
-        public string Reason { get; set; }
-        public string ContentType { get; set; }
         /// <summary>The body bytes; empty, never null.</summary>
         public byte[] Data { get; set; }
 
