@@ -51,7 +51,6 @@ static class DrawingSockets
 
     public static void MapDrawingSockets(this WebApplication app)
     {
-        app.UseWebSockets();
         foreach (string kind in new[] { "whiteboard", "annotation" })
         {
             app.Map("/" + kind, async (HttpContext ctx) =>

@@ -46,8 +46,6 @@ static class PushChannel
     /// <summary>userOfKey gives the user id a securityKey belongs to, or null for an unknown key.</summary>
     public static void MapPushChannel(this WebApplication app, Func<string, string?> userOfKey)
     {
-        app.UseWebSockets();
-
         app.Map("/websocket/message", async (HttpContext ctx) =>
         {
             if (!ctx.WebSockets.IsWebSocketRequest)
