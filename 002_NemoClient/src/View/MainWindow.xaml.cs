@@ -268,7 +268,8 @@ namespace NemoClient.View
 
         /// <summary>
         /// The page addresses changed (onRestHtml5UrlChanged): the join page loads the new
-        /// address now, the other web pages when they are next shown.
+        /// address now; the invite and host pages, unless one is on screen, are dropped and load
+        /// it when next shown; the meeting list, calendar and live pages load it on every show.
         /// </summary>
         public void OpenConferenceJoinWebBrowser()
         {

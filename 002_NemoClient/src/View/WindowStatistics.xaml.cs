@@ -43,11 +43,6 @@ namespace NemoClient.View
             }
         }
 
-        private void btnCopy_Click(object sender, RoutedEventArgs e)
-        {
-            Clipboard.SetText(tbStatistics.Text);
-        }
-
         private void btnClose_Click(object sender, RoutedEventArgs e)
         {
             Hide();
