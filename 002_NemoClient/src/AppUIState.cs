@@ -3771,9 +3771,10 @@ namespace NemoClient
                             CloseContentSendWindow();
 
                             // The view models decide whether the disconnect needs the window
-                            // closed; reset returns true when it does.
+                            // closed; reset returns true when it does. The call window hid the
+                            // main window, so the clean-up brings it (or login) back.
                             if (mCallSessionWindow != null && ViewModelLocator.Instance.CallSessionVM.reset(info))
-                                    CloseCallSessionWindow();
+                                    onCallErrorClean();
                             
                             if (mContentRecvWindow != null && ((ContentRecvViewModel)mContentRecvWindow.DataContext).reset(info))
                                     CloseContentRecvWindow();

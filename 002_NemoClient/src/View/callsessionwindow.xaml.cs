@@ -19,9 +19,13 @@ namespace NemoClient.View
         private static ILog log = LogManager.GetLogger((typeof(CallSessionWindow).Name));
 
         /// <summary>
-        /// Reads give an empty rect in GetContentWindowRect until this border is set.
+        /// The content cell the view model drew last; GetContentWindowRect gives an empty rect
+        /// while there is none.
         /// </summary>
-        Border mContentRecvViewBorder = null;
+        Border mContentRecvViewBorder
+        {
+            get { return ViewModelLocator.Instance.CallSessionVM.mContentRecvViewBorder; }
+        }
 
 
         public CallSessionWindow()
