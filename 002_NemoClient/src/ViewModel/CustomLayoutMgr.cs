@@ -19,8 +19,6 @@ namespace NemoClient.ViewModel
         /// </summary>
         public int mForceId = -1;
 
-        private RosterInfoManaged mRosterInfo;
-
         /// <summary>
         /// Element id of the main venue in the current layout, or -1 when there is no main venue
         /// or it is not in the layout.
@@ -57,7 +55,6 @@ namespace NemoClient.ViewModel
         /// </summary>
         public void OnRosterChanged(RosterInfoManaged rosterInfo)
         {
-            mRosterInfo = rosterInfo;
             if (DataManager.GetInstance().IsLocalParallelSession && mForceId <= 0)
             {
                 UpdateRequiredStream();
