@@ -51,7 +51,7 @@ namespace Jet
 
         /// <summary>Column declaration for an ADOX column type; the type keeps its ADOX name so that
         /// reading back gives the .NET type Jet gives. Text compares without case, as in Jet.</summary>
-        public static string Declaration(string name, ADOX.DataTypeEnum type, int definedSize)
+        public static string Declaration(string name, ADOX.DataTypeEnum type)
         {
             string decl = Quote(name) + " " + type;
             switch (type) {

@@ -24,7 +24,7 @@ namespace ADOX
                 throw new InvalidOperationException("A table needs a name and at least one column.");
             var parts = new List<string>();
             foreach (Column column in columns.List)
-                parts.Add(Jet.JetEngine.Declaration(column.Name, column.Type, column.DefinedSize));
+                parts.Add(Jet.JetEngine.Declaration(column.Name, column.Type));
             if (keys.Primary.Count > 0)
                 parts.Add("PRIMARY KEY (" + string.Join(", ", keys.Primary.ConvertAll(Jet.JetEngine.Quote)) + ")");
             return "create table " + Jet.JetEngine.Quote(Name) + " (" + string.Join(", ", parts) + ")";
