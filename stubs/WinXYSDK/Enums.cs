@@ -138,8 +138,6 @@ namespace WinXYSDK
     public enum LayoutVideoStateManaged
     {
         LAYOUT_VIDEO_STATE_PLAYING,
-        VIDEO_STATE_NORMAL,
-        STREAMS_SENDING,
         MEDIA_SHARING_AUDIO_ONLY,
         LayoutVideoStateMute,
         LayoutVideoStateRequesting,
