@@ -46,7 +46,7 @@ namespace VellaLix.Service
             // The APPSDK type uses FakeDatabase instead of the app-data database.
             if (WinDeviceType.APPSDK == winClientType)
             {
-                mDbMgr = new FakeDatabase();
+                mDbMgr = new FakeDatabase(mUIObserver);
             }
             else
             {

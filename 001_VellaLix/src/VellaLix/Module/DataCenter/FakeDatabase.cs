@@ -8,12 +8,15 @@ namespace VellaLix.Module.DataCenter
     /// <summary>
     /// The store for the APPSDK device type: it keeps what it is given in memory for the life of
     /// the process and writes nothing to disk. Objects are copied on the way in and out, as a
-    /// database would. It has no observer, so the queries that DatabaseMgr answers through
-    /// IDatabaseMgrCallbacks (login users, call records, schedules) answer nothing here.
+    /// database would. The queries that answer through IDatabaseMgrCallbacks (login users, call
+    /// records, schedules) answer as DatabaseMgr does: after the call returns, in call order, on the
+    /// store's own thread, with what was stored when the call was made.
     /// </summary>
     public class FakeDatabase : IDatabaseMgr
     {
         private readonly object mLock = new object();
+        private readonly IDatabaseMgrCallbacks mCallbacks;
+        private readonly Handler mHandler = new Handler("FakeDatabaseThread");
 
         private string mProxy = null;
         private string mServerAddress = null;
@@ -35,6 +38,11 @@ namespace VellaLix.Module.DataCenter
         private readonly Dictionary<string, DBCallRecordInfo> mCallRecords = new Dictionary<string, DBCallRecordInfo>();
         private readonly Dictionary<string, DBScheduleInfo> mSchedules = new Dictionary<string, DBScheduleInfo>();
 
+        public FakeDatabase(IDatabaseMgrCallbacks callbacks)
+        {
+            mCallbacks = callbacks;
+        }
+
         private static T copy<T>(T obj) where T : class
         {
             return obj == null ? null : (T)JsonUtil.toObject(JsonUtil.toJson(obj), typeof(T));
@@ -42,6 +50,7 @@ namespace VellaLix.Module.DataCenter
 
         public void shutdown()
         {
+            mHandler.shutdown();
         }
 
         public string getProxyInfo()
@@ -329,11 +338,11 @@ namespace VellaLix.Module.DataCenter
             lock (mLock) return mNotificationFloor;
         }
 
-        /// <summary>
-        /// No observer to answer to (see the class summary).
-        /// </summary>
         public void getLoginUserList()
         {
+            List<DBLoginUserInfo> users;
+            lock (mLock) users = mLoginUsers.Values.Select(u => copy(u)).ToList();
+            mHandler.postAction(() => mCallbacks.onDBGetLoginUserListResult(users));
         }
 
         public void updateLoginUser(DBLoginUserInfo userInfo)
@@ -352,17 +361,23 @@ namespace VellaLix.Module.DataCenter
         }
 
         /// <summary>
-        /// No observer to answer to (see the class summary).
+        /// An empty DBLoginUserInfo when the user is not stored.
         /// </summary>
         public void getLoginUser(string userID)
         {
+            DBLoginUserInfo stored, user;
+            lock (mLock) user = mLoginUsers.TryGetValue(userID, out stored) ? copy(stored) : new DBLoginUserInfo();
+            mHandler.postAction(() => mCallbacks.onDBGetLoginUserResult(user));
         }
 
         /// <summary>
-        /// No observer to answer to (see the class summary).
+        /// The records of the user; an empty userID gives every record.
         /// </summary>
         public void getCallRecordInfoList(string userID)
         {
+            List<DBCallRecordInfo> records;
+            lock (mLock) records = mCallRecords.Values.Where(r => userID.Length == 0 || r.userID == userID).Select(r => copy(r)).ToList();
+            mHandler.postAction(() => mCallbacks.onDBGetCallRecordInfoListResult(records));
         }
 
         public void updateCallRecordInfo(DBCallRecordInfo callInfo)
@@ -395,10 +410,17 @@ namespace VellaLix.Module.DataCenter
         }
 
         /// <summary>
-        /// No observer to answer to (see the class summary).
+        /// The schedules of the week, in start order; an empty yearWeek gives every schedule.
         /// </summary>
         public void getScheduleInfoList(string yearWeek)
         {
+            List<DBScheduleInfo> schedules;
+            lock (mLock)
+            {
+                schedules = yearWeek.Length == 0 ? mSchedules.Values.Select(x => copy(x)).ToList()
+                    : mSchedules.Values.Where(x => x.yearWeek == yearWeek).OrderBy(x => x.startTime).Select(x => copy(x)).ToList();
+            }
+            mHandler.postAction(() => mCallbacks.onDBScheduleInfoListResult(schedules));
         }
 
         public void updateScheduleInfo(DBScheduleInfo scheduleInfo)
