@@ -7,7 +7,7 @@ namespace NemoClient.View
 {
     /// <summary>
     /// Changes the signed-in user's password through restModifyPassword (current and new
-    /// password, no phone or code). The window closes once the request is sent, so the main window
+    /// password, the user's phone as the account, no code). The window closes once the request is sent, so the main window
     /// is active again when AppUIState passes it the result (MainWindow.onRestChangedPasswordResult).
     /// </summary>
     public partial class ChangePasswordWindow : Window
@@ -36,7 +36,8 @@ namespace NemoClient.View
             else
             {
                 tbErrorHint.Text = string.Empty;
-                NemoServiceFactory.getNemoService().restModifyPassword(oldPassword, newPassword, string.Empty, string.Empty);
+                // The password address carries no security key: the account names the user.
+                NemoServiceFactory.getNemoService().restModifyPassword(oldPassword, newPassword, AppUIState.getIntance().UserProfile.cellPhone, string.Empty);
                 this.Close();
             }
         }
