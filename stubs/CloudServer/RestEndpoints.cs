@@ -587,6 +587,7 @@ namespace CloudServer
                     avatar = "",
                     deviceId = room.Id,
                     alias = new string[0],
+                    passwordRequired = room.Password != "",
                 });
             }
             Account a = cloud.Accounts.Values.FirstOrDefault(x => x.Kind != "ANONYMOUS" && number != "" && (x.Number == number || x.Phone == number));

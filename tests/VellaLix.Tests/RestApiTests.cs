@@ -196,6 +196,9 @@ namespace VellaLix.Tests
             CallUrlInfoResponse room = (CallUrlInfoResponse)o.Next("onRestCallUrlInfo")[1];
             Assert.Equal("CONFERENCE", room.numberType);
             Assert.Equal("9009@CONFNO", room.callUrl);
+            Assert.True(room.passwordRequired);
+            rest.getCallUrlInfo("9000");
+            Assert.False(((CallUrlInfoResponse)o.Next("onRestCallUrlInfo")[1]).passwordRequired);
         }
 
         [Fact]

@@ -299,9 +299,9 @@ namespace NemoClient.ViewModel
             uiState.SelectedDevice = target;
             uiState.CallType = dialType;
 
-            // A meeting room may be protected by a password, which the server checks before the
-            // call is placed: the call window asks for it (or sends the one a link carried).
-            if (target.Type == EDeviceType.EDTCloudMeetingRoom)
+            // A meeting room protected by a password is checked by the server before the call is
+            // placed: the call window asks for it (or sends the one a link carried).
+            if (target.Type == EDeviceType.EDTCloudMeetingRoom && urlInfo.passwordRequired)
             {
                 uiState.onValidatePassword(target, urlInfo.callUrl);
                 return;

@@ -16,12 +16,14 @@ namespace VellaLix.Module.RestAPI
         public string avatar;
         public long deviceId;
         public string[] alias;
+        /// <summary>True for a meeting room that is protected by a password.</summary>
+        public bool passwordRequired;
 
         public override string ToString()
         {
             return "callUrl=" + callUrl + ", number=" + number + ", callNumber=" + callNumber + ", dialNumber=" + dialNumber
                 + ", displayName=" + displayName + ", numberType=" + numberType + ", avatar=" + avatar + ", deviceId=" + deviceId
-                + ", alias=" + (alias == null ? "" : string.Join(",", alias));
+                + ", alias=" + (alias == null ? "" : string.Join(",", alias)) + ", passwordRequired=" + passwordRequired;
         }
     }
 }
