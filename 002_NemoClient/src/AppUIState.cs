@@ -2812,7 +2812,7 @@ namespace NemoClient
                 SDKLayoutInfoManaged contentElemt = new SDKLayoutInfoManaged();
                 contentElemt.isContent = true;
                 contentElemt.dataSourceID = string.Empty;
-                contentElemt.layoutVideoState = LayoutVideoStateManaged.LAYOUT_VIDEO_STATE_PLAYING;
+                contentElemt.layoutVideoState = LayoutVideoStateManaged.VIDEO_STATE_NORMAL;
                 newInfoList.Insert(0, contentElemt);
                 newLayoutInfo.layoutInfos = newInfoList.ToArray();              
 

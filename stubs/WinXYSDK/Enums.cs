@@ -138,6 +138,9 @@ namespace WinXYSDK
     public enum LayoutVideoStateManaged
     {
         LAYOUT_VIDEO_STATE_PLAYING,
+        // The client's names for the same playing state.
+        VIDEO_STATE_NORMAL = LAYOUT_VIDEO_STATE_PLAYING,
+        STREAMS_SENDING = LAYOUT_VIDEO_STATE_PLAYING,
         MEDIA_SHARING_AUDIO_ONLY,
         LayoutVideoStateMute,
         LayoutVideoStateRequesting,

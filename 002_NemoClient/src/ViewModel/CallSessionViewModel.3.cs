@@ -103,7 +103,7 @@ namespace NemoClient.ViewModel
                 }
             }
 
-            if (mStreamInfo.layoutInfos[i].layoutVideoState == LayoutVideoStateManaged.LAYOUT_VIDEO_STATE_PLAYING)
+            if (mStreamInfo.layoutInfos[i].layoutVideoState == LayoutVideoStateManaged.STREAMS_SENDING)
             {//远端有视频
                 // Content with an empty dataSourceID has no SDK video element, so an image bound
                 // to ContentImage is shown instead.
