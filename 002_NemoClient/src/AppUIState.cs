@@ -1542,7 +1542,7 @@ namespace NemoClient
         /// </summary>
         public void SetAnonymousCallErrorHint(bool isLoginFailed)
         {
-            ((LoginViewModel)mLoginWindow.DataContext).AnonCallFailed(false);
+            ((LoginViewModel)mLoginWindow.DataContext).AnonCallFailed(isLoginFailed);
             mLoginWindow.Show();
         }
 

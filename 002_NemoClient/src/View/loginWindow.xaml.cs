@@ -49,6 +49,15 @@ namespace NemoClient.View
         {
             InitializeComponent();
 
+            // The password box has no bindable password: a remembered user's password is copied in.
+            LoginViewModel loginVM = (LoginViewModel)DataContext;
+            passwordBox.Password = loginVM.Password;
+            loginVM.PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == "Password" && passwordBox.Password != loginVM.Password)
+                    passwordBox.Password = loginVM.Password;
+            };
+
             AppUIState.getIntance().CheckServerAddress();
 
             this.Loaded += OnLoaded;
@@ -480,6 +489,11 @@ namespace NemoClient.View
         private void comboUserHistory_DropDownClosed(object sender, System.EventArgs e)
         {
             (DataContext as LoginViewModel).onDropClosed();
+        }
+
+        private void passwordBox_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            (DataContext as LoginViewModel).Password = passwordBox.Password;
         }
 
         private void NormalLogin_Click(object sender, System.EventArgs e)
