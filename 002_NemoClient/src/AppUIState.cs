@@ -464,6 +464,11 @@ namespace NemoClient
             set { mDualStreamMode = value; }
         }
 
+        public DualStreamStateManaged DualStreamState
+        {
+            get { return mDualStreamState; }
+        }
+
 
 
 

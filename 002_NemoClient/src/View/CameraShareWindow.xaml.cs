@@ -44,5 +44,12 @@ namespace NemoClient.View
         {
             DragMove();
         }
+
+        // Closed while the stream runs (PrePlayDualStream switching shares): stopped as the Stop button does.
+        private void Window_Closed(object sender, EventArgs e)
+        {
+            if (AppUIState.getIntance().DualStreamState == DualStreamStateManaged.STATE_STARTED)
+                btnStop_Click(sender, null);
+        }
     }
 }

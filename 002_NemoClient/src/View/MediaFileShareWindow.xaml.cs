@@ -319,6 +319,9 @@ namespace NemoClient.View
         private void Window_Closed(object sender, EventArgs e)
         {
             mProgressTimer.Stop();
+            // Closed while the stream runs (PrePlayDualStream switching shares): stopped as the Stop button does.
+            if (AppUIState.getIntance().DualStreamState == DualStreamStateManaged.STATE_STARTED)
+                btnStop_Click(sender, null);
         }
     }
 }
