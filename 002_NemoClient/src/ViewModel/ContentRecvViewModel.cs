@@ -1129,6 +1129,13 @@ namespace NemoClient.ViewModel
 
         public void shareContentExecute(int index)
         {
+            if (ScreenList.Count == 0)
+            {
+                Dictionary<String, System.Drawing.Rectangle> scs = new Dictionary<String, System.Drawing.Rectangle>();
+                foreach (WinXYSDK.MonitorInfoManaged monitor in NemoServiceFactory.getNemoService().getMonitorList() ?? new WinXYSDK.MonitorInfoManaged[0])
+                    scs[monitor.monitorName] = monitor.monitorRect;
+                onUpdateScreenList(scs);
+            }
             log.Info("shareContentExecute " + "callIndex: " + AppUIState.getIntance().CallIndex + ", screen count: " + ScreenList.Count + ",index: " + index);
 
             // The upper bound excludes the last entry: index must be below Count - 1, so with
