@@ -2599,7 +2599,7 @@ namespace NemoClient
                     getIntance().CallSessionMode = UICallSessionMode.CallOnly;
 
                     // A meeting number allows a normal URL lookup. Without one, the new remote URI
-                    // is looked up as an incoming call.
+                    // is looked up at the incoming-call address and answered as a normal lookup.
                     if (info.vcNmuber != null && info.vcNmuber != string.Empty && info.vcNmuber.Length > 0)
                         NemoServiceFactory.getNemoService().restGetCallUrlInfo(info.vcNmuber);
                     else

@@ -202,6 +202,19 @@ namespace VellaLix.Tests
         }
 
         [Fact]
+        public void Replaced_call_lookup_answers_as_a_normal_lookup()
+        {
+            Recorder o = new Recorder();
+            RestAPI rest = NewRestAPI(o);
+            Login(rest, o, Register("secret1"), "secret1");
+
+            rest.getIncomingCallUrlInfo("sip:9000@CONFNO", true);
+            object[] r = o.Next("onRestCallUrlInfo");
+            Assert.Equal(CallInfoType.NORMAL, r[0]);
+            Assert.Equal("9000@CONFNO", ((CallUrlInfoResponse)r[1]).callUrl);
+        }
+
+        [Fact]
         public void Meeting_password_is_validated_by_the_server()
         {
             Recorder o = new Recorder();

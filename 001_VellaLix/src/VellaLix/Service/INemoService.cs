@@ -285,7 +285,7 @@ public interface INemoService
     void restLogout(string user);
 
     /// <summary>
-    /// The URL info is reported through onRestCallUrlInfo with CallInfoType.INCOMING.
+    /// The URL info is reported through onRestCallUrlInfo with CallInfoType.INCOMING (NORMAL for a replaced call).
     /// </summary>
     void restGetIncomingCallUrlInfo(string callUrl, bool isConfReplace);
     /// <summary>

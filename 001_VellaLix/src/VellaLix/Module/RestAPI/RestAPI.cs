@@ -440,7 +440,7 @@ namespace VellaLix.Module.RestAPI
 
         public void getIncomingCallUrlInfo(string callUrl, bool isConfReplace)
         {
-            run(() => doCallUrlInfo(CallInfoType.INCOMING, mRestUris.getIncomingCallUriInfo(callUrl)));
+            run(() => doCallUrlInfo(isConfReplace ? CallInfoType.NORMAL : CallInfoType.INCOMING, mRestUris.getIncomingCallUriInfo(callUrl)));
         }
 
         public void getCallUrlInfo(string number)
