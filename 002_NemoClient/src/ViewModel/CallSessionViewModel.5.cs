@@ -292,11 +292,11 @@ namespace NemoClient.ViewModel
             // State is set after the number, title and device type, so anything reacting to
             // eCallRequirePassword sees those values filled in.
             State = CallSessionState.eCallRequirePassword;  // must at the end
-            // A password carried in from a scheme call is checked right away, without asking the
-            // user.
-            if (AppUIState.getIntance().SchemeCallHasPwd)
+            // A password carried in from a scheme call, or else from the meeting list's link
+            // (ScheduledEvent), is checked right away, without asking the user.
+            if (AppUIState.getIntance().SchemeCallHasPwd || !string.IsNullOrEmpty(AppUIState.getIntance().ScheduledEvent.password))
             {
-                Password = AppUIState.getIntance().SchemeCallPwd;
+                Password = string.IsNullOrEmpty(AppUIState.getIntance().SchemeCallPwd) ? AppUIState.getIntance().ScheduledEvent.password : AppUIState.getIntance().SchemeCallPwd;
                 ValidateCalleePassword();
             }
             else
