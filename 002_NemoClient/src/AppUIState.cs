@@ -3423,6 +3423,7 @@ namespace NemoClient
                 mDisplayName = userDevice.displayName;
 
                 mAppSettngsInfo = NemoServiceFactory.getNemoService().dbGetAppSettings(userProfile.id.ToString());
+                mAppSettngsInfo.userId = userProfile.id.ToString();
                 MainControlWindow.onUserProfileChanged(userProfile);   //updates both on setting & settingsView                  
                 log.Info($"onRestUserProfileChanged PasswordEnhancementMode:{PasswordEnhancementMode}, PasswordExpiredDays: {DataManager.GetInstance().PasswordExpiredDays}");
                 if (PasswordEnhancementMode && DataManager.GetInstance().PasswordExpiredDays <= 15 && DataManager.GetInstance().PasswordExpiredDays > 0)

@@ -232,6 +232,7 @@ namespace NemoClient.View
             param.vidCapOrdinal = VideoCaptureOrdinalManaged.CAPTURE_MAIN;
             NemoServiceFactory.getNemoService().ChooseMediaDev(param);
             AppUIState.getIntance().AppSettingsInfo.videoInID = link;
+            NemoServiceFactory.getNemoService().dbUpdateAppSettings(AppUIState.getIntance().AppSettingsInfo);
         }
 
         private void StartLocalCamera()
