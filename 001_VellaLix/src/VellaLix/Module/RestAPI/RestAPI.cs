@@ -769,7 +769,7 @@ namespace VellaLix.Module.RestAPI
             run(() =>
             {
                 ConnectTestResultReport report = new ConnectTestResultReport();
-                report.sequence = (int)(DateTime.UtcNow.Ticks / TimeSpan.TicksPerSecond);
+                report.sequence = (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
                 List<ConnectTestResultReport.testResult> results = new List<ConnectTestResultReport.testResult>();
                 for (int i = 0; i < config.connectionTest.Length; i++)
                 {
