@@ -207,8 +207,8 @@ namespace CloudServer
                 cfg["accessServer"] = ws;
                 cfg["logServer"] = http;
                 cfg["aiUpload"] = http;
-                cfg["connectionTest"] = new JsonArray();
-                cfg["netTestServer"] = new JsonObject { ["name"] = "", ["ip"] = "", ["port"] = 0 };
+                cfg["connectionTest"] = new JsonArray(new JsonObject { ["addr"] = ctx.Request.Host.Value });
+                cfg["netTestServer"] = new JsonObject { ["name"] = "", ["ip"] = ctx.Connection.LocalIpAddress.ToString(), ["port"] = ctx.Connection.LocalPort };
                 return Results.Text(cfg.ToJsonString(), "application/json; charset=utf-8");
             }));
 

@@ -276,6 +276,24 @@ namespace VellaLix.Tests
         }
 
         [Fact]
+        public void Server_config_names_a_net_test_server_and_a_connection_test_target_that_connectTestRun_reports()
+        {
+            Recorder o = new Recorder();
+            RestAPI rest = NewRestAPI(o);
+            LoginResponse me = Login(rest, o, Register("secret1"), "secret1");
+            ServerConfigResponse config = (ServerConfigResponse)o.Next("onRestServerConfigChanged")[0];
+            string self = mCloud.BaseUrl.Substring("http://".Length);
+            Assert.Equal(self, config.netTestServer.ip + ":" + config.netTestServer.port);
+
+            rest.connectTestRun();
+
+            Assert.Equal(RestAPIResults.NoError, o.Next("onRestReportConnectionTestResponse")[0]);
+            string report = mCloud.WaitForOutput(l => l.Contains("connection test report of " + me.id + ": "));
+            Assert.Matches("\"sequence\":[1-9]", report);
+            Assert.Contains("{\"addr\":\"" + self + "\",\"result\":\"success\"", report);
+        }
+
+        [Fact]
         public void Version_check_answers_with_the_latest_version()
         {
             Recorder o = new Recorder();
