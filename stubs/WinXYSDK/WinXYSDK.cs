@@ -1,6 +1,7 @@
 // Stand-in for the native media SDK WinXYSDK (capture, codecs, rendering, SIP call signalling):
 // this machine has no such device or renderer. Entry classes: every call does nothing and returns an empty value;
-// no call, device or renderer is ever started.
+// no call, device or renderer is ever started. WinNetTool.start cannot measure anything: it answers
+// at once through its callbacks' onBwTestException (no result).
 
 using System;
 using System.Drawing;
@@ -145,8 +146,9 @@ namespace WinXYSDK
 
     public class WinNetTool
     {
-        public WinNetTool(IWinNetToolCallbacks callbacks) { }
-        public void start(ClientParamManaged param) { }
+        private readonly IWinNetToolCallbacks mCallbacks;
+        public WinNetTool(IWinNetToolCallbacks callbacks) { mCallbacks = callbacks; }
+        public void start(ClientParamManaged param) { mCallbacks.onBwTestException(new BwTestExceptionManaged()); }
         public void stop() { }
     }
 
