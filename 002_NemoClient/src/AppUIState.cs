@@ -980,12 +980,14 @@ namespace NemoClient
         public void OpenHostLiveWindow()
         {
             HostLiveWindow.Show();
+            HostLiveWindow.OpenWebBrowser();
             MainControlWindow.Hide();
         }
 
         public void OpenShareCenterPlayWindow()
         {
             ShareCenterPlayWindow.Show();
+            ShareCenterPlayWindow.OpenWebBrowser();
         }
 
         public void OpenEnterpriseGuideWindow()

@@ -23,7 +23,6 @@ namespace NemoClient.View
         {
             InitializeComponent();
             myWebBrowser.Navigating += WebBrowser_Navigating;
-            Loaded += (sender, e) => OpenWebBrowser();
         }
 
         public void CloseHostLiveWeb()
@@ -31,7 +30,7 @@ namespace NemoClient.View
             myWebBrowser.Dispose();
         }
 
-        private void OpenWebBrowser()
+        public void OpenWebBrowser()
         {
             if (AppUIState.getIntance().Html5Urls.liveHostUrl.Length == 0)
             {

@@ -9,7 +9,7 @@ namespace NemoClient.View
 {
     /// <summary>
     /// Plays a recording or live stream of the share center: the pages set
-    /// AppUIState.ShareCenterUrl before opening this window, which loads it on show.
+    /// AppUIState.ShareCenterUrl before opening this window, which loads it on each opening.
     /// </summary>
     public partial class ShareCenterPlayWindow : Window
     {
@@ -19,10 +19,9 @@ namespace NemoClient.View
         {
             InitializeComponent();
             myWebBrowser.Navigating += WebBrowser_Navigating;
-            Loaded += (sender, e) => OpenWebBrowser();
         }
 
-        private void OpenWebBrowser()
+        public void OpenWebBrowser()
         {
             string urlstring = AppUIState.getIntance().ShareCenterUrl;
             if (urlstring == String.Empty)
