@@ -985,12 +985,14 @@ namespace NemoClient
         public void OpenHostLiveWindow()
         {
             HostLiveWindow.Show();
+            HostLiveWindow.OpenWebBrowser();
             MainControlWindow.Hide();
         }
 
         public void OpenShareCenterPlayWindow()
         {
             ShareCenterPlayWindow.Show();
+            ShareCenterPlayWindow.OpenWebBrowser();
         }
 
         public void OpenEnterpriseGuideWindow()
@@ -3428,6 +3430,7 @@ namespace NemoClient
                 mDisplayName = userDevice.displayName;
 
                 mAppSettngsInfo = NemoServiceFactory.getNemoService().dbGetAppSettings(userProfile.id.ToString());
+                mAppSettngsInfo.userId = userProfile.id.ToString();
                 MainControlWindow.onUserProfileChanged(userProfile);   //updates both on setting & settingsView                  
                 log.Info($"onRestUserProfileChanged PasswordEnhancementMode:{PasswordEnhancementMode}, PasswordExpiredDays: {DataManager.GetInstance().PasswordExpiredDays}");
                 if (PasswordEnhancementMode && DataManager.GetInstance().PasswordExpiredDays <= 15 && DataManager.GetInstance().PasswordExpiredDays > 0)
