@@ -3741,6 +3741,7 @@ namespace NemoClient
                     {
                         this.SchemeCallHasPwd = false;
                         this.SchemeCallPwd = string.Empty;
+                        this.ScheduledEvent.password = string.Empty;
                         Topic = string.Empty;
                         // A client started by a link with quitWhenCallFinish exits the whole
                         // application when the call ends, unless it was started online.
