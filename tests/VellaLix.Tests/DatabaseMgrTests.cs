@@ -293,6 +293,7 @@ namespace VellaLix.Tests
             first.shutdown();
 
             var second = Open();
+            Assert.Equal(1, second.getDBVersion());
             Assert.Equal("http://127.0.0.1:18081", second.getServerAddress());
             second.getLoginUserList();
             Assert.Equal("alice", Assert.Single(observer.Next<List<DBLoginUserInfo>>()).userID);

@@ -20,7 +20,8 @@ namespace ADOX
 
         public Tables Tables { get { return tables; } }
 
-        /// <summary>Creates a new, empty database; fails when the file exists, as Jet does.</summary>
+        /// <summary>Creates a new, empty database; fails when the file exists, as Jet does. As in
+        /// ADOX, the new database is left open as the catalog's ActiveConnection.</summary>
         public void Create(string ConnectConnection)
         {
             string file = Jet.JetEngine.DataSource(ConnectConnection);
@@ -29,6 +30,9 @@ namespace ADOX
             using (var connection = Jet.JetEngine.Open(ConnectConnection, true)) {
                 connection.Close();
             }
+            var active = new ADODB.Connection();
+            active.Open(ConnectConnection);
+            ActiveConnection = active;
         }
 
         class CatalogTables : Tables

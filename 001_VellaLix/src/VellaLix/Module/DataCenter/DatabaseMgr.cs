@@ -162,6 +162,7 @@ namespace VellaLix.Module.DataCenter {
                 // create access database
                 try {
                     cat.Create(connectionString);
+                    ((Connection)cat.ActiveConnection).Close();
                 } catch (Exception e) {
                     log.Error("create database exception: " + e);
                     return;
@@ -1368,6 +1369,12 @@ namespace VellaLix.Module.DataCenter {
                 OleDbCommand command = new OleDbCommand(sql, connection);
                 connection.Open();
                 int c = command.ExecuteNonQuery();
+                if (c <= 0 && ver != 0) {
+                    // No version row yet (the table was just created): the version is inserted.
+                    command.CommandText = "insert into " + versionTableName + " ([version]) values (@version)";
+                    command.Parameters.AddWithValue("@version", ver);
+                    c = command.ExecuteNonQuery();
+                }
                 if (c <= 0) {
                     log.Error("update DB version failure");
                 }
