@@ -157,7 +157,11 @@ namespace VellaLix.Module.ContentRecv
         private void startCRX(ContentStateInfoManaged info)
         {
             log.Info("startCRX " + info);
-            mKey = info.contentKey;
+            // An empty key keeps the previous one, as in handleCRXState.
+            if (info.contentKey.Length > 0)
+            {
+                mKey = info.contentKey;
+            }
             mResourceId = info.contentResourceId;
             mUrl = info.restUrl;
 
@@ -199,9 +203,10 @@ namespace VellaLix.Module.ContentRecv
         /// </summary>
         private void onHttpDone(HttpResponse resp)
         {
+            // mHandler is null once shutdown ran while this request was in flight.
             if (resp.isSuccess())
             {
-                mHandler.postAction(() =>
+                mHandler?.postAction(() =>
                 {
                     handleContentData(resp.Data);
                 });
@@ -235,7 +240,7 @@ namespace VellaLix.Module.ContentRecv
 
         private void onDownloadFailure()
         {
-            mHandler.postAction(new Action(handleDownloadFailure));
+            mHandler?.postAction(new Action(handleDownloadFailure));
         }
 
         /// <summary>
@@ -323,10 +328,7 @@ namespace VellaLix.Module.ContentRecv
                          zipStream.CopyTo(memStream);
                          if(name.Equals(METADATA_FILE_NAME))
                          {
-                            // GetBuffer can return more bytes than were written. Trailing zero
-                            // bytes reach the UTF-8 decode and JSON parser, and the same applies
-                            // to stored tiles.
-                            ContentFrameMetadata metadata = parseContentFrameMetadata(memStream.GetBuffer());
+                            ContentFrameMetadata metadata = parseContentFrameMetadata(memStream.ToArray());
                             InternalContentFrameMetadata internalMetadata = null;
                             if (metadata != null)
                             {
@@ -335,7 +337,7 @@ namespace VellaLix.Module.ContentRecv
                             frame.metadata = internalMetadata;
                          }else if(name.EndsWith(JPG_FILE_POSTFIX))
                          {
-                              frame.data.Add(name, memStream.GetBuffer());
+                              frame.data.Add(name, memStream.ToArray());
                          }
                       }
                    }

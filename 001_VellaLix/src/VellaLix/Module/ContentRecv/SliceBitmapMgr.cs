@@ -103,16 +103,17 @@ namespace VellaLix.Module.ContentRecv
                             // column 2.
                             int row = i / mColumn;
                             int column = i % mColumn;
-                            // The old stream is disposed only after a new tile arrives for this
-                            // cell.
+                            // The old stream is disposed only after the new tile for this cell
+                            // has been decoded, so an undecodable tile leaves the old one usable.
+                            MemoryStream stream = new MemoryStream(bits);
+                            BitmapDecoder decoder = BitmapDecoder.Create(stream, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
+                            mMatrix[row, column] = decoder.Frames[0];
                             if(mStreams[row,column] != null)
                             {
                                 mStreams[row,column].Dispose();
                                 mStreams[row,column] = null;
                             }
-                            mStreams[row, column] = new MemoryStream(bits);
-                            BitmapDecoder decoder = BitmapDecoder.Create(mStreams[row,column], BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
-                            mMatrix[row, column] = decoder.Frames[0];
+                            mStreams[row, column] = stream;
                         }
                         else
                         {
