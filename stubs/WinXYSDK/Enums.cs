@@ -115,7 +115,8 @@ namespace WinXYSDK
     public enum MediaMuteTypeManaged
     {
         MEDIA_MUTE_TYPE_AUDIO_INPUT,
-        MEDIA_MUTE_TYPE_AUDIO_SEND
+        MEDIA_MUTE_TYPE_AUDIO_SEND,
+        MEDIA_MUTE_TYPE_VIDEO_SEND
     }
 
     public enum MicArrayProcessManaged

@@ -298,7 +298,7 @@ namespace VellaLix.Service
         public void SetVideoMute(int callIndex, bool bMute)
         {
             mLogger.Info("---UI--- SetVideoMute bMute is : " + bMute);
-            mXYSDK.mute(callIndex, MediaMuteTypeManaged.MEDIA_MUTE_TYPE_AUDIO_SEND, bMute);
+            mXYSDK.mute(callIndex, MediaMuteTypeManaged.MEDIA_MUTE_TYPE_VIDEO_SEND, bMute);
         }
 
         public void StartCamera(VideoCaptureOrdinalManaged ordinal)
@@ -353,7 +353,7 @@ namespace VellaLix.Service
 
         public void ShowLocalPreviewMuteIcon(VideoCaptureOrdinalManaged ordinal, bool bShowMuteIcon)
         {
-            mNativeMedia.ShowLocalPreviewMuteIcon(VideoCaptureOrdinalManaged.VIDEO_CAPTURE_ORDINAL_PEOPLE_CMAERA, bShowMuteIcon);
+            mNativeMedia.ShowLocalPreviewMuteIcon(ordinal, bShowMuteIcon);
         }
 
         public void SetAudioSpeakerPosition(string position)
@@ -1120,7 +1120,7 @@ namespace VellaLix.Service
 
         public void dbClearAllCallRecordInfo(bool waitDone = false)
         {
-            mDbMgr.clearAllCallRecordInfo(false);
+            mDbMgr.clearAllCallRecordInfo(waitDone);
         }
 
         public void dbUpdateAppSettings(DBAppSettingsInfo appSettingsInfo)

@@ -78,7 +78,7 @@ namespace VellaLix.Service.Types
         public string mProxyDomain = string.Empty;
         public int mProxyPort = 3128;
         /// <summary>
-        /// Holds the proxy user name and password, so PrintLog writes it to the log as is.
+        /// Holds the proxy user name and password, so PrintLog writes only whether it is set.
         /// </summary>
         public string mProxyAuthMode = string.Empty;			// 代理用户名 密码
 
@@ -321,7 +321,7 @@ namespace VellaLix.Service.Types
             logText += "\r\n mIsProxySet: " + (mIsProxySet.ToString());
             logText += "\r\n mProxyDomain: " + (mProxyDomain);
             logText += "\r\n mProxyPort: " + (mProxyPort);
-            logText += "\r\n mProxyAuthMode: " + (mProxyAuthMode);
+            logText += "\r\n mProxyAuthMode: " + (string.IsNullOrEmpty(mProxyAuthMode) ? "" : "***");
 
             logText += "\r\n mIsUdpForwardSet: " + (mIsUdpForwardSet.ToString());
             logText += "\r\n mForwardDomain: " + (mForwardDomain);
