@@ -164,15 +164,19 @@ namespace VellaLix.Module.RestAPI
             try
             {
                 SelectQuery wql = new SelectQuery("select Name,MaxClockSpeed,NumberOfCores,NumberOfLogicalProcessors from Win32_Processor  ");
-                ManagementObjectSearcher searcher = new ManagementObjectSearcher(wql);
-                foreach (ManagementObject desktop in searcher.Get())
+                using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(wql))
+                using (ManagementObjectCollection processors = searcher.Get())
                 {
-                    // Value.ToString() throws if WMI returns a null property. The catch below
-                    // handles that, so values read before it are kept.
-                    CPU_Name = desktop.Properties["Name"].Value.ToString();
-                    CPU_MaxClockSpeed = int.Parse(desktop.Properties["MaxClockSpeed"].Value.ToString());
-                    CPU_NumberOfCores = int.Parse(desktop.Properties["NumberOfCores"].Value.ToString());
-                    CPU_NumberOfLogicalProcessors = int.Parse(desktop.Properties["NumberOfLogicalProcessors"].Value.ToString());
+                    foreach (ManagementObject desktop in processors)
+                    {
+                        // Value.ToString() throws if WMI returns a null property. The catch below
+                        // handles that, so values read before it are kept.
+                        CPU_Name = desktop.Properties["Name"].Value.ToString();
+                        CPU_MaxClockSpeed = int.Parse(desktop.Properties["MaxClockSpeed"].Value.ToString());
+                        CPU_NumberOfCores = int.Parse(desktop.Properties["NumberOfCores"].Value.ToString());
+                        CPU_NumberOfLogicalProcessors = int.Parse(desktop.Properties["NumberOfLogicalProcessors"].Value.ToString());
+                        desktop.Dispose();
+                    }
                 }
             }
             catch (Exception ex)

@@ -173,7 +173,7 @@ namespace VellaLix.Module.RestAPI
         {//获得nemo的号码
 
             string path = string.Format(mPathPrefix + "device/{0}/nemo_number", deviceId);
-            string strQuery = string.Format("securityKey={0}&deviceType=7", mSecureKey);
+            string strQuery = string.Format("securityKey={0}", mSecureKey) + mUrlDeviceType;
             return httpUri(mServer, path, strQuery, null);
         }
 

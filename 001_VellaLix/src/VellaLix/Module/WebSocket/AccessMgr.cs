@@ -182,16 +182,19 @@ namespace VellaLix.Module.WebSocket
                                      WHERE  Manufacturer != 'Microsoft' 
                                             AND NOT PNPDeviceID LIKE 'ROOT\\%'");
 
-                var searcher = new System.Management.ManagementObjectSearcher(query);
-                var devList = searcher.Get();
-                //enumerate elements in collection
-                foreach (System.Management.ManagementObject dev in devList)
+                using (var searcher = new System.Management.ManagementObjectSearcher(query))
+                using (var devList = searcher.Get())
                 {
-                    Dictionary<string, string> d = new Dictionary<string, string>();
-                    d["GUID"] = dev["GUID"] as string;
-                    d["Description"] = dev["Description"] as string;
+                    //enumerate elements in collection
+                    foreach (System.Management.ManagementObject dev in devList)
+                    {
+                        Dictionary<string, string> d = new Dictionary<string, string>();
+                        d["GUID"] = dev["GUID"] as string;
+                        d["Description"] = dev["Description"] as string;
 
-                    mPhysicalAdapters.Add(d);
+                        mPhysicalAdapters.Add(d);
+                        dev.Dispose();
+                    }
                 }
             }
             catch (Exception e)

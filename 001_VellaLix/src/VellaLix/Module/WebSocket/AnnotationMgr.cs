@@ -151,18 +151,22 @@ namespace VellaLix.Module.WebSocket
         {
             // Stopped first so the flush runs once per getExistingLines call.
             mLineCacheTimer.Stop();
-            mIsCacheLine = false;
-            if (mCachedLineDict.Count > 0)
+            // The socket thread fills the cache, so both sides hold its lock.
+            lock (mCachedLineDict)
             {
-                foreach (List<DrawLineResponseData> lineParts in mCachedLineDict.Values)
+                mIsCacheLine = false;
+                if (mCachedLineDict.Count > 0)
                 {
-                    foreach (DrawLineResponseData p in lineParts)
+                    foreach (List<DrawLineResponseData> lineParts in mCachedLineDict.Values)
                     {
-                        mCallbacks.onAnnotationLineDrawed(p);
+                        foreach (DrawLineResponseData p in lineParts)
+                        {
+                            mCallbacks.onAnnotationLineDrawed(p);
+                        }
                     }
                 }
+                mCachedLineDict.Clear();
             }
-            mCachedLineDict.Clear();
         }
 
 
@@ -203,8 +207,9 @@ namespace VellaLix.Module.WebSocket
                     mIsContentSending = false;
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                logger.Error("onAnnotationStateChanged fails with " + e.Message);
             }
 
         }
@@ -465,8 +470,11 @@ namespace VellaLix.Module.WebSocket
         private void wsSendMessage(string jsonMessage)
         {
             logger.Debug("sendMessage: " + jsonMessage);
-            // Assumes a socket exists; sends while disconnected throw on the handler thread.
-            mWebSocket.Send(jsonMessage);
+            // When no socket exists, for example after a disconnect, the message is dropped.
+            if (mWebSocket != null)
+            {
+                mWebSocket.Send(jsonMessage);
+            }
         }
 
         private string GetCurrentUid()
@@ -578,8 +586,9 @@ namespace VellaLix.Module.WebSocket
                 else if (eventArgs.Code == 1002)
                 {
                     logger.Info("code is 1002, set mUri=null.");
-                    // Cleared on the socket thread so that a later wsConnect has no target.
-                    mUri = null;
+                    // Cleared on the handler thread, before the disconnect is handled, so that a
+                    // later wsConnect has no target.
+                    mHandler.postAction(() => { mUri = null; });
                 }
 
             }
@@ -620,7 +629,10 @@ namespace VellaLix.Module.WebSocket
                             processForStartStopResponse(args.Message);
                             break;
                         case WhiteboardCommandType.DRAW_LINE:
-                            processForDrawLineResponse(args.Message);
+                            lock (mCachedLineDict)
+                            {
+                                processForDrawLineResponse(args.Message);
+                            }
                             break;
                         case WhiteboardCommandType.CLEAR_ALL_LINES:
                             processForClearAllLinesResponse(args.Message);
@@ -894,14 +906,17 @@ namespace VellaLix.Module.WebSocket
                                      FROM   Win32_NetworkAdapter 
                                      WHERE  Manufacturer != 'Microsoft' 
                                             AND NOT PNPDeviceID LIKE 'ROOT\\%'");
-                var searcher = new ManagementObjectSearcher(query);
-                var adapters = searcher.Get();
-                foreach (var adapter in adapters)
+                using (var searcher = new ManagementObjectSearcher(query))
+                using (var adapters = searcher.Get())
                 {
-                    Dictionary<string, string> pair = new Dictionary<string, string>();
-                    pair["GUID"] = adapter["GUID"] as string;
-                    pair["Description"] = adapter["Description"] as string;
-                    mPhysicalAdapters.Add(pair);
+                    foreach (var adapter in adapters)
+                    {
+                        Dictionary<string, string> pair = new Dictionary<string, string>();
+                        pair["GUID"] = adapter["GUID"] as string;
+                        pair["Description"] = adapter["Description"] as string;
+                        mPhysicalAdapters.Add(pair);
+                        adapter.Dispose();
+                    }
                 }
             }
             catch (Exception ex)

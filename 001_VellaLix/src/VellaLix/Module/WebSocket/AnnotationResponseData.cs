@@ -117,8 +117,8 @@ namespace VellaLix.Module.WebSocket
         public bool IsLineEnd()
         {
             bool isEnd = false;
-            // p is dereferenced without a null check, so a message without points throws.
-            if (p.Length > 0)
+            // A message without points is no line end.
+            if (p != null && p.Length > 0)
             {
                 if (p[p.Length - 1].w != null && p[p.Length - 1].w == 0)
                 {

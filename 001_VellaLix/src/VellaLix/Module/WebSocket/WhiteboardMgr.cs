@@ -116,20 +116,24 @@ namespace VellaLix.Module.WebSocket
             // Buffered segments are drawn per line key; a line whose end marker never arrived is
             // drawn as its separate segments.
             mLineCacheTimer.Stop();
-            mIsCacheLine = false;
-
-            if (mCachedLineDict.Count > 0)
+            // The socket thread fills the cache, so both sides hold its lock.
+            lock (mCachedLineDict)
             {
-                //绘制缓存的线
-                foreach (var lineList in mCachedLineDict.Values)
+                mIsCacheLine = false;
+
+                if (mCachedLineDict.Count > 0)
                 {
-                    foreach (var line in lineList)
+                    //绘制缓存的线
+                    foreach (var lineList in mCachedLineDict.Values)
                     {
-                        mCallbacks.onWhiteboardLineDrawed(line);
+                        foreach (var line in lineList)
+                        {
+                            mCallbacks.onWhiteboardLineDrawed(line);
+                        }
                     }
                 }
+                mCachedLineDict.Clear();
             }
-            mCachedLineDict.Clear();
         }
 
 
@@ -144,8 +148,8 @@ namespace VellaLix.Module.WebSocket
             {
                 logger.Info(String.Format("onWhiteboardStateChanged data: {0}", info.data));
                 var dataObj = JsonUtil.toObject(info.data, typeof(WhiteboardUrlData)) as WhiteboardUrlData;
-                // A null or unparsable payload throws here and is swallowed by the empty catch
-                // below, so bad notices are ignored.
+                // A null or unparsable payload throws here and is logged by the catch below, so
+                // bad notices are ignored.
                 if (dataObj.action.Equals("start", StringComparison.InvariantCultureIgnoreCase))
                 {
                     mIsOpenBySelf = isOpenBySelf;
@@ -162,8 +166,9 @@ namespace VellaLix.Module.WebSocket
                     mIsOpenBySelf = false;
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                logger.Error("onWhiteboardStateChanged fails with " + e.Message);
             }
         }
 
@@ -419,8 +424,11 @@ namespace VellaLix.Module.WebSocket
         private void wsSendMessage(String jsonMessage)
         {
             logger.Debug("sendMessage: " + jsonMessage);
-            // Throws if no socket exists, for example when a draw is posted after a disconnect.
-            mWebSocket.Send(jsonMessage);
+            // When no socket exists, for example after a disconnect, the message is dropped.
+            if (mWebSocket != null)
+            {
+                mWebSocket.Send(jsonMessage);
+            }
         }
 
         private string GetCurrentUid()
@@ -518,9 +526,9 @@ namespace VellaLix.Module.WebSocket
                     wscode = WSError.E_LOGIN_FROM_OTHER_DEVICE;
                 } else if (close.Code == 1002) {
                     logger.Info("code is 1002, set mUri=null.");
-                    // With 1002 the uri is dropped, so the later wsConnect returns without
-                    // reconnecting.
-                    mUri = null;
+                    // With 1002 the uri is dropped, on the handler thread before the disconnect is
+                    // handled, so the later wsConnect returns without reconnecting.
+                    mHandler.postAction(delegate { mUri = null; });
                 }
             }
             mHandler.postAction(delegate
@@ -559,7 +567,10 @@ namespace VellaLix.Module.WebSocket
                             processForStartStopResponse(args.Message);
                             break;
                         case WhiteboardCommandType.DRAW_LINE:
-                            processForDrawLineResponse(args.Message);
+                            lock (mCachedLineDict)
+                            {
+                                processForDrawLineResponse(args.Message);
+                            }
                             break;
                         case WhiteboardCommandType.CLEAR_ALL_LINES:
                             processForClearAllLinesResponse(args.Message);
@@ -853,14 +864,17 @@ namespace VellaLix.Module.WebSocket
             try
             {
                 var selectQuery = new SelectQuery(query);
-                ManagementObjectSearcher searcher = new ManagementObjectSearcher(selectQuery);
-                ManagementObjectCollection adapters = searcher.Get();
-                foreach (var adapter in adapters)
+                using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(selectQuery))
+                using (ManagementObjectCollection adapters = searcher.Get())
                 {
-                    var ntDevice = new Dictionary<string, string>();
-                    ntDevice["GUID"] = adapter["GUID"] as string;
-                    ntDevice["Description"] = adapter["Description"] as string;
-                    mPhysicalAdapters.Add(ntDevice);
+                    foreach (var adapter in adapters)
+                    {
+                        var ntDevice = new Dictionary<string, string>();
+                        ntDevice["GUID"] = adapter["GUID"] as string;
+                        ntDevice["Description"] = adapter["Description"] as string;
+                        mPhysicalAdapters.Add(ntDevice);
+                        adapter.Dispose();
+                    }
                 }
             }
             catch (Exception e)
