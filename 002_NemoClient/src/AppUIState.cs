@@ -1713,6 +1713,7 @@ namespace NemoClient
             if (mNotifyIcon != null)
             {
                 mNotifyIcon.Visible = false;
+                mNotifyIcon.Dispose();
                 mNotifyIcon = null;
             }
 
@@ -1757,7 +1758,7 @@ namespace NemoClient
 
         /// <summary>
         /// Parsing and the whole handling run on the UI thread at Render priority. A failed parse
-        /// is only logged, and nvc keeps its earlier value.
+        /// is logged and ends the handling.
         /// </summary>
         public void SchemeCall(String url, bool isPub = true, bool isAnono = false)
         {
@@ -1771,6 +1772,7 @@ namespace NemoClient
                 catch (Exception)
                 {
                     log.Error(String.Format("Scheme---------- parseUrl error - url : {0}", url));
+                    return;
                 }
 
                 Uri uri = new Uri(url);
@@ -4838,10 +4840,10 @@ namespace NemoClient
             try
             {
                 System.Net.NetworkInformation.Ping ping = new System.Net.NetworkInformation.Ping();
-                // Any reply, including a timeout, counts as reachable; only an exception from Send
+                // Only a successful reply counts as reachable; a timeout or an exception from Send
                 // returns false.
                 System.Net.NetworkInformation.PingReply pingReply = ping.Send(strIP, 1000);
-                return true;
+                return pingReply.Status == System.Net.NetworkInformation.IPStatus.Success;
             }
             catch
             {

@@ -150,6 +150,7 @@ namespace NemoClient.View
             catch (Exception)
             {
                 log.Error(string.Format("Scheme---------- parseUrl error - url : {0}", url));
+                return;
             }
             Uri uri = new Uri(url);
             String number = "";
@@ -320,7 +321,7 @@ namespace NemoClient.View
         {
             log.Info("---dev01---: AnonymousCallNotify");
             String addr = StringHandle.AnalysisCommon(AppUIState.getIntance().mAnonFulllStr, "addr=");
-            if (addr != null && addr.Length > 0)
+            if (addr != null && addr.Length > 0 && AppUtils.IsBase64Formatted(addr))
             {
                 byte[] strBaseDecode = Convert.FromBase64String(addr);
                 UTF8Encoding strDecode = new UTF8Encoding(false); // with no BOM    
@@ -351,6 +352,8 @@ namespace NemoClient.View
                     DisplayNameTB.Text = utf8.GetString(bytes);
                     (this.DataContext as LoginViewModel).AnonymousName = DisplayNameTB.Text;
                     log.Info("AnonymousCallNotify name: " + anonDisplayName + ", base64:" + DisplayNameTB.Text + "===");
+                    // Joined here, so a caller's straight join does not send the login again.
+                    AppUIState.getIntance().StraightJoinAnonMeeting = false;
                     AnonymousCall_Click(null, null);
                 }
                 catch (Exception exp)
@@ -411,7 +414,7 @@ namespace NemoClient.View
         {
             if (e.LeftButton == MouseButtonState.Pressed)
             {
-                if (e.GetPosition(e.OriginalSource as FrameworkElement).Y < Top + 80d)//屏蔽滚动条带动窗口的不良现象
+                if (e.GetPosition(this).Y < 80d)//屏蔽滚动条带动窗口的不良现象
                     DragMove();
             }
         }
