@@ -346,8 +346,9 @@ namespace NemoClient.View
         {
             AppUIState.getIntance().SetMainWindowShadow(0.7);
             ProxySetWindow proxyDlg = AppUIState.getIntance().ProxySetWindow;
-            // The handler is added each time the button is clicked on the shared ProxySetWindow
-            // instance, so repeated clicks attach LogoutDlgYesClicked more than once.
+            // The ProxySetWindow instance is shared, so the handler an earlier click attached is
+            // removed first and LogoutDlgYesClicked stays attached once.
+            proxyDlg.YesClicked -= new ProxySetWindow.delYesClicked(LogoutDlgYesClicked);
             proxyDlg.YesClicked += new ProxySetWindow.delYesClicked(LogoutDlgYesClicked);
             AppUIState.getIntance().OpenProxySetWindow();
         }

@@ -194,10 +194,12 @@ namespace NemoClient.View
             if (succeed || tbRegisterName.Text.Length <= 0)
             {
                 tbRegisterNameErrorHint.Visibility = Visibility.Visible;
+                tbRegisterPasswordErrorHint.Visibility = Visibility.Collapsed;
                 return;
             }
             else if (tbRegisterPassword.Text.Length < 6 || tbRegisterPassword.Text.Length > 16)
             {
+                tbRegisterNameErrorHint.Visibility = Visibility.Collapsed;
                 tbRegisterPasswordErrorHint.Visibility = Visibility.Visible;
                 return;
             }

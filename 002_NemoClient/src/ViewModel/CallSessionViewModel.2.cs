@@ -91,7 +91,7 @@ namespace NemoClient.ViewModel
             else if (mIsContentRecv)
             {
                 UILayoutContentRecvMode recvMode = DataManager.GetInstance().ContentRecvLayoutMode;
-                if (recvMode == UILayoutContentRecvMode.MULTI_PIC || recvMode == UILayoutContentRecvMode.MULTI_PIC_ACTIVE_HIGH_PRIORITY)
+                if (recvMode == UILayoutContentRecvMode.MULTI_PIC || recvMode == UILayoutContentRecvMode.MULTI_PIC_ACTIVE_HIGH_PRIORITY || recvMode == UILayoutContentRecvMode.MULTI_PIC_CONTENT_HIGH_PRIORITY)
                 {
                     switch (mLayoutNumber)
                 {
@@ -606,7 +606,7 @@ namespace NemoClient.ViewModel
                     stateString = (string)Application.Current.FindResource("layoutStateAudioOnly"); //音频会场
                     break;
                 case LayoutVideoStateManaged.LayoutVideoStateDisplayFail:
-                    stateString = (string)Application.Current.FindResource("layoutStateAudioOnly");
+                    stateString = (string)Application.Current.FindResource("layoutStateDisplayFail");
                     break;
                 default:
                     stateString = "layout state unknown";
@@ -646,7 +646,7 @@ namespace NemoClient.ViewModel
             {
                 UILayoutContentRecvMode recvMode = DataManager.GetInstance().ContentRecvLayoutMode;
                 layoutMode = "ContentRecv_";
-                if (recvMode == UILayoutContentRecvMode.MULTI_PIC || recvMode == UILayoutContentRecvMode.MULTI_PIC_ACTIVE_HIGH_PRIORITY)
+                if (recvMode == UILayoutContentRecvMode.MULTI_PIC || recvMode == UILayoutContentRecvMode.MULTI_PIC_ACTIVE_HIGH_PRIORITY || recvMode == UILayoutContentRecvMode.MULTI_PIC_CONTENT_HIGH_PRIORITY)
                 {
                     // Replaces the "ContentRecv_" prefix, so multi-picture receive keys are the
                     // same strings as the camera lecture keys below; "LecturerMode_2_3_4" comes

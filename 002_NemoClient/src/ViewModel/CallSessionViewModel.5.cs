@@ -98,9 +98,9 @@ namespace NemoClient.ViewModel
                 EnableSwitchLayoutModeBtn();
             }
 
-            // This runs after the chairman block and sets IsFeccEnable again in both branches, so
-            // the host's feccIsDisabled flag always decides the final value. The DESK/APP/SOFT and
-            // TVBOX results above only last until this point.
+            // This runs after the chairman block. The host's feccIsDisabled flag turns camera
+            // control off; otherwise it is turned on, except in chairman mode, where the
+            // DESK/APP/SOFT and TVBOX results above stay.
             if (info.feccIsDisabled)
             {
                 AppUIState.getIntance().IsConfMgrEnableFecc = false;
@@ -113,7 +113,10 @@ namespace NemoClient.ViewModel
             else
             {
                 AppUIState.getIntance().IsConfMgrEnableFecc = true;
-                ViewModelLocator.Instance.CallSessionVM.IsFeccEnable = true;
+                if (!AppUIState.getIntance().IsChairmanMode)
+                {
+                    ViewModelLocator.Instance.CallSessionVM.IsFeccEnable = true;
+                }
             }
 
             bool isLocalParallel = false;

@@ -1194,13 +1194,13 @@ namespace NemoClient.ViewModel
                     }
                     else
                     {
-                        // i is never incremented, so every non-working monitor gets the same
-                        // number 1.
+                        // Each other monitor gets the next number: 1, 2, ...
                         string displayName = (String)Application.Current.FindResource("shareContent") + " " + i.ToString();
                         item.category = 0;
                         item.AppName = displayName;
                         item.Thumbnail = monitor.thumbnail;
                         item.monitorRect = monitor.monitorRect;
+                        i++;
                     }
                     AppList.Add(item);
                 }

@@ -514,8 +514,8 @@ namespace NemoClient.ViewModel
         }
 
         /// <summary>
-        /// Starts a sign-in. On a "private" build the server address is saved and applied first,
-        /// and an empty address stops here with a popup. A user name that is empty, or a password
+        /// Starts a sign-in. On a "private" build an empty server address stops here with a popup;
+        /// any other address is saved and applied first. A user name that is empty, or a password
         /// longer than 16 characters, fails locally without any request. Otherwise a REST login
         /// starts and the result arrives later through onLoginResult.
         /// </summary>
@@ -525,8 +525,6 @@ namespace NemoClient.ViewModel
             {
                 string serverAddress = PrivateServerAddress;
 
-                NemoServiceFactory.getNemoService().dbUpdateServerAddress(serverAddress);
-                NemoServiceFactory.getNemoService().setServerAddress(serverAddress);
                 if (string.IsNullOrWhiteSpace(PrivateServerAddress))
                 {
                     new NemoClient.View.PopupNotify().SetParameter("服务器地址不能为空！", AppUIState.getIntance().LoginWindow, 250,
@@ -534,6 +532,8 @@ namespace NemoClient.ViewModel
                                                            null, 14, 0.8, false);
                     return;
                 }
+                NemoServiceFactory.getNemoService().dbUpdateServerAddress(serverAddress);
+                NemoServiceFactory.getNemoService().setServerAddress(serverAddress);
             }
             string username = UserName;
 
@@ -757,12 +757,12 @@ namespace NemoClient.ViewModel
                 }
                 else
                 {
-                    // Also drops an entry that contains '+' and '-' when its text from the first
-                    // hyphen onward equals the new name.
+                    // Also drops an entry that contains '+' and '-' when its text after the first
+                    // hyphen equals the new name.
                     int hyphenIndex = UsersInfo.ElementAt(i).Name.IndexOf("-");
                     if ((UsersInfo.ElementAt(i).Name.IndexOf("+") != -1)
                         && (hyphenIndex != -1)
-                        && UsersInfo.ElementAt(i).Name.Substring(hyphenIndex).Equals(current.Name))
+                        && UsersInfo.ElementAt(i).Name.Substring(hyphenIndex + 1).Equals(current.Name))
                     {
                         tmpUsersInfo.RemoveAt(i);
                     }
@@ -927,6 +927,7 @@ namespace NemoClient.ViewModel
                 info.userID = userInfo.Name;
                 info.autoLogin = userInfo.AutoLogin;
                 info.storePassword = userInfo.StorePassword;
+                info.date = userInfo.LoginDate;
 
                 if (userInfo.StorePassword)
                 {
@@ -960,9 +961,16 @@ namespace NemoClient.ViewModel
 
         private void OnTimedFailureCleanEvent(Object source, ElapsedEventArgs e)
         {
-            // Setting INIT goes through the setter, which calls stopFailureStartTimer and clears
-            // the field.
-            LoginState = ELoginState.E_LOGIN_INIT;
+            // Elapsed runs on a pool thread, so the reset is made on the UI thread, and only while
+            // this timer is still the current one (a new attempt stops and drops it). Setting INIT
+            // goes through the setter, which calls stopFailureStartTimer and clears the field.
+            System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+            {
+                if (source == failureCleanTimer)
+                {
+                    LoginState = ELoginState.E_LOGIN_INIT;
+                }
+            }));
         }
 
         private void stopFailureStartTimer()

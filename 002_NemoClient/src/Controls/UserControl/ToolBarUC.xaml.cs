@@ -25,8 +25,8 @@ namespace NemoClient.Controls.UserControl
 		{
 			this.InitializeComponent();
 
-			// Anonymous users get the record column collapsed before the first layout. Neither
-			// layout switch resets c4, so it stays at zero width.
+			// Anonymous users get the record column collapsed before the first layout. The call
+			// layout keeps c4 at zero width; the content-only layout widens it again.
 			if (AppUIState.getIntance().mAnonymousLogin)
 			{
 				this.c4.Width = new GridLength(0);
@@ -85,6 +85,8 @@ namespace NemoClient.Controls.UserControl
 			//c0~c8
 			this.c0.Width = new GridLength(10, GridUnitType.Pixel);
 			this.c8.Width = new GridLength(10, GridUnitType.Pixel);
+			// Column 4 holds the content buttons here; the record buttons move to column 5.
+			this.c4.Width = new GridLength(1, GridUnitType.Star);
 
 			Grid.SetColumn(this.morebtn, 1);
 			Grid.SetColumn(this.btn_anotation, 2);
