@@ -138,8 +138,7 @@ namespace VellaLix.Service
                 {
                     // The label resource is read from the WPF application. A missing resource is
                     // logged rather than stopping construction.
-                    String lablel = System.Windows.Application.Current.FindResource("localPreviewLable") as String;
-                    mNativeMedia.SetLocalPreviewLabel(VideoCaptureOrdinalManaged.VIDEO_CAPTURE_ORDINAL_PEOPLE_CMAERA, lablel);
+                    mNativeMedia.SetLocalPreviewLabel(VideoCaptureOrdinalManaged.VIDEO_CAPTURE_ORDINAL_PEOPLE_CMAERA, System.Windows.Application.Current.FindResource("localPreviewLable") as String);
                 }
                 catch (Exception e)
                 {
@@ -161,8 +160,7 @@ namespace VellaLix.Service
             // The extra stream renderer exists only for BRUCE devices.
             if(winClientType == WinDeviceType.BRUCE)
             {
-                IntPtr exRender = mNativeMedia.GetExStreamRender();
-                mXYSDK.setExStreamUIResource(exRender);
+                mXYSDK.setExStreamUIResource(mNativeMedia.GetExStreamRender());
             }
 
             IntPtr[] vaPool = mNativeMedia.GetVAProcessorPool();
@@ -403,8 +401,7 @@ namespace VellaLix.Service
             if(uri != null)
             {
                 // The uri is inserted as is, without JSON escaping. A null uri sends nothing.
-                String json = "{\"deviceParingId\":\"" + uri + "\"}";
-                mXYSDK.setConfig(json);
+                mXYSDK.setConfig("{\"deviceParingId\":\"" + uri + "\"}");
             }
         }
 
@@ -644,8 +641,7 @@ namespace VellaLix.Service
         /// </summary>
         public void updateConfig()
         {
-            string provisionJson = mRestAPI.getProvisionConfigJson();
-            mXYSDK.setConfig(provisionJson);
+            mXYSDK.setConfig(mRestAPI.getProvisionConfigJson());
         }
         #endregion
         #region SDKCallbacks
@@ -664,26 +660,22 @@ namespace VellaLix.Service
             // Local type is "BRUCE" for BRUCE devices and "DESK" for all others, fixed in the
             // constructor.
             info.local_type = mLocalCallUrlType;
-            String json = JsonUtil.toJson(info);
-            mXYSDK.startCall(json);
+            mXYSDK.startCall(JsonUtil.toJson(info));
         }
 
         public void acceptCall(AcceptCallInfo info)
         {
-            String json = JsonUtil.toJson(info);
-            mXYSDK.acceptCall(json);
+            mXYSDK.acceptCall(JsonUtil.toJson(info));
         }
 
         public void addOtherCallee(AddOtherCalleeInfo info)
         {
-            String json = JsonUtil.toJson(info);
-            mXYSDK.addOtherCallee(json);
+            mXYSDK.addOtherCallee(JsonUtil.toJson(info));
         }
 
         public void cancelAddCallee(CancelAddCallee info)
         {
-            String json = JsonUtil.toJson(info);
-            mXYSDK.cancelAddCallee(json);
+            mXYSDK.cancelAddCallee(JsonUtil.toJson(info));
         }
         
         public void hangup(int callIndex, string reason)
