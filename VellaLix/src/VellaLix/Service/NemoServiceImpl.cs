@@ -124,7 +124,7 @@ namespace VellaLix.Service
             }
             // The render pool size must be fixed before Startup, because the pool returned by
             // GetRenderPool below is created here and handed to the SDK as its layout resources.
-            bool ret = mNativeMedia.Startup(this, true, renderPoolSize, intelMediaSDKAvailable, bitmapData);
+            mNativeMedia.Startup(this, true, renderPoolSize, intelMediaSDKAvailable, bitmapData);
             // The icon bitmap is only read during Startup, so its unmanaged buffer is freed right
             // after; it stays null for every device type except PC_CLIENT.
             if (bitmapData != null && bitmapData.data != IntPtr.Zero)
@@ -576,8 +576,7 @@ namespace VellaLix.Service
             // changes the provision nor forces a reconfigure.
             if (deviceConfigs.config.mediaConfig != string.Empty)
             {
-                MediaConfigs mediaConfig = new MediaConfigs();
-                mediaConfig = (MediaConfigs)JsonUtil.toObject(deviceConfigs.config.mediaConfig, typeof(MediaConfigs));
+                MediaConfigs mediaConfig = (MediaConfigs)JsonUtil.toObject(deviceConfigs.config.mediaConfig, typeof(MediaConfigs));
                 if (mediaConfig != null)
                 {
                     reconfig = true;
@@ -1621,12 +1620,11 @@ namespace VellaLix.Service
         public void onVideoStreamChanged(LayoutChangedInfoManaged info)
         {
             // A null layout updates neither native media nor the UI.
-            int i = 0;
             if (info == null)
                 return;
 
             List<VideoStreamInfoManaged> videoStreamList = new List<VideoStreamInfoManaged>();
-            for (i = 0; i < info.layoutInfos.Length; ++i)
+            for (int i = 0; i < info.layoutInfos.Length; ++i)
             {
 				// Only layouts in the PLAYING state are passed to native media. Others are dropped
 				// from the stream list, but the UI still receives the full info.
@@ -1642,8 +1640,7 @@ namespace VellaLix.Service
                         // that is not valid Base64 throws FormatException here. Other device types
                         // get an empty display name.
                         byte[] remoteName = System.Convert.FromBase64String(info.layoutInfos[i].remoteName);
-                        System.Text.UTF8Encoding converter = new System.Text.UTF8Encoding(false);
-                        vsInfo.displayName = converter.GetString(remoteName);
+                        vsInfo.displayName = new System.Text.UTF8Encoding(false).GetString(remoteName);
                     }
                     else
                     {
