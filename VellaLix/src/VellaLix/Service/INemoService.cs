@@ -908,7 +908,7 @@ public interface INemoService
     /// <summary>
     /// The flag records whether this side opened the annotation.
     /// </summary>
-    void updateAnnotation(AnnotationStateInfoManaged info, bool mIsOpenBySelf);
+    void updateAnnotation(AnnotationStateInfoManaged info, bool isOpenBySelf);
     /// <summary>
     /// Takes the same arguments as startDrawing, applied to annotation.
     /// </summary>

@@ -1436,9 +1436,9 @@ namespace VellaLix.Service
             mWhiteboardMgr.clearAllLines();
         }
 
-        public void updateAnnotation(AnnotationStateInfoManaged info, bool mIsOpenBySelf)
+        public void updateAnnotation(AnnotationStateInfoManaged info, bool isOpenBySelf)
         {
-            mAnnotationMgr.onAnnotationStateChanged(info, mIsOpenBySelf);
+            mAnnotationMgr.onAnnotationStateChanged(info, isOpenBySelf);
         }
 
         public void startAnnotationDrawing(string color, int width, List<Point> pointList)
