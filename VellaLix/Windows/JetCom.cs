@@ -47,7 +47,7 @@ namespace ADOX
     {
         internal readonly object com = Com.Create("ADOX.Catalog");
 
-        public void Create(string ConnectConnection) { Com.Call(com, "Create", ConnectConnection); }
+        public void Create(string ConnectString) { Com.Call(com, "Create", ConnectString); }
 
         public object ActiveConnection { set { Com.Set(com, "ActiveConnection", Com.Unwrap(value), true); } }
 

@@ -22,16 +22,16 @@ namespace ADOX
 
         /// <summary>Creates a new, empty database; fails when the file exists, as Jet does. As in
         /// ADOX, the new database is left open as the catalog's ActiveConnection.</summary>
-        public void Create(string ConnectConnection)
+        public void Create(string ConnectString)
         {
-            string file = Jet.JetEngine.DataSource(ConnectConnection);
+            string file = Jet.JetEngine.DataSource(ConnectString);
             if (File.Exists(file))
                 throw new IOException("Database already exists: " + file);
-            using (var connection = Jet.JetEngine.Open(ConnectConnection, true)) {
+            using (var connection = Jet.JetEngine.Open(ConnectString, true)) {
                 connection.Close();
             }
             var active = new ADODB.Connection();
-            active.Open(ConnectConnection);
+            active.Open(ConnectString);
             ActiveConnection = active;
         }
 
