@@ -1,5 +1,5 @@
 // Stands in for the cloud service the client signs in to: the REST API under /api/rest/..., the
-// log server, and (in the files the push channel adds) the websockets. Everything is kept in memory
+// log server, and (in PushChannel.cs and DrawingSockets.cs) the websockets. Everything is kept in memory
 // (class Cloud). Start: dotnet run --project stubs/CloudServer -- --urls http://127.0.0.1:PORT
 // and point the client at it with setServerAddress("http://127.0.0.1:PORT").
 using CloudServer;
