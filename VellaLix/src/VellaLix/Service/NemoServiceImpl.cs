@@ -124,7 +124,7 @@ namespace VellaLix.Service
             }
             // The render pool size must be fixed before Startup, because the pool returned by
             // GetRenderPool below is created here and handed to the SDK as its layout resources.
-            bool ret = mNativeMedia.Startup(this, true, renderPoolSize, intelMediaSDKAvailable, bitmapData);
+            mNativeMedia.Startup(this, true, renderPoolSize, intelMediaSDKAvailable, bitmapData);
             // The icon bitmap is only read during Startup, so its unmanaged buffer is freed right
             // after; it stays null for every device type except PC_CLIENT.
             if (bitmapData != null && bitmapData.data != IntPtr.Zero)
@@ -138,8 +138,7 @@ namespace VellaLix.Service
                 {
                     // The label resource is read from the WPF application. A missing resource is
                     // logged rather than stopping construction.
-                    String lablel = System.Windows.Application.Current.FindResource("localPreviewLable") as String;
-                    mNativeMedia.SetLocalPreviewLabel(VideoCaptureOrdinalManaged.VIDEO_CAPTURE_ORDINAL_PEOPLE_CMAERA, lablel);
+                    mNativeMedia.SetLocalPreviewLabel(VideoCaptureOrdinalManaged.VIDEO_CAPTURE_ORDINAL_PEOPLE_CMAERA, System.Windows.Application.Current.FindResource("localPreviewLable") as String);
                 }
                 catch (Exception e)
                 {
@@ -161,8 +160,7 @@ namespace VellaLix.Service
             // The extra stream renderer exists only for BRUCE devices.
             if(winClientType == WinDeviceType.BRUCE)
             {
-                IntPtr exRender = mNativeMedia.GetExStreamRender();
-                mXYSDK.setExStreamUIResource(exRender);
+                mXYSDK.setExStreamUIResource(mNativeMedia.GetExStreamRender());
             }
 
             IntPtr[] vaPool = mNativeMedia.GetVAProcessorPool();
@@ -403,8 +401,7 @@ namespace VellaLix.Service
             if(uri != null)
             {
                 // The uri is inserted as is, without JSON escaping. A null uri sends nothing.
-                String json = "{\"deviceParingId\":\"" + uri + "\"}";
-                mXYSDK.setConfig(json);
+                mXYSDK.setConfig("{\"deviceParingId\":\"" + uri + "\"}");
             }
         }
 
@@ -579,8 +576,7 @@ namespace VellaLix.Service
             // changes the provision nor forces a reconfigure.
             if (deviceConfigs.config.mediaConfig != string.Empty)
             {
-                MediaConfigs mediaConfig = new MediaConfigs();
-                mediaConfig = (MediaConfigs)JsonUtil.toObject(deviceConfigs.config.mediaConfig, typeof(MediaConfigs));
+                MediaConfigs mediaConfig = (MediaConfigs)JsonUtil.toObject(deviceConfigs.config.mediaConfig, typeof(MediaConfigs));
                 if (mediaConfig != null)
                 {
                     reconfig = true;
@@ -644,8 +640,7 @@ namespace VellaLix.Service
         /// </summary>
         public void updateConfig()
         {
-            string provisionJson = mRestAPI.getProvisionConfigJson();
-            mXYSDK.setConfig(provisionJson);
+            mXYSDK.setConfig(mRestAPI.getProvisionConfigJson());
         }
         #endregion
         #region SDKCallbacks
@@ -664,26 +659,22 @@ namespace VellaLix.Service
             // Local type is "BRUCE" for BRUCE devices and "DESK" for all others, fixed in the
             // constructor.
             info.local_type = mLocalCallUrlType;
-            String json = JsonUtil.toJson(info);
-            mXYSDK.startCall(json);
+            mXYSDK.startCall(JsonUtil.toJson(info));
         }
 
         public void acceptCall(AcceptCallInfo info)
         {
-            String json = JsonUtil.toJson(info);
-            mXYSDK.acceptCall(json);
+            mXYSDK.acceptCall(JsonUtil.toJson(info));
         }
 
         public void addOtherCallee(AddOtherCalleeInfo info)
         {
-            String json = JsonUtil.toJson(info);
-            mXYSDK.addOtherCallee(json);
+            mXYSDK.addOtherCallee(JsonUtil.toJson(info));
         }
 
         public void cancelAddCallee(CancelAddCallee info)
         {
-            String json = JsonUtil.toJson(info);
-            mXYSDK.cancelAddCallee(json);
+            mXYSDK.cancelAddCallee(JsonUtil.toJson(info));
         }
         
         public void hangup(int callIndex, string reason)
@@ -1445,9 +1436,9 @@ namespace VellaLix.Service
             mWhiteboardMgr.clearAllLines();
         }
 
-        public void updateAnnotation(AnnotationStateInfoManaged info, bool mIsOpenBySelf)
+        public void updateAnnotation(AnnotationStateInfoManaged info, bool isOpenBySelf)
         {
-            mAnnotationMgr.onAnnotationStateChanged(info, mIsOpenBySelf);
+            mAnnotationMgr.onAnnotationStateChanged(info, isOpenBySelf);
         }
 
         public void startAnnotationDrawing(string color, int width, List<Point> pointList)
@@ -1629,12 +1620,11 @@ namespace VellaLix.Service
         public void onVideoStreamChanged(LayoutChangedInfoManaged info)
         {
             // A null layout updates neither native media nor the UI.
-            int i = 0;
             if (info == null)
                 return;
 
             List<VideoStreamInfoManaged> videoStreamList = new List<VideoStreamInfoManaged>();
-            for (i = 0; i < info.layoutInfos.Length; ++i)
+            for (int i = 0; i < info.layoutInfos.Length; ++i)
             {
 				// Only layouts in the PLAYING state are passed to native media. Others are dropped
 				// from the stream list, but the UI still receives the full info.
@@ -1650,8 +1640,7 @@ namespace VellaLix.Service
                         // that is not valid Base64 throws FormatException here. Other device types
                         // get an empty display name.
                         byte[] remoteName = System.Convert.FromBase64String(info.layoutInfos[i].remoteName);
-                        System.Text.UTF8Encoding converter = new System.Text.UTF8Encoding(false);
-                        vsInfo.displayName = converter.GetString(remoteName);
+                        vsInfo.displayName = new System.Text.UTF8Encoding(false).GetString(remoteName);
                     }
                     else
                     {
