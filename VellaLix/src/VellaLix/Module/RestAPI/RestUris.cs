@@ -105,16 +105,13 @@ namespace VellaLix.Module.RestAPI
         /// </summary>
         public Uri getPushServerUri()
         {
-            string strNemoServer = string.Empty;
-            string uristring = string.Empty;
             if (mServerCofig == null)
                 return null;
 
             // mSecureKey defaults to "", so before sign-in this yields "securityKey=" followed by
             // the device type suffix.
-            strNemoServer = string.Format("securityKey={0}", mSecureKey) + mUrlDeviceType;
-            uristring = mServerCofig.accessServer + "/websocket/message?" + strNemoServer;
-            return ResourceHelper.CreateUri(uristring);
+            string query = string.Format("securityKey={0}", mSecureKey) + mUrlDeviceType;
+            return ResourceHelper.CreateUri(mServerCofig.accessServer + "/websocket/message?" + query);
         }
         #region "搜索激活nemo"
         /// <summary>
@@ -334,8 +331,7 @@ namespace VellaLix.Module.RestAPI
             string strQuery = string.Format("securityKey={0}", mSecureKey);
             if (mServerCofig != null)
             {
-                String strNemoServer = mServerCofig.logServer + mPathPrefix + "crashLogUpload?" + strQuery;     
-                return ResourceHelper.CreateUri(strNemoServer);
+                return ResourceHelper.CreateUri(mServerCofig.logServer + mPathPrefix + "crashLogUpload?" + strQuery);
             }
             return httpUri(mServer, (mPathPrefix + "crashLogUpload"), strQuery, null);
         }
@@ -345,8 +341,7 @@ namespace VellaLix.Module.RestAPI
             string strQuery = string.Format("securityKey={0}", mSecureKey);
             if (mServerCofig != null)
             {
-                String strNemoServer = mServerCofig.vodUpload + mPathPrefix + "upload?" + strQuery;              
-                return ResourceHelper.CreateUri(strNemoServer);
+                return ResourceHelper.CreateUri(mServerCofig.vodUpload + mPathPrefix + "upload?" + strQuery);
             }
             return httpUri(mServer, (mPathPrefix + "upload"), strQuery, null);
         }
@@ -356,8 +351,7 @@ namespace VellaLix.Module.RestAPI
             string strQuery = string.Format("securityKey={0}", mSecureKey);
             if (mServerCofig != null)
             {
-                String strNemoServer = mServerCofig.aiUpload + "/ai/v2/upload?" + strQuery;               
-                return ResourceHelper.CreateUri(strNemoServer);
+                return ResourceHelper.CreateUri(mServerCofig.aiUpload + "/ai/v2/upload?" + strQuery);
             }
             return httpUri(mServer, "/ai/v2/upload", strQuery, null);
         }
@@ -428,8 +422,7 @@ namespace VellaLix.Module.RestAPI
             string base64Province = null;
             try
             {
-                byte[] tempc = System.Text.Encoding.UTF8.GetBytes(province);
-                base64Province = System.Convert.ToBase64String(tempc, Base64FormattingOptions.None);
+                base64Province = System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(province), Base64FormattingOptions.None);
             }
             catch (Exception e)
             {
@@ -453,8 +446,7 @@ namespace VellaLix.Module.RestAPI
             string base64City = null;
             try
             {
-                byte[] tempc = System.Text.Encoding.UTF8.GetBytes(city);
-                base64City = System.Convert.ToBase64String(tempc, Base64FormattingOptions.None);
+                base64City = System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(city), Base64FormattingOptions.None);
             }
             catch (Exception e)
             {
@@ -605,9 +597,9 @@ namespace VellaLix.Module.RestAPI
         {
             if (mServerCofig != null && mServerCofig.meetingControl != null && mServerCofig.meetingControl.Length > 0)
             {
-                String query2 = string.Format("version={0}&securityKey={1}&customizedkey={2}", mH5Version, mSecureKey, mCustomerKey);
+                String query = string.Format("version={0}&securityKey={1}&customizedkey={2}", mH5Version, mSecureKey, mCustomerKey);
                 // "{0}" receives the conference number.
-                return mServerCofig.meetingControl + "?conferenceNo={0}&platform=pc&" + query2;
+                return mServerCofig.meetingControl + "?conferenceNo={0}&platform=pc&" + query;
             }
             return string.Empty;
         }
@@ -616,8 +608,8 @@ namespace VellaLix.Module.RestAPI
         {
             if (mServerCofig != null && mServerCofig.meetingControlMemebersUrl != null && mServerCofig.meetingControlMemebersUrl.Length > 0)
             {
-                string strQuery2 = string.Format("version={0}&securityKey={1}&customizedkey={2}", mH5Version, mSecureKey, mCustomerKey);
-                return mServerCofig.meetingControlMemebersUrl + "?conferenceNo={0}&platform=pc&" + strQuery2;
+                string strQuery = string.Format("version={0}&securityKey={1}&customizedkey={2}", mH5Version, mSecureKey, mCustomerKey);
+                return mServerCofig.meetingControlMemebersUrl + "?conferenceNo={0}&platform=pc&" + strQuery;
             }
             return string.Empty;
         }
@@ -628,8 +620,8 @@ namespace VellaLix.Module.RestAPI
             {
                 // This query part starts with "&", so the result contains "&&" after
                 // "platform=pc".
-                string query2 = string.Format("&version={0}&securityKey={1}&customizedkey={2}", mH5Version, mSecureKey, mCustomerKey);
-                return mServerCofig.shareCenterUrl + "?{0}&platform=pc&" + query2;
+                string query = string.Format("&version={0}&securityKey={1}&customizedkey={2}", mH5Version, mSecureKey, mCustomerKey);
+                return mServerCofig.shareCenterUrl + "?{0}&platform=pc&" + query;
             }
             return string.Empty;
         }
