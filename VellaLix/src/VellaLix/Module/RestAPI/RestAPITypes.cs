@@ -167,15 +167,15 @@ namespace VellaLix.Module.RestAPI
                 using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(wql))
                 using (ManagementObjectCollection processors = searcher.Get())
                 {
-                    foreach (ManagementObject desktop in processors)
+                    foreach (ManagementObject processor in processors)
                     {
                         // Value.ToString() throws if WMI returns a null property. The catch below
                         // handles that, so values read before it are kept.
-                        CPU_Name = desktop.Properties["Name"].Value.ToString();
-                        CPU_MaxClockSpeed = int.Parse(desktop.Properties["MaxClockSpeed"].Value.ToString());
-                        CPU_NumberOfCores = int.Parse(desktop.Properties["NumberOfCores"].Value.ToString());
-                        CPU_NumberOfLogicalProcessors = int.Parse(desktop.Properties["NumberOfLogicalProcessors"].Value.ToString());
-                        desktop.Dispose();
+                        CPU_Name = processor.Properties["Name"].Value.ToString();
+                        CPU_MaxClockSpeed = int.Parse(processor.Properties["MaxClockSpeed"].Value.ToString());
+                        CPU_NumberOfCores = int.Parse(processor.Properties["NumberOfCores"].Value.ToString());
+                        CPU_NumberOfLogicalProcessors = int.Parse(processor.Properties["NumberOfLogicalProcessors"].Value.ToString());
+                        processor.Dispose();
                     }
                 }
             }
