@@ -117,7 +117,7 @@ namespace VellaLix.Module.WebSocket
 
         private RestAPI.RestAPI mRestAPI;
 
-        public AccessMgr(RestAPI.RestAPI restAPI, LogUploader mLogMgr, 
+        public AccessMgr(RestAPI.RestAPI restAPI, LogUploader logMgr, 
             IDatabaseMgr dbMgr, IAccessMgrCallbacks callbacks, WinDeviceType devType)
         {
             mCallbacks = callbacks;
@@ -129,7 +129,7 @@ namespace VellaLix.Module.WebSocket
             mDevType = devType;
             mRestAPI = restAPI;
 
-            mNotificationMgr = new NotificationMgr(restAPI, callbacks, mLogMgr, mDbMgr);
+            mNotificationMgr = new NotificationMgr(restAPI, callbacks, logMgr, mDbMgr);
 
             mStopWatch = Stopwatch.StartNew();
             mHandler = new Handler("AccessMgrThread");
@@ -663,9 +663,7 @@ namespace VellaLix.Module.WebSocket
                 return;
             }
 
-            int index = -1;
-            index = s.IndexOf("crypto");
-            if (index < 0)
+            if (s.IndexOf("crypto") < 0)
             {
                 logger.Info(string.Format("send message component={0}, content={1}", component, s));
             }
@@ -699,14 +697,12 @@ namespace VellaLix.Module.WebSocket
         {
             // Assumes at least two bytes; a shorter frame throws IndexOutOfRangeException, which
             // the catch below does not handle.
-            int component = (int)(data[0] & 0xFF);
+            int component = data[0] & 0xFF;
             int ext = data[1] & 0xFF;
             if (ext == NO_EXT) {
                 try{
                     string s = Encoding.UTF8.GetString(data, 2, data.Length - 2);
-                    int index = -1;
-                    index = s.IndexOf("crypto");
-                    if (index < 0)
+                    if (s.IndexOf("crypto") < 0)
                     {
                         logger.Info(string.Format("receive message component={0}, content={1}", component, s));
                     }
@@ -817,15 +813,13 @@ namespace VellaLix.Module.WebSocket
             byte[] data = args.Data;
 
             // Same two-byte framing as wsSendMessage; frames shorter than two bytes throw here.
-            int component = (int)(data[0] & 0xFF);
+            int component = data[0] & 0xFF;
             int ext = data[1] & 0xFF;
             if (ext == NO_EXT)
             {
                 try{
                     string s = Encoding.UTF8.GetString(data, 2, data.Length - 2);
-                    int index = -1;
-                    index = s.IndexOf("crypto");
-                    if (index < 0)
+                    if (s.IndexOf("crypto") < 0)
                     {
                         logger.Info(string.Format("receive message component={0}, content={1}", component, s));
                     }
