@@ -188,11 +188,11 @@ namespace VellaLix.Module.WebSocket
                     //enumerate elements in collection
                     foreach (System.Management.ManagementObject dev in devList)
                     {
-                        Dictionary<string, string> d = new Dictionary<string, string>();
-                        d["GUID"] = dev["GUID"] as string;
-                        d["Description"] = dev["Description"] as string;
+                        Dictionary<string, string> adapterInfo = new Dictionary<string, string>();
+                        adapterInfo["GUID"] = dev["GUID"] as string;
+                        adapterInfo["Description"] = dev["Description"] as string;
 
-                        mPhysicalAdapters.Add(d);
+                        mPhysicalAdapters.Add(adapterInfo);
                         dev.Dispose();
                     }
                 }
@@ -208,11 +208,11 @@ namespace VellaLix.Module.WebSocket
             if (mPhysicalAdapters == null)
                 return false;
 
-            foreach (Dictionary<string, string> d in mPhysicalAdapters)
+            foreach (Dictionary<string, string> adapter in mPhysicalAdapters)
             {
                 // The WMI GUID is compared with NetworkInterface.Id. Both use the braced adapter
                 // GUID form on Windows.
-                if (d["GUID"] == id)
+                if (adapter["GUID"] == id)
                     return true;
             }
 

@@ -911,10 +911,10 @@ namespace VellaLix.Module.WebSocket
                 {
                     foreach (var adapter in adapters)
                     {
-                        Dictionary<string, string> pair = new Dictionary<string, string>();
-                        pair["GUID"] = adapter["GUID"] as string;
-                        pair["Description"] = adapter["Description"] as string;
-                        mPhysicalAdapters.Add(pair);
+                        Dictionary<string, string> adapterInfo = new Dictionary<string, string>();
+                        adapterInfo["GUID"] = adapter["GUID"] as string;
+                        adapterInfo["Description"] = adapter["Description"] as string;
+                        mPhysicalAdapters.Add(adapterInfo);
                         adapter.Dispose();
                     }
                 }
