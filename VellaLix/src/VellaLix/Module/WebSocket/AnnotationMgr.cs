@@ -159,9 +159,9 @@ namespace VellaLix.Module.WebSocket
                 {
                     foreach (List<DrawLineResponseData> lineParts in mCachedLineDict.Values)
                     {
-                        foreach (DrawLineResponseData p in lineParts)
+                        foreach (DrawLineResponseData part in lineParts)
                         {
-                            mCallbacks.onAnnotationLineDrawed(p);
+                            mCallbacks.onAnnotationLineDrawed(part);
                         }
                     }
                 }
@@ -182,8 +182,7 @@ namespace VellaLix.Module.WebSocket
                 {
                     if (info.annotationState == AnnotationStateManaged.CONTENT_START)
                     {
-                        String url = info.url;
-                        String annotationURL = string.Format("{0}&uid={1}", url, GetCurrentUid());
+                        String annotationURL = string.Format("{0}&uid={1}", info.url, GetCurrentUid());
                         // Already connected to the same annotation URL, ignoring case, so the
                         // request is dropped instead of reconnecting.
                         if ((mUri != null) && (mUri.AbsoluteUri.Equals(annotationURL, StringComparison.InvariantCultureIgnoreCase)))
@@ -524,8 +523,7 @@ namespace VellaLix.Module.WebSocket
             // delay.
             scheduleReconnection(false);
 
-            WSConnectionStatus Status = new WSConnectionStatus(false, code, string.Empty);
-            mCallbacks.onAnnotationServerConnChanged(Status);
+            mCallbacks.onAnnotationServerConnChanged(new WSConnectionStatus(false, code, string.Empty));
         }
 
         private void onWebSocketOpened(object sender, EventArgs args)
@@ -603,9 +601,7 @@ namespace VellaLix.Module.WebSocket
         private void onWebSocketError(object sender, ErrorEventArgs args)
         {
 
-            Exception theExp = args.Exception;
-
-            logger.Error("onWebSocketError with exception ", theExp);
+            logger.Error("onWebSocketError with exception ", args.Exception);
 
             mHandler.postAction(() =>
             {
@@ -719,9 +715,9 @@ namespace VellaLix.Module.WebSocket
                             combineLineData.seq = partsOfLine[0].seq;
                             combineLineData.c = partsOfLine[0].c;
                             List<WhiteboardPoint> combindpoints = new List<WhiteboardPoint>();
-                            foreach (DrawLineResponseData p in partsOfLine)
+                            foreach (DrawLineResponseData part in partsOfLine)
                             {
-                                combindpoints.AddRange(p.p);
+                                combindpoints.AddRange(part.p);
                             }
 
                             combineLineData.p = combindpoints.ToArray();
@@ -822,11 +818,10 @@ namespace VellaLix.Module.WebSocket
 
                 // Retry 1 waits 5 s, retry 2 waits 10 s, and retry 3 onward waits 20 s; connectNow
                 // gives 1 s.
-                long delayInSec = this.getTimeOfDelay(this.mRetryCount);
-                logger.Info("delay " + delayInSec + "s to retry connect websocket");
+                long delay = this.getTimeOfDelay(this.mRetryCount);
+                logger.Info("delay " + delay + "s to retry connect websocket");
 
-                // The delay is in milliseconds despite the variable name.
-                this.mHandler.postActionDelay(this.mReconnectionAction, delayInSec);
+                this.mHandler.postActionDelay(this.mReconnectionAction, delay);
             }
 
         }
