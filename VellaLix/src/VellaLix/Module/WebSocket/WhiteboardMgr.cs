@@ -540,8 +540,7 @@ namespace VellaLix.Module.WebSocket
         //Thread id is :WSCommunication 
         private void onWebSocketError(object sender, SuperSocket.ClientEngine.ErrorEventArgs args)
         {
-            Exception e = args.Exception;
-            logger.Error("onWebSocketError with exception ", e);
+            logger.Error("onWebSocketError with exception ", args.Exception);
             mHandler.postAction(delegate
             {
                 handleWSDisconnected(WSError.E_UNKOWN, "Websocket exception");
@@ -555,10 +554,8 @@ namespace VellaLix.Module.WebSocket
                 logger.Info("onWebSocketMessageReceived: " + args.Message);
                 if (!string.IsNullOrEmpty(args.Message))
                 {
-                    var whiteboardJsonStr = args.Message;
-
                     //get command type
-                    var commandType = WhiteboardJsonDataHelper.ParseCommandType(whiteboardJsonStr);
+                    var commandType = WhiteboardJsonDataHelper.ParseCommandType(args.Message);
                     // GET_EXISTING_LINES itself has no reply handler; existing lines come back as
                     // DRAW_LINE messages and are gathered by the cache.
                     switch (commandType)
@@ -812,8 +809,7 @@ namespace VellaLix.Module.WebSocket
 
                 bool isPhysical = isPhysicalAdapter(netInterface.Id);
 
-                var uniCastAddrArray = netInterface.GetIPProperties().UnicastAddresses;
-                foreach (var addr in uniCastAddrArray)
+                foreach (var addr in netInterface.GetIPProperties().UnicastAddresses)
                 {
                     if (addr.Address.AddressFamily == AddressFamily.InterNetwork)
                     { // is ipv4
@@ -823,8 +819,7 @@ namespace VellaLix.Module.WebSocket
                         {
                             available = true;
                         }
-                        var addrS = addr.Address.ToString();
-                        if (addrS == mLocalAddress)
+                        if (addr.Address.ToString() == mLocalAddress)
                         {
                             needReconnect = false;
                         }
