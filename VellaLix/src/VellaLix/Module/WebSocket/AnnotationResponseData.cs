@@ -29,8 +29,7 @@ namespace VellaLix.Module.WebSocket
                 {
                     if (i == 0 && color != "")
                     {
-                        WhiteboardPoint newP = new WhiteboardPoint((int)pointList[i].X, (int)pointList[i].Y, color, width);
-                        wbPoints.Add(newP);
+                        wbPoints.Add(new WhiteboardPoint((int)pointList[i].X, (int)pointList[i].Y, color, width));
                     }
                     else
                     {
@@ -56,9 +55,9 @@ namespace VellaLix.Module.WebSocket
             string jsonStr = string.Format("{{\"type\":{0},\"p\":[", type);
             if (p != null)
             {
-                foreach (WhiteboardPoint np in p)
+                foreach (WhiteboardPoint point in p)
                 {
-                    jsonStr += np.ToJsonString();
+                    jsonStr += point.ToJsonString();
                     jsonStr += ",";
                 }
                 jsonStr = jsonStr.TrimEnd(',');
@@ -97,14 +96,14 @@ namespace VellaLix.Module.WebSocket
             definedWidth = 0;
             if (p != null)
             {
-                foreach (WhiteboardPoint data in p)
+                foreach (WhiteboardPoint point in p)
                 {
                     // The first point with a color and a positive width defines the style; an end
                     // marker with width 0 is skipped.
-                    if (data.c != null && data.w != null && data.w > 0)
+                    if (point.c != null && point.w != null && point.w > 0)
                     {
-                        definedColor = data.c;
-                        definedWidth = (int)data.w;
+                        definedColor = point.c;
+                        definedWidth = (int)point.w;
                         isDefined = true;
                         break;
                     }

@@ -167,10 +167,10 @@ namespace VellaLix.Module.WebSocket
             object obj = JsonUtil.toObject(jsonStr, typeof(CommandTypeMetaData));
             if (obj != null)
             {
-                CommandTypeMetaData tmp = obj as CommandTypeMetaData;
-                if (tmp != null && Enum.IsDefined(typeof(WhiteboardCommandType), tmp.type))
+                CommandTypeMetaData metaData = obj as CommandTypeMetaData;
+                if (metaData != null && Enum.IsDefined(typeof(WhiteboardCommandType), metaData.type))
                 {
-                    type = (WhiteboardCommandType)Enum.ToObject(typeof(WhiteboardCommandType), tmp.type);
+                    type = (WhiteboardCommandType)Enum.ToObject(typeof(WhiteboardCommandType), metaData.type);
                 }
             }
 
