@@ -173,10 +173,10 @@ namespace NemoClient
         private string mContentOnlyConnectNum = String.Empty;
         private string mMediaSharingFile = String.Empty;
         private string mMediaSharingPath = String.Empty;
-        private string mLiveConfNo = String.Empty;
+        private string mLiveInfoQuery = String.Empty;
         private string mHostLiveQuery = String.Empty;
-        private string mLiveId = String.Empty;
         private string mLiveNumber = String.Empty;
+        private string mNemoLiveId = String.Empty;
         private string mShareCenterUrl = String.Empty;
         private string mMeetingRoomDisplayName = String.Empty;
         private string mMeetingRoomNumber = String.Empty;
@@ -474,8 +474,8 @@ namespace NemoClient
 
         public String LiveInfoQuery
         {
-            get { return mLiveConfNo; }
-            set { if (value == null) { value = String.Empty; } mLiveConfNo = value; }
+            get { return mLiveInfoQuery; }
+            set { if (value == null) { value = String.Empty; } mLiveInfoQuery = value; }
         }
 
         public String HostLiveQuery
@@ -486,14 +486,14 @@ namespace NemoClient
 
         public String NemoLiveId
         {
-            get { return mLiveNumber; }
-            set { if (value == null) { value = String.Empty; } mLiveNumber = value; }
+            get { return mNemoLiveId; }
+            set { if (value == null) { value = String.Empty; } mNemoLiveId = value; }
         }
 
         public String LiveNumber
         {
-            get { return mLiveId; }
-            set { if (value == null) { value = String.Empty; } mLiveId = value; }
+            get { return mLiveNumber; }
+            set { if (value == null) { value = String.Empty; } mLiveNumber = value; }
         }
 
         public String ShareCenterUrl
