@@ -2382,7 +2382,7 @@ namespace NemoClient
 
             AcceptCallInfo acceptInfo = new AcceptCallInfo();
             acceptInfo.call_index = callSession.mCallIndex;
-            acceptInfo.call_mode = 0;
+            acceptInfo.call_mode = (int)CallModeManaged.CALL_MODE_NEMO;
             acceptInfo.callee_uri = callSession.mCallInfoManaged.remoteURI;
             acceptInfo.replace = replace;
             NemoServiceFactory.getNemoService().acceptCall(acceptInfo);
@@ -4471,7 +4471,7 @@ namespace NemoClient
                     {
                         if (Win32.IsIconic(ShareAppSelectedItem.HAppMainWnd))
                         {
-                            Win32.ShowWindow(ShareAppSelectedItem.HAppMainWnd, 9);
+                            Win32.ShowWindow(ShareAppSelectedItem.HAppMainWnd, Win32.SW_RESTORE);
                         }
                         Win32.BringWindowToTop(ShareAppSelectedItem.HAppMainWnd);
                         NemoServiceFactory.getNemoService().SelectAppWindowToShare(ShareAppSelectedItem.HAppMainWnd);
