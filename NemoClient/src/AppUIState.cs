@@ -253,9 +253,7 @@ namespace NemoClient
             // turns on password enhancement mode each time this is read.
             get
             {             
-                Assembly mAssembly = Assembly.GetExecutingAssembly();
-               
-                string mAppName = mAssembly.ManifestModule.Name;
+                string mAppName = Assembly.GetExecutingAssembly().ManifestModule.Name;
                 if (RENREDEX.Equals(mAppName))
                 {
                     PasswordEnhancementMode = true;
@@ -1660,8 +1658,7 @@ namespace NemoClient
             MenuItem exit = new MenuItem((String)Application.Current.FindResource("NotifyIconExitTxt"));
             exit.Click += new EventHandler(NotifyIconClose);
 
-            MenuItem[] childen = new MenuItem[] { openshow, exit };
-            mNotifyIcon.ContextMenu = new System.Windows.Forms.ContextMenu(childen);
+            mNotifyIcon.ContextMenu = new System.Windows.Forms.ContextMenu(new MenuItem[] { openshow, exit });
 
             // Left double-click on the tray icon works like the Open menu item.
             mNotifyIcon.MouseDoubleClick += (object o, System.Windows.Forms.MouseEventArgs e) =>
@@ -1863,8 +1860,7 @@ namespace NemoClient
                         
                         SchemeCallHasPwd = true;                        
                         UTF8Encoding encoding = new UTF8Encoding(false);
-                        Byte[] b = Convert.FromBase64String(pwd);
-                        SchemeCallPwd = encoding.GetString(b);
+                        SchemeCallPwd = encoding.GetString(Convert.FromBase64String(pwd));
 
                     }
                                        
@@ -3150,8 +3146,7 @@ namespace NemoClient
                 // The delta from the server shifts the stored expiry by the gap between server and
                 // local clock. The profile is reassigned through the property so that
                 // PasswordExpiredDays is recomputed.
-                UserProfile userProfile = new UserProfile();
-                userProfile = AppUIState.getIntance().mUserProfile;
+                UserProfile userProfile = AppUIState.getIntance().mUserProfile;
                 userProfile.passwordExpireTime += deltaTime;
                 UserProfile = userProfile;
 
@@ -4239,8 +4234,7 @@ namespace NemoClient
                 {
                     if (LogType.LOG_TYPE_AE_DUMPER == type)
                     {
-                        NemoClient.Controls.PopupUpload uc = AppUIState.getIntance().PopUploadUC;
-                        uc.setFinished();
+                        AppUIState.getIntance().PopUploadUC.setFinished();
                     }
                 }));
             }
@@ -4254,8 +4248,7 @@ namespace NemoClient
             {
                 if (LogType.LOG_TYPE_AE_DUMPER == type)
                 {
-                    NemoClient.Controls.PopupUpload uc = AppUIState.getIntance().PopUploadUC;
-                    uc.setProgress(progress);
+                    AppUIState.getIntance().PopUploadUC.setProgress(progress);
                 }
             }));
         }
@@ -4857,13 +4850,9 @@ namespace NemoClient
         private String GetGateway()
         {
             String gw = "";
-            System.Net.NetworkInformation.NetworkInterface[] NetCard = System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces();
-
-            foreach (System.Net.NetworkInformation.NetworkInterface card in NetCard)
+            foreach (System.Net.NetworkInformation.NetworkInterface card in System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces())
             {
-                System.Net.NetworkInformation.IPInterfaceProperties iPInterfaceProperties = card.GetIPProperties();
-                System.Net.NetworkInformation.GatewayIPAddressInformationCollection gateway = iPInterfaceProperties.GatewayAddresses;
-                foreach (System.Net.NetworkInformation.GatewayIPAddressInformation gateWayAddr in gateway)
+                foreach (System.Net.NetworkInformation.GatewayIPAddressInformation gateWayAddr in card.GetIPProperties().GatewayAddresses)
                 {
                     if (IsPingIP(gateWayAddr.Address.ToString()))
                     {
@@ -5013,8 +5002,7 @@ namespace NemoClient
         {
             mAppDispatcher.BeginInvoke(new Action(() =>
             {
-                BitmapImage image = decodeImage(localFileName);
-                setUserPortrait(image);
+                setUserPortrait(decodeImage(localFileName));
             }));
         }
 
