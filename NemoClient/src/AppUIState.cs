@@ -48,7 +48,7 @@ namespace NemoClient
 
 
         //--sdk
-        private WinXYSDK.WinNetTool mNNT = null;
+        private WinXYSDK.WinNetTool mNetTool = null;
 
         //托盘
         private WinForms.NotifyIcon mNotifyIcon = null;
@@ -958,9 +958,9 @@ namespace NemoClient
             }
         }
 
-        public void SetContentWindowsLocation(Rectangle mRect)
+        public void SetContentWindowsLocation(Rectangle rect)
         {
-            CaptureContentWindow.SetLocation(mRect);
+            CaptureContentWindow.SetLocation(rect);
         }
 
         public void OpenContentRecvWindow(bool isHideToolBar = false)
@@ -1628,7 +1628,7 @@ namespace NemoClient
             LoginWindow.InitLoginWindow();
 
             // The net tool calls back into this object.
-            mNNT = new WinXYSDK.WinNetTool(this);
+            mNetTool = new WinXYSDK.WinNetTool(this);
 
             ConfigHandle.DeleteAecDebugConfigFile();
             ConfigHandle.CheckCommonDebugConfigFile();
@@ -1757,7 +1757,7 @@ namespace NemoClient
         /// Parsing and the whole handling run on the UI thread at Render priority. A failed parse
         /// is logged and ends the handling.
         /// </summary>
-        public void SchemeCall(String url, bool isPub = true, bool isAnono = false)
+        public void SchemeCall(String url, bool isPub = true, bool isAnonymous = false)
         {
             String baseUrl;
             RunOnUIThread(delegate ()
@@ -1773,7 +1773,7 @@ namespace NemoClient
                 }
 
                 Uri uri = new Uri(url);
-                String num = "";
+                String rawNumber = "";
                 String pwd = "";
                 String displayName = "";
                 String accessServer = "";
@@ -1783,7 +1783,7 @@ namespace NemoClient
 
                 if (!String.IsNullOrEmpty(nvc.Get("number")))
                 {
-                    num = nvc.Get("number");
+                    rawNumber = nvc.Get("number");
                 }
                 if (!String.IsNullOrEmpty(nvc.Get("topic")))
                 {
@@ -1839,10 +1839,10 @@ namespace NemoClient
                 String autoAudioMute = StringHandle.AnalysisCommon(uri.Query, "autoMute=");
                 String closeCamera = StringHandle.AnalysisCommon(uri.Query, "closeCamera=");              
                 
-                if (!String.IsNullOrEmpty(num))
+                if (!String.IsNullOrEmpty(rawNumber))
                 {
                     // The number is URL-encoded as GB2312 before the lookup.
-                    String number = HttpUtility.UrlEncode(num, System.Text.Encoding.GetEncoding("GB2312"));
+                    String number = HttpUtility.UrlEncode(rawNumber, System.Text.Encoding.GetEncoding("GB2312"));
 
                     DataManager.GetInstance().callNumber = number;
                     DataManager.GetInstance().InCallVideoMute = closeCamera.Equals("true") ? true : false;
@@ -1867,7 +1867,7 @@ namespace NemoClient
                     // An anonymous link does not dial here. It stores the code and display name
                     // for the login view, and the call is placed after the anonymous login
                     // connects.
-                    if (isAnono)
+                    if (isAnonymous)
                     {
                         getIntance().mQuitWhenCallFinish = mQuitWhenCallFinish;
                         DataManager.GetInstance().InCallMicMute = bMuteMic;
@@ -2120,9 +2120,9 @@ namespace NemoClient
         /// <summary>
         /// Stores the screen chosen for sharing.
         /// </summary>
-        public void setContentSharingScreen(String sc)
+        public void setContentSharingScreen(String screen)
         {
-            mSharingScreen = sc;
+            mSharingScreen = screen;
         }
 
         private String latestVersionUrl = String.Empty;
@@ -3750,7 +3750,7 @@ namespace NemoClient
                         {
                             StopPlayRing();
 
-                            String info = callInfo.disconnectReason;
+                            String disconnectReason = callInfo.disconnectReason;
                             
                             
 
@@ -3779,10 +3779,10 @@ namespace NemoClient
                             // The view models decide whether the disconnect needs the window
                             // closed; reset returns true when it does. The call window hid the
                             // main window, so the clean-up brings it (or login) back.
-                            if (mCallSessionWindow != null && ViewModelLocator.Instance.CallSessionVM.reset(info))
+                            if (mCallSessionWindow != null && ViewModelLocator.Instance.CallSessionVM.reset(disconnectReason))
                                     onCallErrorClean();
                             
-                            if (mContentRecvWindow != null && ((ContentRecvViewModel)mContentRecvWindow.DataContext).reset(info))
+                            if (mContentRecvWindow != null && ((ContentRecvViewModel)mContentRecvWindow.DataContext).reset(disconnectReason))
                                     CloseContentRecvWindow();
                             
                             CloseMeetingManagerWindow();
@@ -4895,7 +4895,7 @@ namespace NemoClient
                 info.downloadPkgSize = 400;
                 info.isAutoDetect = true;
         
-                mNNT.start(info);
+                mNetTool.start(info);
             }
 
         }
@@ -4903,7 +4903,7 @@ namespace NemoClient
         public void NetTestStop()
         {
             log.Info("net test NetTestStop");
-            mNNT.stop();
+            mNetTool.stop();
                
         }
         public void oBwTestResult(BwTestResultManaged result)
