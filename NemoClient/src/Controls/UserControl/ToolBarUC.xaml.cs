@@ -33,12 +33,12 @@ namespace NemoClient.Controls.UserControl
 			}
 		}
 
-		private void btn_Click(object sender, RoutedEventArgs e)
+		private void StopSharing_Click(object sender, RoutedEventArgs e)
 		{
 			AppUIState.getIntance().CloseContentSendWindow();
 		}
 
-		private void Button_Click(object sender, RoutedEventArgs e)
+		private void DialPadButton_Click(object sender, RoutedEventArgs e)
 		{
 			// The popup is closed before the window opens. The call session view model is switched
 			// off here, and nothing in this control switches it back on.
@@ -47,7 +47,7 @@ namespace NemoClient.Controls.UserControl
 			AppUIState.getIntance().OpenDTMFBoardWindow();
 		}
 
-		private void Button_Click_1(object sender, RoutedEventArgs e)
+		private void SettingsButton_Click(object sender, RoutedEventArgs e)
 		{
 			this.pop_more.IsOpen = false;
 			ViewModelLocator.Instance.CallSessionVM.IsEnabled = false;
@@ -134,13 +134,13 @@ namespace NemoClient.Controls.UserControl
 			Grid.SetColumn(this.StopRecordForbiddenBtn, 4);
 		}
 
-		public void DisplayAnotation(bool b)
+		public void DisplayAnotation(bool isVisible)
 		{
 			// Tag "1" marks the content-only layout, where the annotation button sits in column 2
 			// instead of 1. Tag must be set, because a null Tag throws here.
 			if (this.Tag.Equals("1"))
 			{
-				if (b)
+				if (isVisible)
 				{
 					this.c2.Width = new GridLength(1, GridUnitType.Star);
 				}
@@ -151,7 +151,7 @@ namespace NemoClient.Controls.UserControl
 			}
 			else
 			{
-				if (b)
+				if (isVisible)
 				{
 					this.c1.Width = new GridLength(1, GridUnitType.Star);
 				}
