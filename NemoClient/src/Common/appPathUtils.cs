@@ -22,9 +22,8 @@ namespace NemoClient.Common
             String userAppDataPath = String.Empty;
 
             Assembly currentEntryAssembly = Assembly.GetEntryAssembly();
-            Type type = typeof(AssemblyCompanyAttribute);
             object[] attributes;
-            attributes = currentEntryAssembly.GetCustomAttributes(type, false);
+            attributes = currentEntryAssembly.GetCustomAttributes(typeof(AssemblyCompanyAttribute), false);
 
             // The entry assembly must carry an AssemblyCompanyAttribute, or this index throws.
             AssemblyCompanyAttribute attribute = (AssemblyCompanyAttribute)attributes[0];          
