@@ -1526,7 +1526,7 @@ namespace NemoClient
             }
         }
 
-        public bool CameraMuteStatus()
+        public bool IsCameraOn()
         {
             if (mCallSessionWindow != null)
                 return mCallSessionWindow.GetCameraStatus();
@@ -4320,9 +4320,9 @@ namespace NemoClient
                 mChooseDevParamManaged.vidCapOrdinal = VideoCaptureOrdinalManaged.CAPTURE_MAIN;
                 NemoServiceFactory.getNemoService().ChooseMediaDev(mChooseDevParamManaged);
 
-                // If the camera was muted, switching to the chosen camera also unmutes video and
+                // If the camera was on, switching to the chosen camera also unmutes video and
                 // starts capture.
-                if (AppUIState.getIntance().CameraMuteStatus())
+                if (AppUIState.getIntance().IsCameraOn())
                 {
                     if (DataManager.GetInstance().ActiveCallSession != null)
                     {
