@@ -48,7 +48,7 @@ namespace NemoClient
 
 
         //--sdk
-        private WinXYSDK.WinNetTool mNNT = null;
+        private WinXYSDK.WinNetTool mNetTool = null;
 
         //托盘
         private WinForms.NotifyIcon mNotifyIcon = null;
@@ -173,10 +173,10 @@ namespace NemoClient
         private string mContentOnlyConnectNum = String.Empty;
         private string mMediaSharingFile = String.Empty;
         private string mMediaSharingPath = String.Empty;
-        private string mLiveConfNo = String.Empty;
+        private string mLiveInfoQuery = String.Empty;
         private string mHostLiveQuery = String.Empty;
-        private string mLiveId = String.Empty;
         private string mLiveNumber = String.Empty;
+        private string mNemoLiveId = String.Empty;
         private string mShareCenterUrl = String.Empty;
         private string mMeetingRoomDisplayName = String.Empty;
         private string mMeetingRoomNumber = String.Empty;
@@ -253,9 +253,7 @@ namespace NemoClient
             // turns on password enhancement mode each time this is read.
             get
             {             
-                Assembly mAssembly = Assembly.GetExecutingAssembly();
-               
-                string mAppName = mAssembly.ManifestModule.Name;
+                string mAppName = Assembly.GetExecutingAssembly().ManifestModule.Name;
                 if (RENREDEX.Equals(mAppName))
                 {
                     PasswordEnhancementMode = true;
@@ -474,8 +472,8 @@ namespace NemoClient
 
         public String LiveInfoQuery
         {
-            get { return mLiveConfNo; }
-            set { if (value == null) { value = String.Empty; } mLiveConfNo = value; }
+            get { return mLiveInfoQuery; }
+            set { if (value == null) { value = String.Empty; } mLiveInfoQuery = value; }
         }
 
         public String HostLiveQuery
@@ -486,14 +484,14 @@ namespace NemoClient
 
         public String NemoLiveId
         {
-            get { return mLiveNumber; }
-            set { if (value == null) { value = String.Empty; } mLiveNumber = value; }
+            get { return mNemoLiveId; }
+            set { if (value == null) { value = String.Empty; } mNemoLiveId = value; }
         }
 
         public String LiveNumber
         {
-            get { return mLiveId; }
-            set { if (value == null) { value = String.Empty; } mLiveId = value; }
+            get { return mLiveNumber; }
+            set { if (value == null) { value = String.Empty; } mLiveNumber = value; }
         }
 
         public String ShareCenterUrl
@@ -960,9 +958,9 @@ namespace NemoClient
             }
         }
 
-        public void SetContentWindowsLocation(Rectangle mRect)
+        public void SetContentWindowsLocation(Rectangle rect)
         {
-            CaptureContentWindow.SetLocation(mRect);
+            CaptureContentWindow.SetLocation(rect);
         }
 
         public void OpenContentRecvWindow(bool isHideToolBar = false)
@@ -1528,7 +1526,7 @@ namespace NemoClient
             }
         }
 
-        public bool CameraMuteStatus()
+        public bool IsCameraOn()
         {
             if (mCallSessionWindow != null)
                 return mCallSessionWindow.GetCameraStatus();
@@ -1630,7 +1628,7 @@ namespace NemoClient
             LoginWindow.InitLoginWindow();
 
             // The net tool calls back into this object.
-            mNNT = new WinXYSDK.WinNetTool(this);
+            mNetTool = new WinXYSDK.WinNetTool(this);
 
             ConfigHandle.DeleteAecDebugConfigFile();
             ConfigHandle.CheckCommonDebugConfigFile();
@@ -1660,8 +1658,7 @@ namespace NemoClient
             MenuItem exit = new MenuItem((String)Application.Current.FindResource("NotifyIconExitTxt"));
             exit.Click += new EventHandler(NotifyIconClose);
 
-            MenuItem[] childen = new MenuItem[] { openshow, exit };
-            mNotifyIcon.ContextMenu = new System.Windows.Forms.ContextMenu(childen);
+            mNotifyIcon.ContextMenu = new System.Windows.Forms.ContextMenu(new MenuItem[] { openshow, exit });
 
             // Left double-click on the tray icon works like the Open menu item.
             mNotifyIcon.MouseDoubleClick += (object o, System.Windows.Forms.MouseEventArgs e) =>
@@ -1760,7 +1757,7 @@ namespace NemoClient
         /// Parsing and the whole handling run on the UI thread at Render priority. A failed parse
         /// is logged and ends the handling.
         /// </summary>
-        public void SchemeCall(String url, bool isPub = true, bool isAnono = false)
+        public void SchemeCall(String url, bool isPub = true, bool isAnonymous = false)
         {
             String baseUrl;
             RunOnUIThread(delegate ()
@@ -1776,7 +1773,7 @@ namespace NemoClient
                 }
 
                 Uri uri = new Uri(url);
-                String num = "";
+                String rawNumber = "";
                 String pwd = "";
                 String displayName = "";
                 String accessServer = "";
@@ -1786,7 +1783,7 @@ namespace NemoClient
 
                 if (!String.IsNullOrEmpty(nvc.Get("number")))
                 {
-                    num = nvc.Get("number");
+                    rawNumber = nvc.Get("number");
                 }
                 if (!String.IsNullOrEmpty(nvc.Get("topic")))
                 {
@@ -1842,10 +1839,10 @@ namespace NemoClient
                 String autoAudioMute = StringHandle.AnalysisCommon(uri.Query, "autoMute=");
                 String closeCamera = StringHandle.AnalysisCommon(uri.Query, "closeCamera=");              
                 
-                if (!String.IsNullOrEmpty(num))
+                if (!String.IsNullOrEmpty(rawNumber))
                 {
                     // The number is URL-encoded as GB2312 before the lookup.
-                    String number = HttpUtility.UrlEncode(num, System.Text.Encoding.GetEncoding("GB2312"));
+                    String number = HttpUtility.UrlEncode(rawNumber, System.Text.Encoding.GetEncoding("GB2312"));
 
                     DataManager.GetInstance().callNumber = number;
                     DataManager.GetInstance().InCallVideoMute = closeCamera.Equals("true") ? true : false;
@@ -1863,15 +1860,14 @@ namespace NemoClient
                         
                         SchemeCallHasPwd = true;                        
                         UTF8Encoding encoding = new UTF8Encoding(false);
-                        Byte[] b = Convert.FromBase64String(pwd);
-                        SchemeCallPwd = encoding.GetString(b);
+                        SchemeCallPwd = encoding.GetString(Convert.FromBase64String(pwd));
 
                     }
                                        
                     // An anonymous link does not dial here. It stores the code and display name
                     // for the login view, and the call is placed after the anonymous login
                     // connects.
-                    if (isAnono)
+                    if (isAnonymous)
                     {
                         getIntance().mQuitWhenCallFinish = mQuitWhenCallFinish;
                         DataManager.GetInstance().InCallMicMute = bMuteMic;
@@ -2124,9 +2120,9 @@ namespace NemoClient
         /// <summary>
         /// Stores the screen chosen for sharing.
         /// </summary>
-        public void setContentSharingScreen(String sc)
+        public void setContentSharingScreen(String screen)
         {
-            mSharingScreen = sc;
+            mSharingScreen = screen;
         }
 
         private String latestVersionUrl = String.Empty;
@@ -2382,7 +2378,7 @@ namespace NemoClient
 
             AcceptCallInfo acceptInfo = new AcceptCallInfo();
             acceptInfo.call_index = callSession.mCallIndex;
-            acceptInfo.call_mode = 0;
+            acceptInfo.call_mode = (int)CallModeManaged.CALL_MODE_NEMO;
             acceptInfo.callee_uri = callSession.mCallInfoManaged.remoteURI;
             acceptInfo.replace = replace;
             NemoServiceFactory.getNemoService().acceptCall(acceptInfo);
@@ -3150,8 +3146,7 @@ namespace NemoClient
                 // The delta from the server shifts the stored expiry by the gap between server and
                 // local clock. The profile is reassigned through the property so that
                 // PasswordExpiredDays is recomputed.
-                UserProfile userProfile = new UserProfile();
-                userProfile = AppUIState.getIntance().mUserProfile;
+                UserProfile userProfile = AppUIState.getIntance().mUserProfile;
                 userProfile.passwordExpireTime += deltaTime;
                 UserProfile = userProfile;
 
@@ -3755,7 +3750,7 @@ namespace NemoClient
                         {
                             StopPlayRing();
 
-                            String info = callInfo.disconnectReason;
+                            String disconnectReason = callInfo.disconnectReason;
                             
                             
 
@@ -3784,10 +3779,10 @@ namespace NemoClient
                             // The view models decide whether the disconnect needs the window
                             // closed; reset returns true when it does. The call window hid the
                             // main window, so the clean-up brings it (or login) back.
-                            if (mCallSessionWindow != null && ViewModelLocator.Instance.CallSessionVM.reset(info))
+                            if (mCallSessionWindow != null && ViewModelLocator.Instance.CallSessionVM.reset(disconnectReason))
                                     onCallErrorClean();
                             
-                            if (mContentRecvWindow != null && ((ContentRecvViewModel)mContentRecvWindow.DataContext).reset(info))
+                            if (mContentRecvWindow != null && ((ContentRecvViewModel)mContentRecvWindow.DataContext).reset(disconnectReason))
                                     CloseContentRecvWindow();
                             
                             CloseMeetingManagerWindow();
@@ -4239,8 +4234,7 @@ namespace NemoClient
                 {
                     if (LogType.LOG_TYPE_AE_DUMPER == type)
                     {
-                        NemoClient.Controls.PopupUpload uc = AppUIState.getIntance().PopUploadUC;
-                        uc.setFinished();
+                        AppUIState.getIntance().PopUploadUC.setFinished();
                     }
                 }));
             }
@@ -4254,8 +4248,7 @@ namespace NemoClient
             {
                 if (LogType.LOG_TYPE_AE_DUMPER == type)
                 {
-                    NemoClient.Controls.PopupUpload uc = AppUIState.getIntance().PopUploadUC;
-                    uc.setProgress(progress);
+                    AppUIState.getIntance().PopUploadUC.setProgress(progress);
                 }
             }));
         }
@@ -4327,9 +4320,9 @@ namespace NemoClient
                 mChooseDevParamManaged.vidCapOrdinal = VideoCaptureOrdinalManaged.CAPTURE_MAIN;
                 NemoServiceFactory.getNemoService().ChooseMediaDev(mChooseDevParamManaged);
 
-                // If the camera was muted, switching to the chosen camera also unmutes video and
+                // If the camera was on, switching to the chosen camera also unmutes video and
                 // starts capture.
-                if (AppUIState.getIntance().CameraMuteStatus())
+                if (AppUIState.getIntance().IsCameraOn())
                 {
                     if (DataManager.GetInstance().ActiveCallSession != null)
                     {
@@ -4471,7 +4464,7 @@ namespace NemoClient
                     {
                         if (Win32.IsIconic(ShareAppSelectedItem.HAppMainWnd))
                         {
-                            Win32.ShowWindow(ShareAppSelectedItem.HAppMainWnd, 9);
+                            Win32.ShowWindow(ShareAppSelectedItem.HAppMainWnd, Win32.SW_RESTORE);
                         }
                         Win32.BringWindowToTop(ShareAppSelectedItem.HAppMainWnd);
                         NemoServiceFactory.getNemoService().SelectAppWindowToShare(ShareAppSelectedItem.HAppMainWnd);
@@ -4857,13 +4850,9 @@ namespace NemoClient
         private String GetGateway()
         {
             String gw = "";
-            System.Net.NetworkInformation.NetworkInterface[] NetCard = System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces();
-
-            foreach (System.Net.NetworkInformation.NetworkInterface card in NetCard)
+            foreach (System.Net.NetworkInformation.NetworkInterface card in System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces())
             {
-                System.Net.NetworkInformation.IPInterfaceProperties iPInterfaceProperties = card.GetIPProperties();
-                System.Net.NetworkInformation.GatewayIPAddressInformationCollection gateway = iPInterfaceProperties.GatewayAddresses;
-                foreach (System.Net.NetworkInformation.GatewayIPAddressInformation gateWayAddr in gateway)
+                foreach (System.Net.NetworkInformation.GatewayIPAddressInformation gateWayAddr in card.GetIPProperties().GatewayAddresses)
                 {
                     if (IsPingIP(gateWayAddr.Address.ToString()))
                     {
@@ -4906,7 +4895,7 @@ namespace NemoClient
                 info.downloadPkgSize = 400;
                 info.isAutoDetect = true;
         
-                mNNT.start(info);
+                mNetTool.start(info);
             }
 
         }
@@ -4914,7 +4903,7 @@ namespace NemoClient
         public void NetTestStop()
         {
             log.Info("net test NetTestStop");
-            mNNT.stop();
+            mNetTool.stop();
                
         }
         public void oBwTestResult(BwTestResultManaged result)
@@ -5013,8 +5002,7 @@ namespace NemoClient
         {
             mAppDispatcher.BeginInvoke(new Action(() =>
             {
-                BitmapImage image = decodeImage(localFileName);
-                setUserPortrait(image);
+                setUserPortrait(decodeImage(localFileName));
             }));
         }
 
