@@ -840,8 +840,8 @@ namespace VellaLix.Module.DataCenter {
                 OleDbConnection connection = new OleDbConnection(connectionString);
                 OleDbCommand command = new OleDbCommand(sql, connection);
                 connection.Open();
-                int c = command.ExecuteNonQuery();
-                if (c <= 0)
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0)
                 {
                     log.Error("update proxy info failure");
                 }
@@ -898,8 +898,8 @@ namespace VellaLix.Module.DataCenter {
                     command = new OleDbCommand(sql, connection);
                     command.Parameters.AddWithValue("@id", id);
                     command.Parameters.AddWithValue("@gourpId", groupId);
-                    int newId = command.ExecuteNonQuery();
-                    if (newId <= 0) {
+                    int rowsAffected = command.ExecuteNonQuery();
+                    if (rowsAffected <= 0) {
                         log.Error("add/update enterprise group contact (" + id + ") failure");
                     }
                 }
@@ -918,8 +918,8 @@ namespace VellaLix.Module.DataCenter {
                     string id = userId + "@" + groupId;
                     string sql = "delete from " + tablename + " where id='" + escapeSql(id) + "'";
                     OleDbCommand command = new OleDbCommand(sql, connection);
-                    int newId = command.ExecuteNonQuery();
-                    if (newId <= 0) {
+                    int rowsAffected = command.ExecuteNonQuery();
+                    if (rowsAffected <= 0) {
                         log.Error("delete enterprise group contact (" + id + ") failure");
                     }
                 }
@@ -936,8 +936,8 @@ namespace VellaLix.Module.DataCenter {
                 OleDbConnection connection = new OleDbConnection(connectionString);
                 OleDbCommand command = new OleDbCommand(sql, connection);
                 connection.Open();
-                int newId = command.ExecuteNonQuery();
-                if (newId <= 0) {
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0) {
                     log.Error("clear AllEntGroupConInfo failure");
                 }
                 connection.Close();
@@ -1066,8 +1066,8 @@ namespace VellaLix.Module.DataCenter {
                     command.Parameters.AddWithValue("@number", contact.number);
                     command.Parameters.AddWithValue("@url", contact.url);
                     command.Parameters.AddWithValue("@deviceType", contact.deviceType);
-                    int newId = command.ExecuteNonQuery();
-                    if (newId <= 0) {
+                    int rowsAffected = command.ExecuteNonQuery();
+                    if (rowsAffected <= 0) {
                         log.Error("add/update enterprise contact (" + contact.id + ") failure");
                     }
                 }
@@ -1091,8 +1091,8 @@ namespace VellaLix.Module.DataCenter {
                 foreach (string Id in Ids) {
                     string sql = "delete from " + tablename + " where id='" + escapeSql(Id) + "'";
                     OleDbCommand command = new OleDbCommand(sql, connection);
-                    int newId = command.ExecuteNonQuery();
-                    if (newId <= 0) {
+                    int rowsAffected = command.ExecuteNonQuery();
+                    if (rowsAffected <= 0) {
                         log.Error("delete enterprise contact (" + Id + ") failure");
                     }
                 }
@@ -1119,8 +1119,8 @@ namespace VellaLix.Module.DataCenter {
                 OleDbConnection connection = new OleDbConnection(connectionString);
                 OleDbCommand command = new OleDbCommand(sql, connection);
                 connection.Open();
-                int newId = command.ExecuteNonQuery();
-                if (newId <= 0) {
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0) {
                     log.Error("clear user callRecordInfo failure");
                 }
                 connection.Close();
@@ -1140,8 +1140,8 @@ namespace VellaLix.Module.DataCenter {
                 OleDbConnection connection = new OleDbConnection(connectionString);
                 OleDbCommand command = new OleDbCommand(sql, connection);
                 connection.Open();
-                int newId = command.ExecuteNonQuery();
-                if (newId <= 0) {
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0) {
                     log.Error("clear user callRecordInfo failure");
                 }
                 connection.Close();
@@ -1212,8 +1212,8 @@ namespace VellaLix.Module.DataCenter {
                 command.Parameters.AddWithValue("@enterpriseId", info.enterpriseId);
                 command.Parameters.AddWithValue("@vs", info.vs);
                 connection.Open();
-                int newId = command.ExecuteNonQuery();
-                if (newId <= 0) {
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0) {
                     log.Error("add/update app settings (" + id + ") failure");
                 }
                 connection.Close();
@@ -1316,8 +1316,8 @@ namespace VellaLix.Module.DataCenter {
                 command.Parameters.AddWithValue("@audioOutID", appSettingInfo.audioOutID);
                 command.Parameters.AddWithValue("@videoInID", appSettingInfo.videoInID);
                 connection.Open();
-                int newId = command.ExecuteNonQuery();
-                if (newId <= 0) {
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0) {
                     log.Error("add/update app settings (" + id + ") failure");
                 }
                 connection.Close();
@@ -1368,14 +1368,14 @@ namespace VellaLix.Module.DataCenter {
                 OleDbConnection connection = new OleDbConnection(connectionString);
                 OleDbCommand command = new OleDbCommand(sql, connection);
                 connection.Open();
-                int c = command.ExecuteNonQuery();
-                if (c <= 0 && ver != 0) {
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0 && ver != 0) {
                     // No version row yet (the table was just created): the version is inserted.
                     command.CommandText = "insert into " + versionTableName + " ([version]) values (@version)";
                     command.Parameters.AddWithValue("@version", ver);
-                    c = command.ExecuteNonQuery();
+                    rowsAffected = command.ExecuteNonQuery();
                 }
-                if (c <= 0) {
+                if (rowsAffected <= 0) {
                     log.Error("update DB version failure");
                 }
                 connection.Close();
@@ -1416,8 +1416,8 @@ namespace VellaLix.Module.DataCenter {
                 OleDbConnection connection = new OleDbConnection(connectionString);
                 OleDbCommand command = new OleDbCommand(sql, connection);
                 connection.Open();
-                int c = command.ExecuteNonQuery();
-                if (c <= 0) {
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0) {
                     log.Error("update DB version failure");
                 }
                 connection.Close();
@@ -1457,13 +1457,13 @@ namespace VellaLix.Module.DataCenter {
                 OleDbConnection connection = new OleDbConnection(connectionString);
                 OleDbCommand command = new OleDbCommand(sql, connection);
                 connection.Open();
-                int c = command.ExecuteNonQuery();
-                if (c < 0)
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected < 0)
                 {
                     log.Error("fail to del table: " + tableName);
                 }
                 connection.Close();
-                return c >= 0;
+                return rowsAffected >= 0;
             }
             catch (Exception e)
             {
@@ -1481,8 +1481,8 @@ namespace VellaLix.Module.DataCenter {
                 OleDbConnection connection = new OleDbConnection(connectionString);
                 OleDbCommand command = new OleDbCommand(sql, connection);
                 connection.Open();
-                int c = command.ExecuteNonQuery();
-                if (c < 0)
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected < 0)
                 {
                     log.Error("clear GalvelioRoomConfig failure");
                 }
@@ -1609,8 +1609,8 @@ namespace VellaLix.Module.DataCenter {
                 command.Parameters.AddWithValue("@mDisplayNameSizeIndex", config.mDisplayNameSizeIndex);
 
                 connection.Open();
-                int newId = command.ExecuteNonQuery();
-                if (newId <= 0)
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0)
                 {
                     log.Error("add/update user(" + id + ") failure");
                 }
@@ -1913,8 +1913,8 @@ namespace VellaLix.Module.DataCenter {
                 connection.Open();
                 string sql = "delete from " + tablename;
                 OleDbCommand command = new OleDbCommand(sql, connection);
-                int newId = command.ExecuteNonQuery();
-                if (newId <= 0)
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0)
                 {
                     log.Error("clear cameraPresetTable failure");
                 }
@@ -1953,8 +1953,8 @@ namespace VellaLix.Module.DataCenter {
                 }
                 
                 OleDbCommand command = new OleDbCommand(sql, connection);
-                int newId = command.ExecuteNonQuery();
-                if (newId <= 0)
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0)
                 {
                     log.Error("delete cameraPreset (" + location + "," + index + ") failure");
                 }
@@ -2005,8 +2005,8 @@ namespace VellaLix.Module.DataCenter {
                 command.Parameters.AddWithValue("@imagePath", config.mCurPosImageCapturePath);
 
                 connection.Open();
-                int newId = command.ExecuteNonQuery();
-                if (newId <= 0)
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0)
                 {
                     log.Error("add/update CameraPreset (" + id + ") failure");
                 }
@@ -2088,8 +2088,8 @@ namespace VellaLix.Module.DataCenter {
                 connection.Open();
                 string sql = "delete from " + tablename;
                 OleDbCommand command = new OleDbCommand(sql, connection);
-                int newId = command.ExecuteNonQuery();
-                if (newId <= 0)
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0)
                 {
                     log.Error("clear cameraSettingTable failure");
                 }
@@ -2111,8 +2111,8 @@ namespace VellaLix.Module.DataCenter {
                 string sql = "delete from " + tablename + " where mCameraKeyId='" + escapeSql(KeyId) + "'";
 
                 OleDbCommand command = new OleDbCommand(sql, connection);
-                int newId = command.ExecuteNonQuery();
-                if (newId <= 0)
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0)
                 {
                     log.Error("delete cameraSetting (" + KeyId + ") failure");
                 }
@@ -2155,8 +2155,8 @@ namespace VellaLix.Module.DataCenter {
                 command.Parameters.AddWithValue("@mFlipVertical", config.mFlipVertical);
 
                 connection.Open();
-                int newId = command.ExecuteNonQuery();
-                if (newId <= 0)
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0)
                 {
                     log.Error("add/update CameraSetting (" + config.mCameraKeyId + ") failure");
                 }
@@ -2283,8 +2283,8 @@ namespace VellaLix.Module.DataCenter {
                 connection.Open();
                 string sql = "delete from " + tablename;
                 OleDbCommand command = new OleDbCommand(sql, connection);
-                int newId = command.ExecuteNonQuery();
-                if (newId <= 0)
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0)
                 {
                     log.Error("clear cameraPresetTable failure");
                 }
@@ -2322,8 +2322,8 @@ namespace VellaLix.Module.DataCenter {
                 }
                 
                 OleDbCommand command = new OleDbCommand(sql, connection);
-                int newId = command.ExecuteNonQuery();
-                if (newId <= 0)
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0)
                 {
                     log.Error("delete Camera AutoSwitch (" + location + "," + micChannel + ") failure");
                 }
@@ -2371,8 +2371,8 @@ namespace VellaLix.Module.DataCenter {
                 command.Parameters.AddWithValue("@isPrimary", info.mIsPrimaryCamera);
 
                 connection.Open();
-                int newId = command.ExecuteNonQuery();
-                if (newId <= 0)
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0)
                 {
                     log.Error("add/update Camera AutoSwitch (" + id + ") failure");
                 }
@@ -2460,8 +2460,8 @@ namespace VellaLix.Module.DataCenter {
                 OleDbConnection connection = new OleDbConnection(connectionString);
                 OleDbCommand command = new OleDbCommand(sql, connection);
                 connection.Open();
-                int c = command.ExecuteNonQuery();
-                if (c <= 0) {
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0) {
                     log.Error("update Notification failure");
                 }
                 connection.Close();
@@ -2548,8 +2548,8 @@ namespace VellaLix.Module.DataCenter {
                 command.Parameters.AddWithValue("@date", userInfo.date);
 
                 connection.Open();
-                int newId = command.ExecuteNonQuery();
-                if (newId <= 0) {
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0) {
                     log.Error("add/update user(" + id + ") failure");
                 }
                 connection.Close();
@@ -2570,8 +2570,8 @@ namespace VellaLix.Module.DataCenter {
                 OleDbConnection connection = new OleDbConnection(connectionString);
                 OleDbCommand command = new OleDbCommand(sql, connection);
                 connection.Open();
-                int newId = command.ExecuteNonQuery();
-                if (newId <= 0) {
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0) {
                     log.Error("delete user(" + userID + ") failure");
                 }
                 connection.Close();
@@ -2594,8 +2594,8 @@ namespace VellaLix.Module.DataCenter {
                 OleDbConnection connection = new OleDbConnection(connectionString);
                 OleDbCommand command = new OleDbCommand(sql, connection);
                 connection.Open();
-                int newId = command.ExecuteNonQuery();
-                if (newId <= 0) {
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0) {
                     log.Error("clear users failure");
                 }
                 connection.Close();
@@ -2711,8 +2711,8 @@ namespace VellaLix.Module.DataCenter {
                 command.Parameters.AddWithValue("@date", callInfo.date.ToString());
                 command.Parameters.AddWithValue("@category", callInfo.category);
                 connection.Open();
-                int newId = command.ExecuteNonQuery();
-                if (newId <= 0) {
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0) {
                     log.Error("add/update CallRecordInfo(" + id + ") failure");
                 }
                 connection.Close();
@@ -2733,8 +2733,8 @@ namespace VellaLix.Module.DataCenter {
                 OleDbConnection connection = new OleDbConnection(connectionString);
                 OleDbCommand command = new OleDbCommand(sql, connection);
                 connection.Open();
-                int newId = command.ExecuteNonQuery();
-                if (newId <= 0) {
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0) {
                     log.Error("delete CallRecordInfo(" + recordID + ") failure");
                 }
                 connection.Close();
@@ -2755,8 +2755,8 @@ namespace VellaLix.Module.DataCenter {
                 OleDbConnection connection = new OleDbConnection(connectionString);
                 OleDbCommand command = new OleDbCommand(sql, connection);
                 connection.Open();
-                int newId = command.ExecuteNonQuery();
-                if (newId <= 0) {
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0) {
                     log.Error("clear user(" + userID + ") callRecordInfo failure");
                 }
                 connection.Close();
@@ -2784,8 +2784,8 @@ namespace VellaLix.Module.DataCenter {
                 OleDbConnection connection = new OleDbConnection(connectionString);
                 OleDbCommand command = new OleDbCommand(sql, connection);
                 connection.Open();
-                int newId = command.ExecuteNonQuery();
-                if (newId <= 0) {
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0) {
                     log.Error("clear user callRecordInfo failure");
                 }
                 connection.Close();
@@ -2946,8 +2946,8 @@ namespace VellaLix.Module.DataCenter {
                 command.Parameters.AddWithValue("@periodDetail", scheduleInfo.periodDetail);
                 command.Parameters.AddWithValue("@periodIndex", scheduleInfo.periodIndex);
                 connection.Open();
-                int newId = command.ExecuteNonQuery();
-                if (newId <= 0) {
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0) {
                     log.Error("add/update ScheduleInfo(" + id + ") failure");
                 }
                 connection.Close();
@@ -2968,8 +2968,8 @@ namespace VellaLix.Module.DataCenter {
                 OleDbConnection connection = new OleDbConnection(connectionString);
                 OleDbCommand command = new OleDbCommand(sql, connection);
                 connection.Open();
-                int newId = command.ExecuteNonQuery();
-                if (newId <= 0) {
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0) {
                     log.Error("delete ScheduleInfo(" + id + ") failure");
                 }
                 connection.Close();
@@ -3098,8 +3098,8 @@ namespace VellaLix.Module.DataCenter {
                 OleDbConnection connection = new OleDbConnection(connectionString);
                 OleDbCommand command = new OleDbCommand(sql, connection);
                 connection.Open();
-                int c = command.ExecuteNonQuery();
-                if (c <= 0)
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0)
                 {
                     log.Error("update CustomerConfig info failure");
                 }
@@ -3203,8 +3203,8 @@ namespace VellaLix.Module.DataCenter {
                 OleDbConnection connection = new OleDbConnection(connectionString);
                 OleDbCommand command = new OleDbCommand(sql, connection);
                 connection.Open();
-                int c = command.ExecuteNonQuery();
-                if (c <= 0)
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0)
                 {
                     log.Error("update autoRecall info failure");
                 }
@@ -3308,8 +3308,8 @@ namespace VellaLix.Module.DataCenter {
                 OleDbConnection connection = new OleDbConnection(connectionString);
                 OleDbCommand command = new OleDbCommand(sql, connection);
                 connection.Open();
-                int c = command.ExecuteNonQuery();
-                if (c <= 0) {
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0) {
                     log.Error("update serverRoute info failure");
                 }
                 connection.Close();
