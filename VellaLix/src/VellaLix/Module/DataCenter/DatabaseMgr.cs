@@ -890,8 +890,8 @@ namespace VellaLix.Module.DataCenter {
                     string id = userId + "@" + groupId;
                     string sql = "select * from " + tablename + " where id='" + escapeSql(id) + "'";
                     OleDbCommand command = new OleDbCommand(sql, connection);
-                    object obj = command.ExecuteScalar();
-                    if (obj == null) {
+                    object existing = command.ExecuteScalar();
+                    if (existing == null) {
 
                         sql = "insert into " + tablename + " ([id],[groupId]) values (@id,@groupId)";
                     }
@@ -1052,8 +1052,8 @@ namespace VellaLix.Module.DataCenter {
                 foreach (DBEnterpriseContactInfo contact in contactList) {
                     string sql = "select * from " + tablename + " where id='" + escapeSql(contact.id) + "'";
                     OleDbCommand command = new OleDbCommand(sql, connection);
-                    object obj = command.ExecuteScalar();
-                    if (obj != null) {
+                    object existing = command.ExecuteScalar();
+                    if (existing != null) {
                         sql = "update " + tablename + " set [id]='" + escapeSql(contact.id) + "',[userId]='" + escapeSql(contact.uId) + "',[name]='" + escapeSql(contact.name) + "',[number]='" + escapeSql(contact.number) + "',[url]='" + escapeSql(contact.url) + "',[deviceType]='" + escapeSql(contact.deviceType) + "' where ID='" + escapeSql(contact.id) + "'";
                     } else {
 
@@ -3008,8 +3008,8 @@ namespace VellaLix.Module.DataCenter {
                 cn = new OleDbConnection(connectionString);
                 OleDbCommand command = new OleDbCommand(selectSql, cn);
                 cn.Open();
-                object obj = command.ExecuteScalar();
-                if (obj != null) {
+                object existing = command.ExecuteScalar();
+                if (existing != null) {
                     return true;
                 }
             } catch (Exception e) {
