@@ -1638,7 +1638,7 @@ namespace VellaLix.Module.DataCenter {
                 {
                     DataRow dr = ds.Tables[galvelioRoomConfigTableName].Rows[0];
                     DBNemoRoomConfig info = new DBNemoRoomConfig();
-                    bool isNewVersion = false;
+                    bool hasMissingColumns = false;
                     try
                     {
                         info.mSerialNumber = (string)dr["SN"];
@@ -1669,7 +1669,7 @@ namespace VellaLix.Module.DataCenter {
                         }
                         else
                         {
-                            isNewVersion = true;
+                            hasMissingColumns = true;
                         }
 
                         if (dr.Table.Columns.Contains("dotDisturbIncall"))
@@ -1678,7 +1678,7 @@ namespace VellaLix.Module.DataCenter {
                         }
                         else
                         {
-                            isNewVersion = true;
+                            hasMissingColumns = true;
                         }
 
                         if (dr.Table.Columns.Contains("feccClosed"))
@@ -1687,7 +1687,7 @@ namespace VellaLix.Module.DataCenter {
                         }
                         else
                         {
-                            isNewVersion = true;
+                            hasMissingColumns = true;
                         }
 
                         if (dr.Table.Columns.Contains("Screenoffset_left"))
@@ -1696,7 +1696,7 @@ namespace VellaLix.Module.DataCenter {
                         }
                         else
                         {
-                            isNewVersion = true;
+                            hasMissingColumns = true;
                         }
 
                         if (dr.Table.Columns.Contains("Screenoffset_top"))
@@ -1705,7 +1705,7 @@ namespace VellaLix.Module.DataCenter {
                         }
                         else
                         {
-                            isNewVersion = true;
+                            hasMissingColumns = true;
                         }
 
 
@@ -1715,7 +1715,7 @@ namespace VellaLix.Module.DataCenter {
                         }
                         else
                         {
-                            isNewVersion = true;
+                            hasMissingColumns = true;
                         }
 
 
@@ -1725,7 +1725,7 @@ namespace VellaLix.Module.DataCenter {
                         }
                         else
                         {
-                            isNewVersion = true;
+                            hasMissingColumns = true;
                         }
 
                         if (dr.Table.Columns.Contains("layoutmode"))
@@ -1734,7 +1734,7 @@ namespace VellaLix.Module.DataCenter {
                         }
                         else
                         {
-                            isNewVersion = true;
+                            hasMissingColumns = true;
                         }
 
                         if (dr.Table.Columns.Contains("layoutbasemode"))
@@ -1743,7 +1743,7 @@ namespace VellaLix.Module.DataCenter {
                         }
                         else
                         {
-                            isNewVersion = true;
+                            hasMissingColumns = true;
                         }
 
                         if (dr.Table.Columns.Contains("mIsProxySet"))
@@ -1759,7 +1759,7 @@ namespace VellaLix.Module.DataCenter {
                         }
                         else
                         {
-                            isNewVersion = true;
+                            hasMissingColumns = true;
                         }
                         if (dr.Table.Columns.Contains("mDVIorVGA"))
                         {
@@ -1767,7 +1767,7 @@ namespace VellaLix.Module.DataCenter {
                         }
                         else
                         {
-                            isNewVersion = true;
+                            hasMissingColumns = true;
                         }
                         if (dr.Table.Columns.Contains("mMainWindowScreenIndex"))
                         {
@@ -1778,7 +1778,7 @@ namespace VellaLix.Module.DataCenter {
                         }
                         else
                         {
-                            isNewVersion = true;
+                            hasMissingColumns = true;
                         }
 
                         if (dr.Table.Columns.Contains("mEnabledAEDumper"))
@@ -1787,7 +1787,7 @@ namespace VellaLix.Module.DataCenter {
                         }
                         else
                         {
-                            isNewVersion = true;
+                            hasMissingColumns = true;
                         }
                         if (dr.Table.Columns.Contains("mLocalViewMirror"))
                         {
@@ -1795,7 +1795,7 @@ namespace VellaLix.Module.DataCenter {
                         }
                         else
                         {
-                            isNewVersion = true;
+                            hasMissingColumns = true;
                         }
                         if (dr.Table.Columns.Contains("mSysSleepTime"))
                         {
@@ -1804,7 +1804,7 @@ namespace VellaLix.Module.DataCenter {
                         }
                         else
                         {
-                            isNewVersion = true;
+                            hasMissingColumns = true;
                         }
 
                         if (dr.Table.Columns.Contains("mOpen4KTest"))
@@ -1813,7 +1813,7 @@ namespace VellaLix.Module.DataCenter {
                         }
                         else
                         {
-                            isNewVersion = true;
+                            hasMissingColumns = true;
                         }
                         if (dr.Table.Columns.Contains("mInput1ECEnable"))
                         {
@@ -1825,7 +1825,7 @@ namespace VellaLix.Module.DataCenter {
                         }
                         else
                         {
-                            isNewVersion = true;
+                            hasMissingColumns = true;
                         }
                         if (dr.Table.Columns.Contains("mCustomerServiceGalvelio"))
                         {
@@ -1834,7 +1834,7 @@ namespace VellaLix.Module.DataCenter {
                         }
                         else
                         {
-                            isNewVersion = true;
+                            hasMissingColumns = true;
                         }
                         if (dr.Table.Columns.Contains("mRecordingNotify"))
                         {
@@ -1842,7 +1842,7 @@ namespace VellaLix.Module.DataCenter {
                         }
                         else
                         {
-                            isNewVersion = true;
+                            hasMissingColumns = true;
                         }
                         if (dr.Table.Columns.Contains("mAPPassword"))
                         {
@@ -1857,7 +1857,7 @@ namespace VellaLix.Module.DataCenter {
                         }
                         else
                         {
-                            isNewVersion = true;
+                            hasMissingColumns = true;
                         }
                         if (dr.Table.Columns.Contains("mOnlyShowChairman"))
                         {
@@ -1865,7 +1865,7 @@ namespace VellaLix.Module.DataCenter {
                         }
                         else
                         {
-                            isNewVersion = true;
+                            hasMissingColumns = true;
                         }
                         if (dr.Table.Columns.Contains("mDisplayNameSizeIndex"))
                         {
@@ -1873,9 +1873,9 @@ namespace VellaLix.Module.DataCenter {
                         }
                         else
                         {
-                            isNewVersion = true;
+                            hasMissingColumns = true;
                         }
-                        if (isNewVersion)
+                        if (hasMissingColumns)
                         {
                             delTableByTableName(galvelioRoomConfigTableName);
                             createGalvelioRoomConfigTable();
