@@ -1223,7 +1223,7 @@ namespace VellaLix.Module.DataCenter {
         }
 
         public EnterpriseContactVersion getContactsVersion(string userID) {
-            EnterpriseContactVersion appsInfo = new EnterpriseContactVersion();
+            EnterpriseContactVersion contactsVersion = new EnterpriseContactVersion();
             try {
                 string selectSql = "select * from " + contactsVersionTableName + " where userID='" + escapeSql(userID) + "'";
                 OleDbConnection connection = new OleDbConnection(connectionString);
@@ -1233,9 +1233,9 @@ namespace VellaLix.Module.DataCenter {
                 connection.Close();
                 foreach (DataRow dr in ds.Tables[appSettingsTableName].Rows) {
                     try {
-                        appsInfo.userID = (string)dr["userID"];
-                        appsInfo.enterpriseId = (string)dr["id"];
-                        appsInfo.vs = (int)dr["vs"];
+                        contactsVersion.userID = (string)dr["userID"];
+                        contactsVersion.enterpriseId = (string)dr["id"];
+                        contactsVersion.vs = (int)dr["vs"];
                     } catch (Exception e) {
                         log.Error("get contacts version error: " + e);
                     }
@@ -1243,7 +1243,7 @@ namespace VellaLix.Module.DataCenter {
             } catch (Exception e) {
                 log.Error("error: " + e);
             }
-            return appsInfo;
+            return contactsVersion;
         }
 
         private void createAppSettingsTable() {
@@ -2404,25 +2404,25 @@ namespace VellaLix.Module.DataCenter {
                         {
                             string location = (string)dr["micLocation"];
                             int channel = (int)dr["micChannel"];
-                            Dictionary<int, DBCameraAutoSwitchInfo> cameraPreset = null;
+                            Dictionary<int, DBCameraAutoSwitchInfo> channelSwitches = null;
                             if (cameraAutoSwitchDict.ContainsKey(location))
                             {
-                                cameraPreset = cameraAutoSwitchDict[location];
+                                channelSwitches = cameraAutoSwitchDict[location];
                             }
                             else
                             {
-                                cameraPreset = new Dictionary<int, DBCameraAutoSwitchInfo>();
-                                cameraAutoSwitchDict.Add(location, cameraPreset);
+                                channelSwitches = new Dictionary<int, DBCameraAutoSwitchInfo>();
+                                cameraAutoSwitchDict.Add(location, channelSwitches);
                             }
                             DBCameraAutoSwitchInfo info = null;
-                            if (cameraPreset.ContainsKey(channel))
+                            if (channelSwitches.ContainsKey(channel))
                             {
-                                info = cameraPreset[channel];
+                                info = channelSwitches[channel];
                             }
                             else
                             {
                                 info = new DBCameraAutoSwitchInfo();
-                                cameraPreset.Add(channel, info);
+                                channelSwitches.Add(channel, info);
                             }
 
                             info.mCameraLocation = (string)dr["cameraLocation"];
