@@ -141,8 +141,7 @@ namespace VellaLix.Module.DataCenter {
 
                 cn.Close();
 
-                    DBProxyInfo info = new DBProxyInfo();
-                    updateProxyInfo(info.ToString(), true);
+                    updateProxyInfo(new DBProxyInfo().ToString(), true);
 
             }
         }
@@ -2798,7 +2797,6 @@ namespace VellaLix.Module.DataCenter {
             try {
                 string tablename = scheduleInfoTableName;
 
-                string sql = id;
                 if (IsEntryExisting(tablename, "ID", id)) {
                     return true;
                 }
@@ -3175,8 +3173,7 @@ namespace VellaLix.Module.DataCenter {
 
                     cn.Close();
 
-                    DBAutoRecallInfo info = new DBAutoRecallInfo();
-                    updateAutoRecallInfo(info, true);
+                    updateAutoRecallInfo(new DBAutoRecallInfo(), true);
                 }
             }
             catch (Exception e)
@@ -3285,8 +3282,7 @@ namespace VellaLix.Module.DataCenter {
 
                     cn.Close();
 
-                    DBServerRouteConfig info = new DBServerRouteConfig();
-                    updateServerRouteInfo(info, true);
+                    updateServerRouteInfo(new DBServerRouteConfig(), true);
                 }
             }
             catch (Exception e)
