@@ -107,7 +107,7 @@ namespace VellaLix.Module.ContentRecv
                 return;
             }
 
-            String key = (String)info.contentKey;
+            String key = info.contentKey;
             // An empty key keeps the previous key. A new key resets the sequence so the next
             // request fetches a full frame.
             if (key.Length > 0)
@@ -226,8 +226,7 @@ namespace VellaLix.Module.ContentRecv
         {
             try
             {
-               Uri uri = ResourceHelper.CreateUri(mCompletedUrl.ToString() + mOriginSeq);
-               HttpConnector.postExecuteForContentRecv(new HttpGet(uri), mKey, onHttpDone, onHttpException);
+               HttpConnector.postExecuteForContentRecv(new HttpGet(ResourceHelper.CreateUri(mCompletedUrl.ToString() + mOriginSeq)), mKey, onHttpDone, onHttpException);
 
             }
             catch (Exception e)
