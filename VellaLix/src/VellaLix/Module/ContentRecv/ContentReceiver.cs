@@ -465,20 +465,20 @@ namespace VellaLix.Module.ContentRecv
             {
                 return null;
             }
-            BitmapSource[,] arr = mSliceBitmapMgr.getmMatrix();
+            BitmapSource[,] tiles = mSliceBitmapMgr.getmMatrix();
             WriteableBitmap target = null;
-            if (arr != null)
+            if (tiles != null)
             {
                 int col = mSliceBitmapMgr.getmColumn();
                 int row = mSliceBitmapMgr.getmRow();
-                if (row <= 0 || col <= 0 || row > arr.GetLength(0) || col > arr.GetLength(1))
+                if (row <= 0 || col <= 0 || row > tiles.GetLength(0) || col > tiles.GetLength(1))
                 {
                     return null;
                 }
 
                 try
                 {
-                    target = new WriteableBitmap(frame.metadata.width, frame.metadata.height, 96.0, 96.0, arr[0,0].Format, arr[0,0].Palette);
+                    target = new WriteableBitmap(frame.metadata.width, frame.metadata.height, 96.0, 96.0, tiles[0,0].Format, tiles[0,0].Palette);
                      //draw each slice to the canvas
 
                     for(int i = 0; i < row; i++)
@@ -489,15 +489,15 @@ namespace VellaLix.Module.ContentRecv
                             int y = i * frame.metadata.sliceHeight;
                             // Edge tiles are clipped to the canvas. For example, with width 1000
                             // and sliceWidth 256, the last column at x=768 copies 232 pixels.
-                            int width = Math.Min(arr[i, j].PixelWidth, target.PixelWidth - x);
-                            int height = Math.Min(arr[i, j].PixelHeight, target.PixelHeight - y);
+                            int width = Math.Min(tiles[i, j].PixelWidth, target.PixelWidth - x);
+                            int height = Math.Min(tiles[i, j].PixelHeight, target.PixelHeight - y);
                             if (width <= 0 || height <= 0)
                             {
                                 continue;
                             }
                             // Assumes whole-byte pixel formats. checked turns an oversized stride
                             // into an exception, which is caught below.
-                            int stride = checked(width * (arr[i, j].Format.BitsPerPixel >> 3));
+                            int stride = checked(width * (tiles[i, j].Format.BitsPerPixel >> 3));
                             int length = checked(stride * height);
                             // One buffer is reused across tiles and frames and only grows. This
                             // works because access is limited to the handler thread.
@@ -506,7 +506,7 @@ namespace VellaLix.Module.ContentRecv
                                 mPixelBuffer = new Byte[length];
                             }
 
-                            arr[i, j].CopyPixels(new Int32Rect(0, 0, width, height), mPixelBuffer, stride, 0);
+                            tiles[i, j].CopyPixels(new Int32Rect(0, 0, width, height), mPixelBuffer, stride, 0);
                             target.WritePixels(new Int32Rect(x, y, width, height), mPixelBuffer, stride, 0);
 
                         }
