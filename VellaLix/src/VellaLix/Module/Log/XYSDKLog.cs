@@ -38,7 +38,7 @@ namespace VellaLix.Module.Log
         /// Any formatting or SDK failure is swallowed, so a bad format string never throws into the
         /// caller.
         /// </summary>
-        public void outputLog(LogLevel logLevel, XYSDKLogCategory XYSDKLogCategory, string file, int line, string function, string format, params Object[] pArgs)
+        public void outputLog(LogLevel logLevel, XYSDKLogCategory category, string file, int line, string function, string format, params Object[] pArgs)
         {
             try
             {
@@ -65,9 +65,7 @@ namespace VellaLix.Module.Log
                 }
 
                 // The cast is by number, so the two category enums must keep matching values.
-                XYSDKLogCategoryManaged category = (XYSDKLogCategoryManaged)((int)XYSDKLogCategory);
-
-                Module.getInstance().log(xysdkLogLevel, category, msgLog);
+                Module.getInstance().log(xysdkLogLevel, (XYSDKLogCategoryManaged)((int)category), msgLog);
             }
             catch(Exception e)
             {
