@@ -141,8 +141,7 @@ namespace VellaLix.Module.DataCenter {
 
                 cn.Close();
 
-                    DBProxyInfo info = new DBProxyInfo();
-                    updateProxyInfo(info.ToString(), true);
+                    updateProxyInfo(new DBProxyInfo().ToString(), true);
 
             }
         }
@@ -840,8 +839,8 @@ namespace VellaLix.Module.DataCenter {
                 OleDbConnection connection = new OleDbConnection(connectionString);
                 OleDbCommand command = new OleDbCommand(sql, connection);
                 connection.Open();
-                int c = command.ExecuteNonQuery();
-                if (c <= 0)
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0)
                 {
                     log.Error("update proxy info failure");
                 }
@@ -890,16 +889,16 @@ namespace VellaLix.Module.DataCenter {
                     string id = userId + "@" + groupId;
                     string sql = "select * from " + tablename + " where id='" + escapeSql(id) + "'";
                     OleDbCommand command = new OleDbCommand(sql, connection);
-                    object obj = command.ExecuteScalar();
-                    if (obj == null) {
+                    object existing = command.ExecuteScalar();
+                    if (existing == null) {
 
                         sql = "insert into " + tablename + " ([id],[groupId]) values (@id,@groupId)";
                     }
                     command = new OleDbCommand(sql, connection);
                     command.Parameters.AddWithValue("@id", id);
                     command.Parameters.AddWithValue("@gourpId", groupId);
-                    int newId = command.ExecuteNonQuery();
-                    if (newId <= 0) {
+                    int rowsAffected = command.ExecuteNonQuery();
+                    if (rowsAffected <= 0) {
                         log.Error("add/update enterprise group contact (" + id + ") failure");
                     }
                 }
@@ -918,8 +917,8 @@ namespace VellaLix.Module.DataCenter {
                     string id = userId + "@" + groupId;
                     string sql = "delete from " + tablename + " where id='" + escapeSql(id) + "'";
                     OleDbCommand command = new OleDbCommand(sql, connection);
-                    int newId = command.ExecuteNonQuery();
-                    if (newId <= 0) {
+                    int rowsAffected = command.ExecuteNonQuery();
+                    if (rowsAffected <= 0) {
                         log.Error("delete enterprise group contact (" + id + ") failure");
                     }
                 }
@@ -936,8 +935,8 @@ namespace VellaLix.Module.DataCenter {
                 OleDbConnection connection = new OleDbConnection(connectionString);
                 OleDbCommand command = new OleDbCommand(sql, connection);
                 connection.Open();
-                int newId = command.ExecuteNonQuery();
-                if (newId <= 0) {
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0) {
                     log.Error("clear AllEntGroupConInfo failure");
                 }
                 connection.Close();
@@ -1052,8 +1051,8 @@ namespace VellaLix.Module.DataCenter {
                 foreach (DBEnterpriseContactInfo contact in contactList) {
                     string sql = "select * from " + tablename + " where id='" + escapeSql(contact.id) + "'";
                     OleDbCommand command = new OleDbCommand(sql, connection);
-                    object obj = command.ExecuteScalar();
-                    if (obj != null) {
+                    object existing = command.ExecuteScalar();
+                    if (existing != null) {
                         sql = "update " + tablename + " set [id]='" + escapeSql(contact.id) + "',[userId]='" + escapeSql(contact.uId) + "',[name]='" + escapeSql(contact.name) + "',[number]='" + escapeSql(contact.number) + "',[url]='" + escapeSql(contact.url) + "',[deviceType]='" + escapeSql(contact.deviceType) + "' where ID='" + escapeSql(contact.id) + "'";
                     } else {
 
@@ -1066,8 +1065,8 @@ namespace VellaLix.Module.DataCenter {
                     command.Parameters.AddWithValue("@number", contact.number);
                     command.Parameters.AddWithValue("@url", contact.url);
                     command.Parameters.AddWithValue("@deviceType", contact.deviceType);
-                    int newId = command.ExecuteNonQuery();
-                    if (newId <= 0) {
+                    int rowsAffected = command.ExecuteNonQuery();
+                    if (rowsAffected <= 0) {
                         log.Error("add/update enterprise contact (" + contact.id + ") failure");
                     }
                 }
@@ -1091,8 +1090,8 @@ namespace VellaLix.Module.DataCenter {
                 foreach (string Id in Ids) {
                     string sql = "delete from " + tablename + " where id='" + escapeSql(Id) + "'";
                     OleDbCommand command = new OleDbCommand(sql, connection);
-                    int newId = command.ExecuteNonQuery();
-                    if (newId <= 0) {
+                    int rowsAffected = command.ExecuteNonQuery();
+                    if (rowsAffected <= 0) {
                         log.Error("delete enterprise contact (" + Id + ") failure");
                     }
                 }
@@ -1119,8 +1118,8 @@ namespace VellaLix.Module.DataCenter {
                 OleDbConnection connection = new OleDbConnection(connectionString);
                 OleDbCommand command = new OleDbCommand(sql, connection);
                 connection.Open();
-                int newId = command.ExecuteNonQuery();
-                if (newId <= 0) {
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0) {
                     log.Error("clear user callRecordInfo failure");
                 }
                 connection.Close();
@@ -1140,8 +1139,8 @@ namespace VellaLix.Module.DataCenter {
                 OleDbConnection connection = new OleDbConnection(connectionString);
                 OleDbCommand command = new OleDbCommand(sql, connection);
                 connection.Open();
-                int newId = command.ExecuteNonQuery();
-                if (newId <= 0) {
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0) {
                     log.Error("clear user callRecordInfo failure");
                 }
                 connection.Close();
@@ -1212,8 +1211,8 @@ namespace VellaLix.Module.DataCenter {
                 command.Parameters.AddWithValue("@enterpriseId", info.enterpriseId);
                 command.Parameters.AddWithValue("@vs", info.vs);
                 connection.Open();
-                int newId = command.ExecuteNonQuery();
-                if (newId <= 0) {
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0) {
                     log.Error("add/update app settings (" + id + ") failure");
                 }
                 connection.Close();
@@ -1223,7 +1222,7 @@ namespace VellaLix.Module.DataCenter {
         }
 
         public EnterpriseContactVersion getContactsVersion(string userID) {
-            EnterpriseContactVersion appsInfo = new EnterpriseContactVersion();
+            EnterpriseContactVersion contactsVersion = new EnterpriseContactVersion();
             try {
                 string selectSql = "select * from " + contactsVersionTableName + " where userID='" + escapeSql(userID) + "'";
                 OleDbConnection connection = new OleDbConnection(connectionString);
@@ -1233,9 +1232,9 @@ namespace VellaLix.Module.DataCenter {
                 connection.Close();
                 foreach (DataRow dr in ds.Tables[appSettingsTableName].Rows) {
                     try {
-                        appsInfo.userID = (string)dr["userID"];
-                        appsInfo.enterpriseId = (string)dr["id"];
-                        appsInfo.vs = (int)dr["vs"];
+                        contactsVersion.userID = (string)dr["userID"];
+                        contactsVersion.enterpriseId = (string)dr["id"];
+                        contactsVersion.vs = (int)dr["vs"];
                     } catch (Exception e) {
                         log.Error("get contacts version error: " + e);
                     }
@@ -1243,7 +1242,7 @@ namespace VellaLix.Module.DataCenter {
             } catch (Exception e) {
                 log.Error("error: " + e);
             }
-            return appsInfo;
+            return contactsVersion;
         }
 
         private void createAppSettingsTable() {
@@ -1316,8 +1315,8 @@ namespace VellaLix.Module.DataCenter {
                 command.Parameters.AddWithValue("@audioOutID", appSettingInfo.audioOutID);
                 command.Parameters.AddWithValue("@videoInID", appSettingInfo.videoInID);
                 connection.Open();
-                int newId = command.ExecuteNonQuery();
-                if (newId <= 0) {
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0) {
                     log.Error("add/update app settings (" + id + ") failure");
                 }
                 connection.Close();
@@ -1368,14 +1367,14 @@ namespace VellaLix.Module.DataCenter {
                 OleDbConnection connection = new OleDbConnection(connectionString);
                 OleDbCommand command = new OleDbCommand(sql, connection);
                 connection.Open();
-                int c = command.ExecuteNonQuery();
-                if (c <= 0 && ver != 0) {
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0 && ver != 0) {
                     // No version row yet (the table was just created): the version is inserted.
                     command.CommandText = "insert into " + versionTableName + " ([version]) values (@version)";
                     command.Parameters.AddWithValue("@version", ver);
-                    c = command.ExecuteNonQuery();
+                    rowsAffected = command.ExecuteNonQuery();
                 }
-                if (c <= 0) {
+                if (rowsAffected <= 0) {
                     log.Error("update DB version failure");
                 }
                 connection.Close();
@@ -1416,8 +1415,8 @@ namespace VellaLix.Module.DataCenter {
                 OleDbConnection connection = new OleDbConnection(connectionString);
                 OleDbCommand command = new OleDbCommand(sql, connection);
                 connection.Open();
-                int c = command.ExecuteNonQuery();
-                if (c <= 0) {
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0) {
                     log.Error("update DB version failure");
                 }
                 connection.Close();
@@ -1457,13 +1456,13 @@ namespace VellaLix.Module.DataCenter {
                 OleDbConnection connection = new OleDbConnection(connectionString);
                 OleDbCommand command = new OleDbCommand(sql, connection);
                 connection.Open();
-                int c = command.ExecuteNonQuery();
-                if (c < 0)
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected < 0)
                 {
                     log.Error("fail to del table: " + tableName);
                 }
                 connection.Close();
-                return c >= 0;
+                return rowsAffected >= 0;
             }
             catch (Exception e)
             {
@@ -1481,8 +1480,8 @@ namespace VellaLix.Module.DataCenter {
                 OleDbConnection connection = new OleDbConnection(connectionString);
                 OleDbCommand command = new OleDbCommand(sql, connection);
                 connection.Open();
-                int c = command.ExecuteNonQuery();
-                if (c < 0)
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected < 0)
                 {
                     log.Error("clear GalvelioRoomConfig failure");
                 }
@@ -1609,8 +1608,8 @@ namespace VellaLix.Module.DataCenter {
                 command.Parameters.AddWithValue("@mDisplayNameSizeIndex", config.mDisplayNameSizeIndex);
 
                 connection.Open();
-                int newId = command.ExecuteNonQuery();
-                if (newId <= 0)
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0)
                 {
                     log.Error("add/update user(" + id + ") failure");
                 }
@@ -1638,7 +1637,7 @@ namespace VellaLix.Module.DataCenter {
                 {
                     DataRow dr = ds.Tables[galvelioRoomConfigTableName].Rows[0];
                     DBNemoRoomConfig info = new DBNemoRoomConfig();
-                    bool isNewVersion = false;
+                    bool hasMissingColumns = false;
                     try
                     {
                         info.mSerialNumber = (string)dr["SN"];
@@ -1669,7 +1668,7 @@ namespace VellaLix.Module.DataCenter {
                         }
                         else
                         {
-                            isNewVersion = true;
+                            hasMissingColumns = true;
                         }
 
                         if (dr.Table.Columns.Contains("dotDisturbIncall"))
@@ -1678,7 +1677,7 @@ namespace VellaLix.Module.DataCenter {
                         }
                         else
                         {
-                            isNewVersion = true;
+                            hasMissingColumns = true;
                         }
 
                         if (dr.Table.Columns.Contains("feccClosed"))
@@ -1687,7 +1686,7 @@ namespace VellaLix.Module.DataCenter {
                         }
                         else
                         {
-                            isNewVersion = true;
+                            hasMissingColumns = true;
                         }
 
                         if (dr.Table.Columns.Contains("Screenoffset_left"))
@@ -1696,7 +1695,7 @@ namespace VellaLix.Module.DataCenter {
                         }
                         else
                         {
-                            isNewVersion = true;
+                            hasMissingColumns = true;
                         }
 
                         if (dr.Table.Columns.Contains("Screenoffset_top"))
@@ -1705,7 +1704,7 @@ namespace VellaLix.Module.DataCenter {
                         }
                         else
                         {
-                            isNewVersion = true;
+                            hasMissingColumns = true;
                         }
 
 
@@ -1715,7 +1714,7 @@ namespace VellaLix.Module.DataCenter {
                         }
                         else
                         {
-                            isNewVersion = true;
+                            hasMissingColumns = true;
                         }
 
 
@@ -1725,7 +1724,7 @@ namespace VellaLix.Module.DataCenter {
                         }
                         else
                         {
-                            isNewVersion = true;
+                            hasMissingColumns = true;
                         }
 
                         if (dr.Table.Columns.Contains("layoutmode"))
@@ -1734,7 +1733,7 @@ namespace VellaLix.Module.DataCenter {
                         }
                         else
                         {
-                            isNewVersion = true;
+                            hasMissingColumns = true;
                         }
 
                         if (dr.Table.Columns.Contains("layoutbasemode"))
@@ -1743,7 +1742,7 @@ namespace VellaLix.Module.DataCenter {
                         }
                         else
                         {
-                            isNewVersion = true;
+                            hasMissingColumns = true;
                         }
 
                         if (dr.Table.Columns.Contains("mIsProxySet"))
@@ -1759,7 +1758,7 @@ namespace VellaLix.Module.DataCenter {
                         }
                         else
                         {
-                            isNewVersion = true;
+                            hasMissingColumns = true;
                         }
                         if (dr.Table.Columns.Contains("mDVIorVGA"))
                         {
@@ -1767,7 +1766,7 @@ namespace VellaLix.Module.DataCenter {
                         }
                         else
                         {
-                            isNewVersion = true;
+                            hasMissingColumns = true;
                         }
                         if (dr.Table.Columns.Contains("mMainWindowScreenIndex"))
                         {
@@ -1778,7 +1777,7 @@ namespace VellaLix.Module.DataCenter {
                         }
                         else
                         {
-                            isNewVersion = true;
+                            hasMissingColumns = true;
                         }
 
                         if (dr.Table.Columns.Contains("mEnabledAEDumper"))
@@ -1787,7 +1786,7 @@ namespace VellaLix.Module.DataCenter {
                         }
                         else
                         {
-                            isNewVersion = true;
+                            hasMissingColumns = true;
                         }
                         if (dr.Table.Columns.Contains("mLocalViewMirror"))
                         {
@@ -1795,7 +1794,7 @@ namespace VellaLix.Module.DataCenter {
                         }
                         else
                         {
-                            isNewVersion = true;
+                            hasMissingColumns = true;
                         }
                         if (dr.Table.Columns.Contains("mSysSleepTime"))
                         {
@@ -1804,7 +1803,7 @@ namespace VellaLix.Module.DataCenter {
                         }
                         else
                         {
-                            isNewVersion = true;
+                            hasMissingColumns = true;
                         }
 
                         if (dr.Table.Columns.Contains("mOpen4KTest"))
@@ -1813,7 +1812,7 @@ namespace VellaLix.Module.DataCenter {
                         }
                         else
                         {
-                            isNewVersion = true;
+                            hasMissingColumns = true;
                         }
                         if (dr.Table.Columns.Contains("mInput1ECEnable"))
                         {
@@ -1825,7 +1824,7 @@ namespace VellaLix.Module.DataCenter {
                         }
                         else
                         {
-                            isNewVersion = true;
+                            hasMissingColumns = true;
                         }
                         if (dr.Table.Columns.Contains("mCustomerServiceGalvelio"))
                         {
@@ -1834,7 +1833,7 @@ namespace VellaLix.Module.DataCenter {
                         }
                         else
                         {
-                            isNewVersion = true;
+                            hasMissingColumns = true;
                         }
                         if (dr.Table.Columns.Contains("mRecordingNotify"))
                         {
@@ -1842,7 +1841,7 @@ namespace VellaLix.Module.DataCenter {
                         }
                         else
                         {
-                            isNewVersion = true;
+                            hasMissingColumns = true;
                         }
                         if (dr.Table.Columns.Contains("mAPPassword"))
                         {
@@ -1857,7 +1856,7 @@ namespace VellaLix.Module.DataCenter {
                         }
                         else
                         {
-                            isNewVersion = true;
+                            hasMissingColumns = true;
                         }
                         if (dr.Table.Columns.Contains("mOnlyShowChairman"))
                         {
@@ -1865,7 +1864,7 @@ namespace VellaLix.Module.DataCenter {
                         }
                         else
                         {
-                            isNewVersion = true;
+                            hasMissingColumns = true;
                         }
                         if (dr.Table.Columns.Contains("mDisplayNameSizeIndex"))
                         {
@@ -1873,9 +1872,9 @@ namespace VellaLix.Module.DataCenter {
                         }
                         else
                         {
-                            isNewVersion = true;
+                            hasMissingColumns = true;
                         }
-                        if (isNewVersion)
+                        if (hasMissingColumns)
                         {
                             delTableByTableName(galvelioRoomConfigTableName);
                             createGalvelioRoomConfigTable();
@@ -1913,8 +1912,8 @@ namespace VellaLix.Module.DataCenter {
                 connection.Open();
                 string sql = "delete from " + tablename;
                 OleDbCommand command = new OleDbCommand(sql, connection);
-                int newId = command.ExecuteNonQuery();
-                if (newId <= 0)
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0)
                 {
                     log.Error("clear cameraPresetTable failure");
                 }
@@ -1953,8 +1952,8 @@ namespace VellaLix.Module.DataCenter {
                 }
                 
                 OleDbCommand command = new OleDbCommand(sql, connection);
-                int newId = command.ExecuteNonQuery();
-                if (newId <= 0)
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0)
                 {
                     log.Error("delete cameraPreset (" + location + "," + index + ") failure");
                 }
@@ -2005,8 +2004,8 @@ namespace VellaLix.Module.DataCenter {
                 command.Parameters.AddWithValue("@imagePath", config.mCurPosImageCapturePath);
 
                 connection.Open();
-                int newId = command.ExecuteNonQuery();
-                if (newId <= 0)
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0)
                 {
                     log.Error("add/update CameraPreset (" + id + ") failure");
                 }
@@ -2088,8 +2087,8 @@ namespace VellaLix.Module.DataCenter {
                 connection.Open();
                 string sql = "delete from " + tablename;
                 OleDbCommand command = new OleDbCommand(sql, connection);
-                int newId = command.ExecuteNonQuery();
-                if (newId <= 0)
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0)
                 {
                     log.Error("clear cameraSettingTable failure");
                 }
@@ -2111,8 +2110,8 @@ namespace VellaLix.Module.DataCenter {
                 string sql = "delete from " + tablename + " where mCameraKeyId='" + escapeSql(KeyId) + "'";
 
                 OleDbCommand command = new OleDbCommand(sql, connection);
-                int newId = command.ExecuteNonQuery();
-                if (newId <= 0)
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0)
                 {
                     log.Error("delete cameraSetting (" + KeyId + ") failure");
                 }
@@ -2155,8 +2154,8 @@ namespace VellaLix.Module.DataCenter {
                 command.Parameters.AddWithValue("@mFlipVertical", config.mFlipVertical);
 
                 connection.Open();
-                int newId = command.ExecuteNonQuery();
-                if (newId <= 0)
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0)
                 {
                     log.Error("add/update CameraSetting (" + config.mCameraKeyId + ") failure");
                 }
@@ -2283,8 +2282,8 @@ namespace VellaLix.Module.DataCenter {
                 connection.Open();
                 string sql = "delete from " + tablename;
                 OleDbCommand command = new OleDbCommand(sql, connection);
-                int newId = command.ExecuteNonQuery();
-                if (newId <= 0)
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0)
                 {
                     log.Error("clear cameraPresetTable failure");
                 }
@@ -2322,8 +2321,8 @@ namespace VellaLix.Module.DataCenter {
                 }
                 
                 OleDbCommand command = new OleDbCommand(sql, connection);
-                int newId = command.ExecuteNonQuery();
-                if (newId <= 0)
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0)
                 {
                     log.Error("delete Camera AutoSwitch (" + location + "," + micChannel + ") failure");
                 }
@@ -2371,8 +2370,8 @@ namespace VellaLix.Module.DataCenter {
                 command.Parameters.AddWithValue("@isPrimary", info.mIsPrimaryCamera);
 
                 connection.Open();
-                int newId = command.ExecuteNonQuery();
-                if (newId <= 0)
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0)
                 {
                     log.Error("add/update Camera AutoSwitch (" + id + ") failure");
                 }
@@ -2404,25 +2403,25 @@ namespace VellaLix.Module.DataCenter {
                         {
                             string location = (string)dr["micLocation"];
                             int channel = (int)dr["micChannel"];
-                            Dictionary<int, DBCameraAutoSwitchInfo> cameraPreset = null;
+                            Dictionary<int, DBCameraAutoSwitchInfo> channelSwitches = null;
                             if (cameraAutoSwitchDict.ContainsKey(location))
                             {
-                                cameraPreset = cameraAutoSwitchDict[location];
+                                channelSwitches = cameraAutoSwitchDict[location];
                             }
                             else
                             {
-                                cameraPreset = new Dictionary<int, DBCameraAutoSwitchInfo>();
-                                cameraAutoSwitchDict.Add(location, cameraPreset);
+                                channelSwitches = new Dictionary<int, DBCameraAutoSwitchInfo>();
+                                cameraAutoSwitchDict.Add(location, channelSwitches);
                             }
                             DBCameraAutoSwitchInfo info = null;
-                            if (cameraPreset.ContainsKey(channel))
+                            if (channelSwitches.ContainsKey(channel))
                             {
-                                info = cameraPreset[channel];
+                                info = channelSwitches[channel];
                             }
                             else
                             {
                                 info = new DBCameraAutoSwitchInfo();
-                                cameraPreset.Add(channel, info);
+                                channelSwitches.Add(channel, info);
                             }
 
                             info.mCameraLocation = (string)dr["cameraLocation"];
@@ -2460,8 +2459,8 @@ namespace VellaLix.Module.DataCenter {
                 OleDbConnection connection = new OleDbConnection(connectionString);
                 OleDbCommand command = new OleDbCommand(sql, connection);
                 connection.Open();
-                int c = command.ExecuteNonQuery();
-                if (c <= 0) {
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0) {
                     log.Error("update Notification failure");
                 }
                 connection.Close();
@@ -2548,8 +2547,8 @@ namespace VellaLix.Module.DataCenter {
                 command.Parameters.AddWithValue("@date", userInfo.date);
 
                 connection.Open();
-                int newId = command.ExecuteNonQuery();
-                if (newId <= 0) {
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0) {
                     log.Error("add/update user(" + id + ") failure");
                 }
                 connection.Close();
@@ -2570,8 +2569,8 @@ namespace VellaLix.Module.DataCenter {
                 OleDbConnection connection = new OleDbConnection(connectionString);
                 OleDbCommand command = new OleDbCommand(sql, connection);
                 connection.Open();
-                int newId = command.ExecuteNonQuery();
-                if (newId <= 0) {
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0) {
                     log.Error("delete user(" + userID + ") failure");
                 }
                 connection.Close();
@@ -2594,8 +2593,8 @@ namespace VellaLix.Module.DataCenter {
                 OleDbConnection connection = new OleDbConnection(connectionString);
                 OleDbCommand command = new OleDbCommand(sql, connection);
                 connection.Open();
-                int newId = command.ExecuteNonQuery();
-                if (newId <= 0) {
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0) {
                     log.Error("clear users failure");
                 }
                 connection.Close();
@@ -2711,8 +2710,8 @@ namespace VellaLix.Module.DataCenter {
                 command.Parameters.AddWithValue("@date", callInfo.date.ToString());
                 command.Parameters.AddWithValue("@category", callInfo.category);
                 connection.Open();
-                int newId = command.ExecuteNonQuery();
-                if (newId <= 0) {
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0) {
                     log.Error("add/update CallRecordInfo(" + id + ") failure");
                 }
                 connection.Close();
@@ -2733,8 +2732,8 @@ namespace VellaLix.Module.DataCenter {
                 OleDbConnection connection = new OleDbConnection(connectionString);
                 OleDbCommand command = new OleDbCommand(sql, connection);
                 connection.Open();
-                int newId = command.ExecuteNonQuery();
-                if (newId <= 0) {
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0) {
                     log.Error("delete CallRecordInfo(" + recordID + ") failure");
                 }
                 connection.Close();
@@ -2755,8 +2754,8 @@ namespace VellaLix.Module.DataCenter {
                 OleDbConnection connection = new OleDbConnection(connectionString);
                 OleDbCommand command = new OleDbCommand(sql, connection);
                 connection.Open();
-                int newId = command.ExecuteNonQuery();
-                if (newId <= 0) {
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0) {
                     log.Error("clear user(" + userID + ") callRecordInfo failure");
                 }
                 connection.Close();
@@ -2784,8 +2783,8 @@ namespace VellaLix.Module.DataCenter {
                 OleDbConnection connection = new OleDbConnection(connectionString);
                 OleDbCommand command = new OleDbCommand(sql, connection);
                 connection.Open();
-                int newId = command.ExecuteNonQuery();
-                if (newId <= 0) {
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0) {
                     log.Error("clear user callRecordInfo failure");
                 }
                 connection.Close();
@@ -2798,7 +2797,6 @@ namespace VellaLix.Module.DataCenter {
             try {
                 string tablename = scheduleInfoTableName;
 
-                string sql = id;
                 if (IsEntryExisting(tablename, "ID", id)) {
                     return true;
                 }
@@ -2946,8 +2944,8 @@ namespace VellaLix.Module.DataCenter {
                 command.Parameters.AddWithValue("@periodDetail", scheduleInfo.periodDetail);
                 command.Parameters.AddWithValue("@periodIndex", scheduleInfo.periodIndex);
                 connection.Open();
-                int newId = command.ExecuteNonQuery();
-                if (newId <= 0) {
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0) {
                     log.Error("add/update ScheduleInfo(" + id + ") failure");
                 }
                 connection.Close();
@@ -2968,8 +2966,8 @@ namespace VellaLix.Module.DataCenter {
                 OleDbConnection connection = new OleDbConnection(connectionString);
                 OleDbCommand command = new OleDbCommand(sql, connection);
                 connection.Open();
-                int newId = command.ExecuteNonQuery();
-                if (newId <= 0) {
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0) {
                     log.Error("delete ScheduleInfo(" + id + ") failure");
                 }
                 connection.Close();
@@ -3008,8 +3006,8 @@ namespace VellaLix.Module.DataCenter {
                 cn = new OleDbConnection(connectionString);
                 OleDbCommand command = new OleDbCommand(selectSql, cn);
                 cn.Open();
-                object obj = command.ExecuteScalar();
-                if (obj != null) {
+                object existing = command.ExecuteScalar();
+                if (existing != null) {
                     return true;
                 }
             } catch (Exception e) {
@@ -3098,8 +3096,8 @@ namespace VellaLix.Module.DataCenter {
                 OleDbConnection connection = new OleDbConnection(connectionString);
                 OleDbCommand command = new OleDbCommand(sql, connection);
                 connection.Open();
-                int c = command.ExecuteNonQuery();
-                if (c <= 0)
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0)
                 {
                     log.Error("update CustomerConfig info failure");
                 }
@@ -3175,8 +3173,7 @@ namespace VellaLix.Module.DataCenter {
 
                     cn.Close();
 
-                    DBAutoRecallInfo info = new DBAutoRecallInfo();
-                    updateAutoRecallInfo(info, true);
+                    updateAutoRecallInfo(new DBAutoRecallInfo(), true);
                 }
             }
             catch (Exception e)
@@ -3203,8 +3200,8 @@ namespace VellaLix.Module.DataCenter {
                 OleDbConnection connection = new OleDbConnection(connectionString);
                 OleDbCommand command = new OleDbCommand(sql, connection);
                 connection.Open();
-                int c = command.ExecuteNonQuery();
-                if (c <= 0)
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0)
                 {
                     log.Error("update autoRecall info failure");
                 }
@@ -3285,8 +3282,7 @@ namespace VellaLix.Module.DataCenter {
 
                     cn.Close();
 
-                    DBServerRouteConfig info = new DBServerRouteConfig();
-                    updateServerRouteInfo(info, true);
+                    updateServerRouteInfo(new DBServerRouteConfig(), true);
                 }
             }
             catch (Exception e)
@@ -3308,8 +3304,8 @@ namespace VellaLix.Module.DataCenter {
                 OleDbConnection connection = new OleDbConnection(connectionString);
                 OleDbCommand command = new OleDbCommand(sql, connection);
                 connection.Open();
-                int c = command.ExecuteNonQuery();
-                if (c <= 0) {
+                int rowsAffected = command.ExecuteNonQuery();
+                if (rowsAffected <= 0) {
                     log.Error("update serverRoute info failure");
                 }
                 connection.Close();
