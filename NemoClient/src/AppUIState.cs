@@ -2378,7 +2378,7 @@ namespace NemoClient
 
             AcceptCallInfo acceptInfo = new AcceptCallInfo();
             acceptInfo.call_index = callSession.mCallIndex;
-            acceptInfo.call_mode = (int)CallModeManaged.CALL_MODE_NEMO;
+            acceptInfo.call_mode = 0;
             acceptInfo.callee_uri = callSession.mCallInfoManaged.remoteURI;
             acceptInfo.replace = replace;
             NemoServiceFactory.getNemoService().acceptCall(acceptInfo);
