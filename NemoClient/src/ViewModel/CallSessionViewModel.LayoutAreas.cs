@@ -48,43 +48,33 @@ namespace NemoClient.ViewModel
                 {
                     case 1: 
             {
-                LayoutElemArea layoutElemArea = new LayoutElemArea(0, 0, 24, 24);
-                mlayoutAreaList.Add(layoutElemArea);
+                mlayoutAreaList.Add(new LayoutElemArea(0, 0, 24, 24));
                 break;
             }
                     case 2: 
             {
                 // x = (24 − 12) / 2 = 6 centres the 12-wide tiles horizontally.
-                LayoutElemArea layoutElemArea = new LayoutElemArea(6, 0, 12, 12);
-                mlayoutAreaList.Add(layoutElemArea);
-                LayoutElemArea layoutElemArea2 = new LayoutElemArea(6, 12, 12, 12);
-                mlayoutAreaList.Add(layoutElemArea2);
+                mlayoutAreaList.Add(new LayoutElemArea(6, 0, 12, 12));
+                mlayoutAreaList.Add(new LayoutElemArea(6, 12, 12, 12));
                 break;
             }
                     case 3: 
             {
                 // y = (24 − 12) / 2 = 6 centres the left tile vertically beside the two stacked
                 // right tiles.
-                LayoutElemArea layoutElemArea = new LayoutElemArea(0, 6, 12, 12);
-                mlayoutAreaList.Add(layoutElemArea);
-                LayoutElemArea layoutElemArea2 = new LayoutElemArea(12, 0, 12, 12);
-                mlayoutAreaList.Add(layoutElemArea2);
-                LayoutElemArea layoutElemArea3 = new LayoutElemArea(12, 12, 12, 12);
-                mlayoutAreaList.Add(layoutElemArea3);
+                mlayoutAreaList.Add(new LayoutElemArea(0, 6, 12, 12));
+                mlayoutAreaList.Add(new LayoutElemArea(12, 0, 12, 12));
+                mlayoutAreaList.Add(new LayoutElemArea(12, 12, 12, 12));
                 break;
             }
                     default:
                         // Logs only. Any count outside 1 to 3, including zero or a negative value,
                         // gets the 2×2 grid.
                         log.Info("layout element number is " + mLayoutNumber);
-                LayoutElemArea layoutElemArea4 = new LayoutElemArea(0, 0, 12, 12);
-                this.mlayoutAreaList.Add(layoutElemArea4);
-                LayoutElemArea layoutElemArea5 = new LayoutElemArea(0, 12, 12, 12);
-                this.mlayoutAreaList.Add(layoutElemArea5);
-                LayoutElemArea layoutElemArea6 = new LayoutElemArea(12, 0, 12, 12);
-                this.mlayoutAreaList.Add(layoutElemArea6);
-                LayoutElemArea layoutElemArea7 = new LayoutElemArea(12, 12, 12, 12);
-                this.mlayoutAreaList.Add(layoutElemArea7);
+                this.mlayoutAreaList.Add(new LayoutElemArea(0, 0, 12, 12));
+                this.mlayoutAreaList.Add(new LayoutElemArea(0, 12, 12, 12));
+                this.mlayoutAreaList.Add(new LayoutElemArea(12, 0, 12, 12));
+                this.mlayoutAreaList.Add(new LayoutElemArea(12, 12, 12, 12));
                 break;
                 }
             }
@@ -97,8 +87,7 @@ namespace NemoClient.ViewModel
                 {
                     case 1: 
                 {
-                    LayoutElemArea layoutElemArea = new LayoutElemArea(0, 0, 24, 24);
-                    this.mlayoutAreaList.Add(layoutElemArea);
+                    this.mlayoutAreaList.Add(new LayoutElemArea(0, 0, 24, 24));
                     break;
                 }
                     case 2: 
@@ -110,21 +99,17 @@ namespace NemoClient.ViewModel
                     if (recvMode == UILayoutContentRecvMode.MULTI_PIC_CONTENT_HIGH_PRIORITY) //内容大画面
                     {
                         //小的
-                        LayoutElemArea layoutElemArea7 = new LayoutElemArea(0, 18, 8, 6);
-                        this.mlayoutAreaList.Add(layoutElemArea7);
+                        this.mlayoutAreaList.Add(new LayoutElemArea(0, 18, 8, 6));
                         //大的
-                        LayoutElemArea layoutElemArea = new LayoutElemArea(0, 0, 24, 18);
-                        this.mlayoutAreaList.Add(layoutElemArea);
+                        this.mlayoutAreaList.Add(new LayoutElemArea(0, 0, 24, 18));
                     }
                     else
                     {
                         //大的
-                        LayoutElemArea layoutElemArea2 = new LayoutElemArea(0, 0, 24, 18);
-                        this.mlayoutAreaList.Add(layoutElemArea2);
+                        this.mlayoutAreaList.Add(new LayoutElemArea(0, 0, 24, 18));
 
                         //小的
-                        LayoutElemArea layoutElemArea8 = new LayoutElemArea(0, 18, 8, 6);
-                        this.mlayoutAreaList.Add(layoutElemArea8);
+                        this.mlayoutAreaList.Add(new LayoutElemArea(0, 18, 8, 6));
                     }                    
                     break;
                 }
@@ -135,24 +120,18 @@ namespace NemoClient.ViewModel
                         // cells.
                         this.UpdateVideoGridLayout(16.0f / 9.0f * 4.0f / 3.0f);
 
-                        LayoutElemArea layoutElemArea3 = new LayoutElemArea(0, 18, 8, 6);
-                        this.mlayoutAreaList.Add(layoutElemArea3);  //小的（左下）
+                        this.mlayoutAreaList.Add(new LayoutElemArea(0, 18, 8, 6));  //小的（左下）
                         if (recvMode == UILayoutContentRecvMode.MULTI_PIC_CONTENT_HIGH_PRIORITY)
                         {
-                            LayoutElemArea layoutElemArea9 = new LayoutElemArea(0, 0, 24, 18);
-                            this.mlayoutAreaList.Add(layoutElemArea9);  //大的（上面）
-                            LayoutElemArea layoutElemArea11 = new LayoutElemArea(8, 18, 8, 6);
-                            this.mlayoutAreaList.Add(layoutElemArea11); //下2 计算机2画面
+                            this.mlayoutAreaList.Add(new LayoutElemArea(0, 0, 24, 18));  //大的（上面）
+                            this.mlayoutAreaList.Add(new LayoutElemArea(8, 18, 8, 6));  //下2 计算机2画面
                         }
                         else
                         {
-                            LayoutElemArea layoutElemArea11 = new LayoutElemArea(8, 18, 8, 6);
-                            this.mlayoutAreaList.Add(layoutElemArea11); //下2 计算机2画面
-                            LayoutElemArea layoutElemArea0 = new LayoutElemArea(0, 0, 24, 18);
-                            this.mlayoutAreaList.Add(layoutElemArea0);  //大的（上面）
+                            this.mlayoutAreaList.Add(new LayoutElemArea(8, 18, 8, 6));  //下2 计算机2画面
+                            this.mlayoutAreaList.Add(new LayoutElemArea(0, 0, 24, 18));  //大的（上面）
                         }                        
-                        LayoutElemArea layoutElemArea22 = new LayoutElemArea(16, 18, 8, 6);
-                        this.mlayoutAreaList.Add(layoutElemArea22); //下3 电话接入的画面 中4
+                        this.mlayoutAreaList.Add(new LayoutElemArea(16, 18, 8, 6));  //下3 电话接入的画面 中4
 
                         //如果分屏显示会场摄像头大画面
                         if (mBCameraMax)
@@ -168,29 +147,22 @@ namespace NemoClient.ViewModel
                     }
                     case 5:
                     {
-                        LayoutElemArea layoutElemArea5 = new LayoutElemArea(18, 0, 6, 6);
-                        this.mlayoutAreaList.Add(layoutElemArea5);  //小的（上右）
+                        this.mlayoutAreaList.Add(new LayoutElemArea(18, 0, 6, 6));  //小的（上右）
 
                         if (recvMode == UILayoutContentRecvMode.MULTI_PIC_CONTENT_HIGH_PRIORITY)
                         {
                             // y = (24 − 18) / 2 = 3 centres the 18×18 tile vertically, leaving
                             // three empty cells above and below.
-                            LayoutElemArea layoutElemArea15 = new LayoutElemArea(0, 3, 18, 18);
-                            this.mlayoutAreaList.Add(layoutElemArea15); //大的
-                            LayoutElemArea layoutElemArea16 = new LayoutElemArea(18, 6, 6, 6);
-                            this.mlayoutAreaList.Add(layoutElemArea16); //右2 重选
+                            this.mlayoutAreaList.Add(new LayoutElemArea(0, 3, 18, 18));  //大的
+                            this.mlayoutAreaList.Add(new LayoutElemArea(18, 6, 6, 6));  //右2 重选
                         }
                         else
                         {
-                            LayoutElemArea layoutElemArea16 = new LayoutElemArea(18, 6, 6, 6);
-                            this.mlayoutAreaList.Add(layoutElemArea16); //右2 重选
-                            LayoutElemArea layoutElemArea15 = new LayoutElemArea(0, 3, 18, 18);
-                            this.mlayoutAreaList.Add(layoutElemArea15); //大的
+                            this.mlayoutAreaList.Add(new LayoutElemArea(18, 6, 6, 6));  //右2 重选
+                            this.mlayoutAreaList.Add(new LayoutElemArea(0, 3, 18, 18));  //大的
                         }                        
-                        LayoutElemArea layoutElemArea17 = new LayoutElemArea(18, 12, 6, 6); //右3  
-                        this.mlayoutAreaList.Add(layoutElemArea17);
-                        LayoutElemArea layoutElemArea18 = new LayoutElemArea(18, 18, 6, 6); //右4
-                        this.mlayoutAreaList.Add(layoutElemArea18);
+                        this.mlayoutAreaList.Add(new LayoutElemArea(18, 12, 6, 6));  //右3
+                        this.mlayoutAreaList.Add(new LayoutElemArea(18, 18, 6, 6));  //右4
 
                         //如果分屏显示会场摄像头大画面
                         if (mBCameraMax)
@@ -204,34 +176,24 @@ namespace NemoClient.ViewModel
                     }
                     default:
                     {
-                        LayoutElemArea layoutElemArea5 = new LayoutElemArea(18, 0, 6, 6);
-                        this.mlayoutAreaList.Add(layoutElemArea5);  //原方案边框0排头像1（右上）
+                        this.mlayoutAreaList.Add(new LayoutElemArea(18, 0, 6, 6));  //原方案边框0排头像1（右上）
 
                         if (recvMode == UILayoutContentRecvMode.MULTI_PIC_CONTENT_HIGH_PRIORITY)
                         {
-                            LayoutElemArea layoutElemArea3 = new LayoutElemArea(0, 0, 18, 18);
-                            this.mlayoutAreaList.Add(layoutElemArea3);  //大的（左上）
-                            LayoutElemArea layoutElemArea6 = new LayoutElemArea(18, 6, 6, 6);
-                            this.mlayoutAreaList.Add(layoutElemArea6);  //原方案边框0排2(右2)
+                            this.mlayoutAreaList.Add(new LayoutElemArea(0, 0, 18, 18));  //大的（左上）
+                            this.mlayoutAreaList.Add(new LayoutElemArea(18, 6, 6, 6));  //原方案边框0排2(右2)
                         }
                         else
                         {
-                            LayoutElemArea layoutElemArea6 = new LayoutElemArea(18, 6, 6, 6);
-                            this.mlayoutAreaList.Add(layoutElemArea6);  //原方案边框0排2(右2)
-                            LayoutElemArea layoutElemArea3 = new LayoutElemArea(0, 0, 18, 18);
-                            this.mlayoutAreaList.Add(layoutElemArea3);  //大的（左上）
+                            this.mlayoutAreaList.Add(new LayoutElemArea(18, 6, 6, 6));  //原方案边框0排2(右2)
+                            this.mlayoutAreaList.Add(new LayoutElemArea(0, 0, 18, 18));  //大的（左上）
                         }
                         
-                        LayoutElemArea layoutElemArea7 = new LayoutElemArea(18, 12, 6, 6);  //原方案边框排3（右3）
-                        this.mlayoutAreaList.Add(layoutElemArea7);                        
-                        LayoutElemArea layoutElemArea8 = new LayoutElemArea(18, 18, 6, 6);
-                        this.mlayoutAreaList.Add(layoutElemArea8);  //原方案边框排4（右4）
-                        LayoutElemArea layoutElemArea9 = new LayoutElemArea(12, 18, 6, 6);
-                        this.mlayoutAreaList.Add(layoutElemArea9);  //原方案边框0排1（下1）
-                        LayoutElemArea layoutElemArea10 = new LayoutElemArea(6, 18, 6, 6);
-                        this.mlayoutAreaList.Add(layoutElemArea10); //原方案边框0排2（下2）
-                        LayoutElemArea layoutElemArea11 = new LayoutElemArea(0, 18, 6, 6);
-                        this.mlayoutAreaList.Add(layoutElemArea11); //原方案边框0排3（下3）
+                        this.mlayoutAreaList.Add(new LayoutElemArea(18, 12, 6, 6));  //原方案边框排3（右3）
+                        this.mlayoutAreaList.Add(new LayoutElemArea(18, 18, 6, 6));  //原方案边框排4（右4）
+                        this.mlayoutAreaList.Add(new LayoutElemArea(12, 18, 6, 6));  //原方案边框0排1（下1）
+                        this.mlayoutAreaList.Add(new LayoutElemArea(6, 18, 6, 6));  //原方案边框0排2（下2）
+                        this.mlayoutAreaList.Add(new LayoutElemArea(0, 18, 6, 6));  //原方案边框0排3（下3）
 
                         //如果分屏显示会场摄像头大画面
                         if (mBCameraMax)
@@ -253,28 +215,23 @@ namespace NemoClient.ViewModel
                         // it is a 3×3 tile at the origin. The switch below then appends the
                         // full-screen area. Layout number 3 ends up with three entries: the 3×3
                         // tile, full screen, then the 6×6 tile.
-                        LayoutElemArea layoutElemArea = new LayoutElemArea(18, 0, 6, 6);
-                        this.mlayoutAreaList.Add(layoutElemArea);
+                        this.mlayoutAreaList.Add(new LayoutElemArea(18, 0, 6, 6));
                     }
                     else
                     {
-                        LayoutElemArea layoutElemArea = new LayoutElemArea(0, 0, 3, 3);
-                        this.mlayoutAreaList.Add(layoutElemArea);
+                        this.mlayoutAreaList.Add(new LayoutElemArea(0, 0, 3, 3));
                     }
                     switch (mLayoutNumber)
                     {
                         case 1:
                     {
-                        LayoutElemArea layoutElemArea = new LayoutElemArea(0, 0, 24, 24);
-                        mlayoutAreaList.Add(layoutElemArea);
+                        mlayoutAreaList.Add(new LayoutElemArea(0, 0, 24, 24));
                         break;
                         }
                         default:
                     {
-                        LayoutElemArea layoutElemArea = new LayoutElemArea(0, 0, 24, 24);
-                        this.mlayoutAreaList.Add(layoutElemArea);
-                        LayoutElemArea layoutElemArea2 = new LayoutElemArea(18, 0, 6, 6);
-                        this.mlayoutAreaList.Add(layoutElemArea2);
+                        this.mlayoutAreaList.Add(new LayoutElemArea(0, 0, 24, 24));
+                        this.mlayoutAreaList.Add(new LayoutElemArea(18, 0, 6, 6));
                         break;
                         }
                     }
@@ -283,10 +240,8 @@ namespace NemoClient.ViewModel
                 {
                     // Ignores the layout number. The 3×3 area at the origin lies inside the
                     // full-screen area added after it.
-                    LayoutElemArea layoutElemArea = new LayoutElemArea(0, 0, 3, 3);
-                    this.mlayoutAreaList.Add(layoutElemArea);
-                    LayoutElemArea layoutElemArea2 = new LayoutElemArea(0, 0, 24, 24);
-                    this.mlayoutAreaList.Add(layoutElemArea2);
+                    this.mlayoutAreaList.Add(new LayoutElemArea(0, 0, 3, 3));
+                    this.mlayoutAreaList.Add(new LayoutElemArea(0, 0, 24, 24));
                 }
                 else
                 {
@@ -295,15 +250,13 @@ namespace NemoClient.ViewModel
                     // 3×3 tile and the halves follow top first.
                     if (mLayoutNumber != 2)
                     {
-                        LayoutElemArea layoutElemArea = new LayoutElemArea(0, 0, 3, 3);
-                        this.mlayoutAreaList.Add(layoutElemArea);
+                        this.mlayoutAreaList.Add(new LayoutElemArea(0, 0, 3, 3));
                     }
                     switch (mLayoutNumber)
                     {
                     case 1: 
                         {
-                        LayoutElemArea layoutElemArea = new LayoutElemArea(0, 0, 24, 24);
-                        this.mlayoutAreaList.Add(layoutElemArea);
+                        this.mlayoutAreaList.Add(new LayoutElemArea(0, 0, 24, 24));
                             break;
                         }
                     default:
@@ -313,21 +266,17 @@ namespace NemoClient.ViewModel
                         //遍历所有出布局信息的视频源，并且设置位置
                         if (mLayoutNumber == 2)
                         {
-                            LayoutElemArea layoutElemArea = new LayoutElemArea(0, 12, 24, 12);
-                            this.mlayoutAreaList.Add(layoutElemArea);
+                            this.mlayoutAreaList.Add(new LayoutElemArea(0, 12, 24, 12));
 
                             //加入local,作为第二个元素
-                            LayoutElemArea layoutElemArea2 = new LayoutElemArea(0, 0, 24, 12);
-                            this.mlayoutAreaList.Add(layoutElemArea2);
+                            this.mlayoutAreaList.Add(new LayoutElemArea(0, 0, 24, 12));
                         }
                         else
                         {
-                            LayoutElemArea layoutElemArea = new LayoutElemArea(0, 0, 24, 12);
-                            this.mlayoutAreaList.Add(layoutElemArea);
+                            this.mlayoutAreaList.Add(new LayoutElemArea(0, 0, 24, 12));
 
                             //加入local,作为第二个元素
-                            LayoutElemArea layoutElemArea2 = new LayoutElemArea(0, 12, 24, 12);
-                            this.mlayoutAreaList.Add(layoutElemArea2);
+                            this.mlayoutAreaList.Add(new LayoutElemArea(0, 12, 24, 12));
                         }                        
                         break;
                     }
@@ -341,43 +290,33 @@ namespace NemoClient.ViewModel
                     {
                         case 1:
                         {
-                            LayoutElemArea layoutElemArea = new LayoutElemArea(0, 0, 24, 24);
-                            this.mlayoutAreaList.Add(layoutElemArea);
+                            this.mlayoutAreaList.Add(new LayoutElemArea(0, 0, 24, 24));
                             break;
                         }
                         case 2:
                         {
                             // 16/9 × 24/12 ≈ 3.56 for the two stacked 24×12 tiles.
                             this.UpdateVideoGridLayout(16.0f / 9.0f * 2.0f);
-                            LayoutElemArea layoutElemArea = new LayoutElemArea(0, 0, 24, 12);
-                            this.mlayoutAreaList.Add(layoutElemArea);
+                            this.mlayoutAreaList.Add(new LayoutElemArea(0, 0, 24, 12));
 
-                            LayoutElemArea layoutElemArea2 = new LayoutElemArea(0, 12, 24, 12);
-                            this.mlayoutAreaList.Add(layoutElemArea2);
+                            this.mlayoutAreaList.Add(new LayoutElemArea(0, 12, 24, 12));
                             break;
                         }
                         case 3:
                         {
                             // From three tiles up, every gallery layout puts the top-right tile
                             // first.
-                            LayoutElemArea layoutElemArea = new LayoutElemArea(12, 0, 12, 12);
-                            mlayoutAreaList.Add(layoutElemArea);
-                            LayoutElemArea layoutElemArea2 = new LayoutElemArea(0, 6, 12, 12);
-                            mlayoutAreaList.Add(layoutElemArea2);
-                            LayoutElemArea layoutElemArea3 = new LayoutElemArea(12, 12, 12, 12);
-                            mlayoutAreaList.Add(layoutElemArea3);
+                            mlayoutAreaList.Add(new LayoutElemArea(12, 0, 12, 12));
+                            mlayoutAreaList.Add(new LayoutElemArea(0, 6, 12, 12));
+                            mlayoutAreaList.Add(new LayoutElemArea(12, 12, 12, 12));
                             break;
                         }
                         case 4:
                         {
-                            LayoutElemArea layoutElemArea = new LayoutElemArea(12, 0, 12, 12);
-                            mlayoutAreaList.Add(layoutElemArea);
-                            LayoutElemArea layoutElemArea2 = new LayoutElemArea(0, 0, 12, 12);
-                            mlayoutAreaList.Add(layoutElemArea2);
-                            LayoutElemArea layoutElemArea3 = new LayoutElemArea(0, 12, 12, 12);
-                            mlayoutAreaList.Add(layoutElemArea3);
-                            LayoutElemArea layoutElemArea4 = new LayoutElemArea(12, 12, 12, 12);
-                            mlayoutAreaList.Add(layoutElemArea4);
+                            mlayoutAreaList.Add(new LayoutElemArea(12, 0, 12, 12));
+                            mlayoutAreaList.Add(new LayoutElemArea(0, 0, 12, 12));
+                            mlayoutAreaList.Add(new LayoutElemArea(0, 12, 12, 12));
+                            mlayoutAreaList.Add(new LayoutElemArea(12, 12, 12, 12));
                             break;
                         }
                         case 5: 
@@ -387,18 +326,12 @@ namespace NemoClient.ViewModel
                             // each tile in this two-column, three-row grid. Layout number 5 also
                             // gets all six areas; the draw loop uses at most four of them.
                             this.UpdateVideoGridLayout(16.0f / 9.0f * 3.0f / 2.0f);
-                            LayoutElemArea layoutElemArea = new LayoutElemArea(12, 0, 12, 8);
-                            mlayoutAreaList.Add(layoutElemArea);
-                            LayoutElemArea layoutElemArea2 = new LayoutElemArea(0, 0, 12, 8);
-                            mlayoutAreaList.Add(layoutElemArea2);
-                            LayoutElemArea layoutElemArea3 = new LayoutElemArea(0, 8, 12, 8);
-                            mlayoutAreaList.Add(layoutElemArea3);
-                            LayoutElemArea layoutElemArea4 = new LayoutElemArea(0, 16, 12, 8);
-                            mlayoutAreaList.Add(layoutElemArea4);
-                            LayoutElemArea layoutElemArea5 = new LayoutElemArea(12, 8, 12, 8);
-                            mlayoutAreaList.Add(layoutElemArea5);
-                            LayoutElemArea layoutElemArea6 = new LayoutElemArea(12, 16, 12, 8);
-                            mlayoutAreaList.Add(layoutElemArea6);
+                            mlayoutAreaList.Add(new LayoutElemArea(12, 0, 12, 8));
+                            mlayoutAreaList.Add(new LayoutElemArea(0, 0, 12, 8));
+                            mlayoutAreaList.Add(new LayoutElemArea(0, 8, 12, 8));
+                            mlayoutAreaList.Add(new LayoutElemArea(0, 16, 12, 8));
+                            mlayoutAreaList.Add(new LayoutElemArea(12, 8, 12, 8));
+                            mlayoutAreaList.Add(new LayoutElemArea(12, 16, 12, 8));
                             break;
                         } 
                         case 8:
@@ -408,24 +341,15 @@ namespace NemoClient.ViewModel
                             // then the left column top to bottom, the middle column, then the two
                             // remaining right cells. Layout numbers 7 and 8 also land here; the
                             // draw loop uses at most layout number − 1 areas.
-                            LayoutElemArea layoutElemArea = new LayoutElemArea(16, 0, 8, 8);
-                            mlayoutAreaList.Add(layoutElemArea);
-                            LayoutElemArea layoutElemArea2 = new LayoutElemArea(0, 0, 8, 8);
-                            mlayoutAreaList.Add(layoutElemArea2);
-                            LayoutElemArea layoutElemArea3 = new LayoutElemArea(0, 8, 8, 8);
-                            mlayoutAreaList.Add(layoutElemArea3);
-                            LayoutElemArea layoutElemArea4 = new LayoutElemArea(0, 16, 8, 8);
-                            mlayoutAreaList.Add(layoutElemArea4);
-                            LayoutElemArea layoutElemArea5 = new LayoutElemArea(8, 0, 8, 8);
-                            mlayoutAreaList.Add(layoutElemArea5);
-                            LayoutElemArea layoutElemArea6 = new LayoutElemArea(8, 8, 8, 8);
-                            mlayoutAreaList.Add(layoutElemArea6);
-                            LayoutElemArea layoutElemArea7 = new LayoutElemArea(8, 16, 8, 8);
-                            mlayoutAreaList.Add(layoutElemArea7);
-                            LayoutElemArea layoutElemArea8 = new LayoutElemArea(16, 8, 8, 8);
-                            mlayoutAreaList.Add(layoutElemArea8);
-                            LayoutElemArea layoutElemArea9 = new LayoutElemArea(16, 16, 8, 8);
-                            mlayoutAreaList.Add(layoutElemArea9);
+                            mlayoutAreaList.Add(new LayoutElemArea(16, 0, 8, 8));
+                            mlayoutAreaList.Add(new LayoutElemArea(0, 0, 8, 8));
+                            mlayoutAreaList.Add(new LayoutElemArea(0, 8, 8, 8));
+                            mlayoutAreaList.Add(new LayoutElemArea(0, 16, 8, 8));
+                            mlayoutAreaList.Add(new LayoutElemArea(8, 0, 8, 8));
+                            mlayoutAreaList.Add(new LayoutElemArea(8, 8, 8, 8));
+                            mlayoutAreaList.Add(new LayoutElemArea(8, 16, 8, 8));
+                            mlayoutAreaList.Add(new LayoutElemArea(16, 8, 8, 8));
+                            mlayoutAreaList.Add(new LayoutElemArea(16, 16, 8, 8));
                             break;
                         }
                     }
@@ -436,8 +360,7 @@ namespace NemoClient.ViewModel
                     {
                         case 1:
                         {
-                            LayoutElemArea layoutElemArea = new LayoutElemArea(0, 0, 24, 24);
-                            this.mlayoutAreaList.Add(layoutElemArea);
+                            this.mlayoutAreaList.Add(new LayoutElemArea(0, 0, 24, 24));
                             break;
                         }
                         case 2: 
@@ -447,14 +370,10 @@ namespace NemoClient.ViewModel
                             // Main tile 24×18 with three 8×6 tiles along the bottom row. The 4/3
                             // factor is again 24/18.
                             this.UpdateVideoGridLayout(16.0f / 9.0f * 4.0f / 3.0f);
-                            LayoutElemArea layoutElemArea = new LayoutElemArea(0, 18, 8, 6);
-                            this.mlayoutAreaList.Add(layoutElemArea);  //小的（左1）
-                            LayoutElemArea layoutElemArea2 = new LayoutElemArea(0, 0, 24, 18);
-                            this.mlayoutAreaList.Add(layoutElemArea2);  //大的（正中）
-                            LayoutElemArea layoutElemArea3 = new LayoutElemArea(8, 18, 8, 6);
-                            this.mlayoutAreaList.Add(layoutElemArea3); //左2（中1）
-                            LayoutElemArea layoutElemArea4 = new LayoutElemArea(16, 18, 8, 6);
-                            this.mlayoutAreaList.Add(layoutElemArea4); //左3（中3）
+                            this.mlayoutAreaList.Add(new LayoutElemArea(0, 18, 8, 6));  //小的（左1）
+                            this.mlayoutAreaList.Add(new LayoutElemArea(0, 0, 24, 18));  //大的（正中）
+                            this.mlayoutAreaList.Add(new LayoutElemArea(8, 18, 8, 6));  //左2（中1）
+                            this.mlayoutAreaList.Add(new LayoutElemArea(16, 18, 8, 6));  //左3（中3）
 
                             //如果分屏显示会场摄像头大画面
                             if (mBCameraMax)
@@ -469,18 +388,13 @@ namespace NemoClient.ViewModel
                         }
                         case 5:
                         {
-                            LayoutElemArea layoutElemArea = new LayoutElemArea(18, 0, 6, 6);
-                            this.mlayoutAreaList.Add(layoutElemArea);
+                            this.mlayoutAreaList.Add(new LayoutElemArea(18, 0, 6, 6));
                             // Five tiles centre the 18×18 tile vertically with y = 3. Six to eight
                             // tiles place it at y = 0 and fill the bottom row instead.
-                            LayoutElemArea layoutElemArea2 = new LayoutElemArea(0, 3, 18, 18);
-                            this.mlayoutAreaList.Add(layoutElemArea2);  //大的（正中）
-                            LayoutElemArea layoutElemArea3 = new LayoutElemArea(18, 6, 6, 6);
-                            this.mlayoutAreaList.Add(layoutElemArea3);  //右2
-                            LayoutElemArea layoutElemArea4 = new LayoutElemArea(18, 12, 6, 6);
-                            this.mlayoutAreaList.Add(layoutElemArea4);  //右3
-                            LayoutElemArea layoutElemArea5 = new LayoutElemArea(18, 18, 6, 6);
-                            this.mlayoutAreaList.Add(layoutElemArea5);  //右4
+                            this.mlayoutAreaList.Add(new LayoutElemArea(0, 3, 18, 18));  //大的（正中）
+                            this.mlayoutAreaList.Add(new LayoutElemArea(18, 6, 6, 6));  //右2
+                            this.mlayoutAreaList.Add(new LayoutElemArea(18, 12, 6, 6));  //右3
+                            this.mlayoutAreaList.Add(new LayoutElemArea(18, 18, 6, 6));  //右4
 
                             //如果分屏显示会场摄像头大画面
                             if (mBCameraMax)
@@ -495,24 +409,16 @@ namespace NemoClient.ViewModel
                         case 7:
                         case 8:
                         {
-                            LayoutElemArea layoutElemArea = new LayoutElemArea(18, 0, 6, 6);
-                            this.mlayoutAreaList.Add(layoutElemArea);  //右1
-                            LayoutElemArea layoutElemArea2 = new LayoutElemArea(0, 0, 18, 18);
-                            this.mlayoutAreaList.Add(layoutElemArea2);  //大的（正中）
-                            LayoutElemArea layoutElemArea3 = new LayoutElemArea(18, 6, 6, 6);
-                            this.mlayoutAreaList.Add(layoutElemArea3);  //右2
-                            LayoutElemArea layoutElemArea4 = new LayoutElemArea(18, 12, 6, 6);
-                            this.mlayoutAreaList.Add(layoutElemArea4);  //右3
-                            LayoutElemArea layoutElemArea5 = new LayoutElemArea(18, 18, 6, 6);
-                            this.mlayoutAreaList.Add(layoutElemArea5);  //右4
+                            this.mlayoutAreaList.Add(new LayoutElemArea(18, 0, 6, 6));  //右1
+                            this.mlayoutAreaList.Add(new LayoutElemArea(0, 0, 18, 18));  //大的（正中）
+                            this.mlayoutAreaList.Add(new LayoutElemArea(18, 6, 6, 6));  //右2
+                            this.mlayoutAreaList.Add(new LayoutElemArea(18, 12, 6, 6));  //右3
+                            this.mlayoutAreaList.Add(new LayoutElemArea(18, 18, 6, 6));  //右4
                             // The 6×6 tiles at x = 18 and y = 0, 6, 12, 18 fill the right column.
                             // The bottom row is then filled from x = 12 down to 0, right to left.
-                            LayoutElemArea layoutElemArea6 = new LayoutElemArea(12, 18, 6, 6);
-                            this.mlayoutAreaList.Add(layoutElemArea6);  //下1
-                            LayoutElemArea layoutElemArea7 = new LayoutElemArea(6, 18, 6, 6);
-                            this.mlayoutAreaList.Add(layoutElemArea7);  //下2
-                            LayoutElemArea layoutElemArea8 = new LayoutElemArea(0, 18, 6, 6);
-                            this.mlayoutAreaList.Add(layoutElemArea8);  //下3
+                            this.mlayoutAreaList.Add(new LayoutElemArea(12, 18, 6, 6));  //下1
+                            this.mlayoutAreaList.Add(new LayoutElemArea(6, 18, 6, 6));  //下2
+                            this.mlayoutAreaList.Add(new LayoutElemArea(0, 18, 6, 6));  //下3
 
                             //如果分屏显示会场摄像头大画面
                             if (mBCameraMax)
@@ -527,24 +433,15 @@ namespace NemoClient.ViewModel
                         {
                             // Nine or more tiles in lecture view get the same 3×3 grid, in the
                             // same order as the gallery default.
-                            LayoutElemArea layoutElemArea = new LayoutElemArea(16, 0, 8, 8);
-                            this.mlayoutAreaList.Add(layoutElemArea);
-                            LayoutElemArea layoutElemArea2 = new LayoutElemArea(0, 0, 8, 8);
-                            this.mlayoutAreaList.Add(layoutElemArea2);
-                            LayoutElemArea layoutElemArea3 = new LayoutElemArea(0, 8, 8, 8);
-                            this.mlayoutAreaList.Add(layoutElemArea3);
-                            LayoutElemArea layoutElemArea4 = new LayoutElemArea(0, 16, 8, 8);
-                            this.mlayoutAreaList.Add(layoutElemArea4);
-                            LayoutElemArea layoutElemArea5 = new LayoutElemArea(8, 0, 8, 8);
-                            this.mlayoutAreaList.Add(layoutElemArea5);
-                            LayoutElemArea layoutElemArea6 = new LayoutElemArea(8, 8, 8, 8);
-                            this.mlayoutAreaList.Add(layoutElemArea6);
-                            LayoutElemArea layoutElemArea7 = new LayoutElemArea(8, 16, 8, 8);
-                            this.mlayoutAreaList.Add(layoutElemArea7);
-                            LayoutElemArea layoutElemArea8 = new LayoutElemArea(16, 8, 8, 8);
-                            this.mlayoutAreaList.Add(layoutElemArea8);
-                            LayoutElemArea layoutElemArea9 = new LayoutElemArea(16, 16, 8, 8);
-                            this.mlayoutAreaList.Add(layoutElemArea9);
+                            this.mlayoutAreaList.Add(new LayoutElemArea(16, 0, 8, 8));
+                            this.mlayoutAreaList.Add(new LayoutElemArea(0, 0, 8, 8));
+                            this.mlayoutAreaList.Add(new LayoutElemArea(0, 8, 8, 8));
+                            this.mlayoutAreaList.Add(new LayoutElemArea(0, 16, 8, 8));
+                            this.mlayoutAreaList.Add(new LayoutElemArea(8, 0, 8, 8));
+                            this.mlayoutAreaList.Add(new LayoutElemArea(8, 8, 8, 8));
+                            this.mlayoutAreaList.Add(new LayoutElemArea(8, 16, 8, 8));
+                            this.mlayoutAreaList.Add(new LayoutElemArea(16, 8, 8, 8));
+                            this.mlayoutAreaList.Add(new LayoutElemArea(16, 16, 8, 8));
                             break;
                         }
                     }

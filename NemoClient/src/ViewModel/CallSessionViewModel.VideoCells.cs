@@ -437,8 +437,7 @@ namespace NemoClient.ViewModel
             {
                 UpdateVideoGridLayout(16.0f / 9.0f);
 
-                LayoutElemArea layout = new LayoutElemArea(0, 0, 24, 24);
-                mlayoutAreaList.Add(layout);
+                mlayoutAreaList.Add(new LayoutElemArea(0, 0, 24, 24));
 
             }
 
