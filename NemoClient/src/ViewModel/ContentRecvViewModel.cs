@@ -198,7 +198,7 @@ namespace NemoClient.ViewModel
                     {
                         // Categories 0, 2, 3 and 4 are the content sources; category 1 is the
                         // whiteboard and is handled on its own below.
-                        if (item.category == 0 || item.category == 2 || item.category == 3 || item.category == 4)
+                        if (item.category == ConfAppCategory.PLUGIN_SCREENSHARING || item.category == ConfAppCategory.PLUGIN_CAMERASHARING || item.category == ConfAppCategory.PLUGIN_FILESHARING || item.category == ConfAppCategory.PLUGIN_APPLICATIONSHARING)
                         {
                             item.IsVisible = "hide";
                         }
@@ -212,7 +212,7 @@ namespace NemoClient.ViewModel
                 {
                     foreach (var item in AppList)
                     {
-                        if (item.category == 0 || item.category == 2 || item.category == 3 || item.category == 4)
+                        if (item.category == ConfAppCategory.PLUGIN_SCREENSHARING || item.category == ConfAppCategory.PLUGIN_CAMERASHARING || item.category == ConfAppCategory.PLUGIN_FILESHARING || item.category == ConfAppCategory.PLUGIN_APPLICATIONSHARING)
                         {
                             item.IsVisible = "";
                         }
@@ -226,7 +226,7 @@ namespace NemoClient.ViewModel
                 {
                     foreach (var item in AppList)
                     {
-                        if (item.category == 1)
+                        if (item.category == ConfAppCategory.PLUGIN_WHITEBOARD)
                         {
                             item.IsVisible = "hide";
                         }
@@ -240,7 +240,7 @@ namespace NemoClient.ViewModel
                 {
                     foreach (var item in AppList)
                     {
-                        if (item.category == 1)
+                        if (item.category == ConfAppCategory.PLUGIN_WHITEBOARD)
                         {
                             item.IsVisible = "";
                         }
@@ -1187,7 +1187,7 @@ namespace NemoClient.ViewModel
                     // other monitor gets the shareContent text plus a number.
                     if (screen != null && monitor.monitorName.Equals(screen.DeviceName))
                     {
-                        item.category = 0;
+                        item.category = ConfAppCategory.PLUGIN_SCREENSHARING;
                         item.AppName = mWorkingScreen;
                         item.Thumbnail = monitor.thumbnail;
                         item.monitorRect = monitor.monitorRect;
@@ -1196,7 +1196,7 @@ namespace NemoClient.ViewModel
                     {
                         // Each other monitor gets the next number: 1, 2, ...
                         string displayName = (String)Application.Current.FindResource("shareContent") + " " + i.ToString();
-                        item.category = 0;
+                        item.category = ConfAppCategory.PLUGIN_SCREENSHARING;
                         item.AppName = displayName;
                         item.Thumbnail = monitor.thumbnail;
                         item.monitorRect = monitor.monitorRect;
@@ -1211,20 +1211,20 @@ namespace NemoClient.ViewModel
             {
                 AppList.Add(new AppInfoManagedWrapped
                 {
-                    category = 1,
+                    category = ConfAppCategory.PLUGIN_WHITEBOARD,
                     AppName = (String)Application.Current.FindResource("WHITE_BOARD"),
                     Thumbnail = (BitmapImage)Application.Current.FindResource("imgWhiteIcon")
                 });
             }
             AppList.Add(new AppInfoManagedWrapped
             {
-                category = 2,
+                category = ConfAppCategory.PLUGIN_CAMERASHARING,
                 AppName = (String)Application.Current.FindResource("OTHER_SHARING_VIDEO"),
                 Thumbnail = (BitmapImage)Application.Current.FindResource("imgOtherMediaFileIcon")
             });
             AppList.Add(new AppInfoManagedWrapped
             {
-                category = 3,
+                category = ConfAppCategory.PLUGIN_FILESHARING,
                 AppName = (String)Application.Current.FindResource("MEDIA_SHARING_FILE"),
                 Thumbnail = (BitmapImage)Application.Current.FindResource("imgMediaFileIcon")
             });
@@ -1397,10 +1397,10 @@ namespace NemoClient.ViewModel
             // 2 camera/other video, 3 media file; 4 is an application window.
             switch (ShareAppSelectedItem.category)
             {
-                case 0:
+                case ConfAppCategory.PLUGIN_SCREENSHARING:
                     bool cameraChanged1 = NemoClient.AppUIState.getIntance().PrePlayDualStream(UIDualStreamSharingType.Screen);
                     (AppUIState.getIntance().CaptureContentWindow.FindName("uc_toolbar") as NemoClient.Controls.UserControl.ToolBarUC).DisplayAnotation(true);
-                    curCategory = 0;
+                    curCategory = ConfAppCategory.PLUGIN_SCREENSHARING;
 
                     DataManager.GetInstance().Rect = ShareAppSelectedItem.monitorRect;
                     AppUIState.getIntance().setContentSharingScreen(ShareAppSelectedItem.AppName);
@@ -1414,7 +1414,7 @@ namespace NemoClient.ViewModel
                     if (cameraChanged1)
                         NemoServiceFactory.getNemoService().dualStreamStart(AppUIState.getIntance().CallIndex, mode, WinXYSDK.DualStreamTypeManaged.eDualStreamTypeContent);
                     break;
-                case 1:
+                case ConfAppCategory.PLUGIN_WHITEBOARD:
                     // Opening the whiteboard first stops any screen or app capture and closes a
                     // media share, so only one content source is active.
                     if ((AppUIState.getIntance().UIDualStreamSharingType == UIDualStreamSharingType.Screen)
@@ -1431,10 +1431,10 @@ namespace NemoClient.ViewModel
                     }
                     AppUIState.getIntance().UIDualStreamSharingType = UIDualStreamSharingType.NONE;
                     ContentSendBorderBrush = Brush_transparent;
-                    curCategory = 1;
+                    curCategory = ConfAppCategory.PLUGIN_WHITEBOARD;
                     NemoServiceFactory.getNemoService().startWhiteboard(AppUIState.getIntance().CallIndex, "whiteboard");
                     break;
-                case 2:
+                case ConfAppCategory.PLUGIN_CAMERASHARING:
                     // If the camera setting dialog does not return true, the method returns before
                     // CloseShareContentWindow, leaving the picker open. Value is read directly, so
                     // a null result from the dialog would throw.
@@ -1443,20 +1443,20 @@ namespace NemoClient.ViewModel
                         return;
                     }
                     ContentSendBorderBrush = Brush_transparent;
-                    curCategory = 2;
+                    curCategory = ConfAppCategory.PLUGIN_CAMERASHARING;
                     break;
-                case 3:
-                    curCategory = 3;
+                case ConfAppCategory.PLUGIN_FILESHARING:
+                    curCategory = ConfAppCategory.PLUGIN_FILESHARING;
                     OpenMediaFile();
                     break;
-                case 4:
+                case ConfAppCategory.PLUGIN_APPLICATIONSHARING:
                     ContentSendBorderBrush = Brush_transparent;
                     bool cameraChanged3 = NemoClient.AppUIState.getIntance().PrePlayDualStream(UIDualStreamSharingType.App);
                     AppUIState.getIntance().UIDualStreamSharingType = UIDualStreamSharingType.App;
                     // A previous screen or app share (curCategory 0 or 4) means a stream is
                     // already running; only the target window is switched. Any other previous
                     // state starts a new stream.
-                    if (curCategory == 4 || curCategory == 0)
+                    if (curCategory == ConfAppCategory.PLUGIN_APPLICATIONSHARING || curCategory == ConfAppCategory.PLUGIN_SCREENSHARING)
                     {
                         // A minimized window is restored before it is brought to the front, so the
                         // capture does not get an iconic window.
@@ -1470,7 +1470,7 @@ namespace NemoClient.ViewModel
                     }
                     else
                     {
-                        curCategory = 4;
+                        curCategory = ConfAppCategory.PLUGIN_APPLICATIONSHARING;
                         NemoServiceFactory.getNemoService().dualStreamStart(AppUIState.getIntance().CallIndex, mode, WinXYSDK.DualStreamTypeManaged.eDualStreamTypeContent);
                     }
                     break;
