@@ -676,9 +676,9 @@ namespace NemoClient.ViewModel
             float videolayout_recommened_width = (float)videolayout_width;
 			float videolayout_recommened_height = (float)videolayout_height;
 			if (layout_ratio > mRatioTemplate)
-				videolayout_recommened_width = (float)videolayout_height * (float)mRatioTemplate;
+				videolayout_recommened_width = (float)videolayout_height * mRatioTemplate;
 			else
-				videolayout_recommened_height = (float)videolayout_width / (float)mRatioTemplate;
+				videolayout_recommened_height = (float)videolayout_width / mRatioTemplate;
 
 			videoGrid.Width = videolayout_recommened_width;
 			videoGrid.Height = videolayout_recommened_height;

@@ -1143,7 +1143,7 @@ namespace NemoClient.ViewModel
             // to 4 pass, and the final row is never shared from here.
             if (-1 != AppUIState.getIntance().CallIndex && index < ScreenList.Count - 1 && index >= 0)
             {
-                System.Drawing.Rectangle rect = (System.Drawing.Rectangle)ScreenList.ElementAt(index).rect;
+                System.Drawing.Rectangle rect = ScreenList.ElementAt(index).rect;
                 AppUIState.getIntance().setContentSharingScreen(ScreenList.ElementAt(index).name);
                 NemoServiceFactory.getNemoService().setSeleteScreenRect(rect);
                 AppUIState.getIntance().UIDualStreamSharingType = UIDualStreamSharingType.Screen;
