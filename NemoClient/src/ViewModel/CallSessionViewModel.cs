@@ -665,7 +665,7 @@ namespace NemoClient.ViewModel
             // In NemoLive mode, while the full-screen button is visible, 380 units of width are
             // kept out of the video area.
             if (AppUIState.getIntance().CallSessionMode == UICallSessionMode.NemoLive && fullScreenBtn.IsVisible)
-                videolayout_width = srcWin.ActualWidth - 380;
+                videolayout_width = srcWin.ActualWidth - NEMO_LIVE_COLUMN_WIDTH;
 
 
             // The grid is fitted inside the available area while keeping mRatioTemplate. For an
