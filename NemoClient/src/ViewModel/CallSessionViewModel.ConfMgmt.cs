@@ -744,7 +744,7 @@ namespace NemoClient.ViewModel
         /// This hooks WindowProc into the window's message loop. It needs srcWin to already have a
         /// handle, otherwise FromHwnd returns null.
         /// </summary>
-        private void gc()
+        private void AddWindowProcHook()
         {
             IntPtr windowHan = new WindowInteropHelper(srcWin).Handle;
             HwndSource source = HwndSource.FromHwnd(windowHan);
