@@ -503,11 +503,9 @@ namespace NemoClient.ViewModel
                 layoutGrid.Children.Add(image);
 
                 // 如果存在意义不明的图层，先删除
-                String layoutIconElem = "audioIconName";
-                DeleteLayoutStackPanelItem(layoutIconElem);
+                DeleteLayoutStackPanelItem("audioIconName");
 
-                String layoutMuteElem = "cameraInfoName";
-                DeleteLayoutStackPanelItem(layoutMuteElem);
+                DeleteLayoutStackPanelItem("cameraInfoName");
 
                 StackPanel texSP = new StackPanel();
                 if (mlayoutAreaList[0].rSpan > 8) // 窗口大小大于483以后，头像显示
@@ -717,8 +715,7 @@ namespace NemoClient.ViewModel
             }
             else // 最大化远端视频 到cell-1
             {
-                String elemName = "cameraCellName";
-                DeleteLayoutImageItem(elemName);
+                DeleteLayoutImageItem("cameraCellName");
 
                 begin = 1;
                 mlayoutAreaList[1] = new LayoutElemArea(0, 0, 24, 24);

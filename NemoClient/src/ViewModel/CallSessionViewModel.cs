@@ -295,21 +295,17 @@ namespace NemoClient.ViewModel
 
 			}
 
-			ScreenInfo info1 = new ScreenInfo { name = (string)Application.Current.FindResource("MEDIA_SHARING_FILE"), Tag = eContentSendType.MEDIA_SHARING, IsOriginal = "1" };
+			ScreenList.Add(new ScreenInfo { name = (string)Application.Current.FindResource("MEDIA_SHARING_FILE"), Tag = eContentSendType.MEDIA_SHARING, IsOriginal = "1" });
 
-			ScreenList.Add(info1);
-
-			ScreenInfo info2 = new ScreenInfo { name = (string)Application.Current.FindResource("OTHER_SHARING_VIDEO"), Tag = eContentSendType.VIDEO_SHARING, IsOriginal = "1" };
-
-			ScreenList.Add(info2);
+			ScreenList.Add(new ScreenInfo { name = (string)Application.Current.FindResource("OTHER_SHARING_VIDEO"), Tag = eContentSendType.VIDEO_SHARING, IsOriginal = "1" });
 
 			if (DataManager.GetInstance().ClientConfigs.enableWhiteboard&& DataManager.GetInstance().ShowWhiteboard)
 			{
-				ScreenInfo info3 = new ScreenInfo();
-				info3.Tag = eContentSendType.WHITE_BOARD;
-				info3.name = (string)Application.Current.FindResource("WHITE_BOARD");
+				ScreenInfo whiteboardInfo = new ScreenInfo();
+				whiteboardInfo.Tag = eContentSendType.WHITE_BOARD;
+				whiteboardInfo.name = (string)Application.Current.FindResource("WHITE_BOARD");
 				// Unlike the other entries, the whiteboard entry does not set IsOriginal.
-				ScreenList.Add(info3);
+				ScreenList.Add(whiteboardInfo);
 			}
 		}
 
@@ -749,31 +745,25 @@ namespace NemoClient.ViewModel
 					ClearRemoteElem(k, i);
 				}
 
-				string localVideoElemName = "cameraCellName";
-				DeleteLayoutImageItem(localVideoElemName);
+				DeleteLayoutImageItem("cameraCellName");
 			}
 		}
 
 		private void ClearRemoteElem(int i, int newVideListLength)
 		{
-			String videoElemName = "videoCell" + i;
-			DeleteLayoutImageItem(videoElemName);
+			DeleteLayoutImageItem("videoCell" + i);
 
-			String audioStateElemName = "audioIconName" + i;
-			DeleteLayoutStackPanelItem(audioStateElemName);
+			DeleteLayoutStackPanelItem("audioIconName" + i);
 
-			String remoteInfoElemName = "remoteInfoName" + i;
-			DeleteLayoutStackPanelItem(remoteInfoElemName);
+			DeleteLayoutStackPanelItem("remoteInfoName" + i);
 
 			// Labels are reset only for indices at or past the new list length. Elements below it
 			// lose their image and panels but keep their labels.
 			if (i >= newVideListLength)
 			{
-				string remoteLabElemNameDisplay = "VideoLabDisplayName" + i;
-				ResetVideoLabItem(remoteLabElemNameDisplay);
+				ResetVideoLabItem("VideoLabDisplayName" + i);
 
-				string remoteLabElemNameMute = "VideoLabAudioMute" + i;
-				ResetVideoLabItem(remoteLabElemNameMute);
+				ResetVideoLabItem("VideoLabAudioMute" + i);
 			}
 		}
 
@@ -803,18 +793,14 @@ namespace NemoClient.ViewModel
 				ClearRemoteElem(j, i);
 			}
 
-			string localVideoElemName = "cameraCellName";
-			DeleteLayoutImageItem(localVideoElemName);
+			DeleteLayoutImageItem("cameraCellName");
 
-			string localAudioElemName = "audioIconName";
-			DeleteLayoutStackPanelItem(localAudioElemName);
+			DeleteLayoutStackPanelItem("audioIconName");
 
 
-			string localInfoElemName = "cameraInfoName";
-			DeleteLayoutStackPanelItem(localInfoElemName);
+			DeleteLayoutStackPanelItem("cameraInfoName");
 
-			string cameraMuteElemName = "LocalCameraVideoLabAudioMute";
-			ResetVideoLabItem(cameraMuteElemName);
+			ResetVideoLabItem("LocalCameraVideoLabAudioMute");
 		}
 
 		private void ResetVideoLabItem(string labName)
