@@ -816,10 +816,10 @@ namespace NemoClient.ViewModel
                     };
 
                     //换行
-                    String[] arr = caption.content.Split(new string[] { "\r\n" }, StringSplitOptions.None);
+                    String[] parts = caption.content.Split(new string[] { "\r\n" }, StringSplitOptions.None);
                     // The line count is one more than the number of parts: "a\r\nb" gives 2 parts,
                     // 3 lines, and a MaxTextHeight of 90.
-                    int lines = 1 + (arr != null ? arr.Length : 0);
+                    int lines = 1 + (parts != null ? parts.Length : 0);
 
                     captioContent.Text = caption.content;
                     captioContent.Font = new System.Windows.Media.FontFamily("Microsoft YaHei Bold");
@@ -1293,7 +1293,6 @@ namespace NemoClient.ViewModel
             // An empty password sends no request at all.
             if (Password.Length > 0)
             {
-                string validPassword = Password.Replace("\"", "\\\"");
                 NemoServiceFactory.getNemoService().restValidateCalleePassword(UserNumber, Password);
             }
         }
@@ -1398,7 +1397,7 @@ namespace NemoClient.ViewModel
             switch (ShareAppSelectedItem.category)
             {
                 case ConfAppCategory.PLUGIN_SCREENSHARING:
-                    bool cameraChanged1 = NemoClient.AppUIState.getIntance().PrePlayDualStream(UIDualStreamSharingType.Screen);
+                    bool canStartScreen = NemoClient.AppUIState.getIntance().PrePlayDualStream(UIDualStreamSharingType.Screen);
                     (AppUIState.getIntance().CaptureContentWindow.FindName("uc_toolbar") as NemoClient.Controls.UserControl.ToolBarUC).DisplayAnotation(true);
                     curCategory = ConfAppCategory.PLUGIN_SCREENSHARING;
 
@@ -1411,7 +1410,7 @@ namespace NemoClient.ViewModel
                     // The stream is started only when PrePlayDualStream reports a change;
                     // otherwise the screen rect set above is applied to the stream that is already
                     // running.
-                    if (cameraChanged1)
+                    if (canStartScreen)
                         NemoServiceFactory.getNemoService().dualStreamStart(AppUIState.getIntance().CallIndex, mode, WinXYSDK.DualStreamTypeManaged.eDualStreamTypeContent);
                     break;
                 case ConfAppCategory.PLUGIN_WHITEBOARD:
@@ -1451,7 +1450,7 @@ namespace NemoClient.ViewModel
                     break;
                 case ConfAppCategory.PLUGIN_APPLICATIONSHARING:
                     ContentSendBorderBrush = Brush_transparent;
-                    bool cameraChanged3 = NemoClient.AppUIState.getIntance().PrePlayDualStream(UIDualStreamSharingType.App);
+                    bool canStartApp = NemoClient.AppUIState.getIntance().PrePlayDualStream(UIDualStreamSharingType.App);
                     AppUIState.getIntance().UIDualStreamSharingType = UIDualStreamSharingType.App;
                     // A previous screen or app share (curCategory 0 or 4) means a stream is
                     // already running; only the target window is switched. Any other previous
@@ -1517,28 +1516,28 @@ namespace NemoClient.ViewModel
                         NemoServiceFactory.getNemoService().stopScreenCapture();
                     }
                 }
-                ObservableCollection<DataManager.MediaFileInfo> list = new ObservableCollection<DataManager.MediaFileInfo>();
+                ObservableCollection<DataManager.MediaFileInfo> mediaFiles = new ObservableCollection<DataManager.MediaFileInfo>();
                 // SafeFileNames and FileNames are read by the same index, so the two arrays are
                 // taken to be the same length and in the same order.
                 for (int i = 0; i < dlg.SafeFileNames.Length; i++)
                 {
-                    DataManager.MediaFileInfo model = new DataManager.MediaFileInfo();
-                    model.mSafeFileName = dlg.SafeFileNames[i];
-                    model.mFilePath = dlg.FileNames[i];
-                    model.CurPlaying = "";
+                    DataManager.MediaFileInfo mediaFile = new DataManager.MediaFileInfo();
+                    mediaFile.mSafeFileName = dlg.SafeFileNames[i];
+                    mediaFile.mFilePath = dlg.FileNames[i];
+                    mediaFile.CurPlaying = "";
                     // Only the first file starts marked as playing; every other entry keeps an
                     // empty CurPlaying.
                     if (i == 0)
                     {
-                        model.CurPlaying = "playing";
+                        mediaFile.CurPlaying = "playing";
                     }
-                    list.Add(model);
+                    mediaFiles.Add(mediaFile);
                 }
-                DataManager.GetInstance().MediaFilePlayList = list;
-                // list[0] always exists here because ShowDialog returned true, so at least one
+                DataManager.GetInstance().MediaFilePlayList = mediaFiles;
+                // mediaFiles[0] always exists here because ShowDialog returned true, so at least one
                 // file was chosen.
-                AppUIState.getIntance().MediaSharingFileName = list[0].mSafeFileName;
-                AppUIState.getIntance().MediaSharingFilePath = list[0].mFilePath;
+                AppUIState.getIntance().MediaSharingFileName = mediaFiles[0].mSafeFileName;
+                AppUIState.getIntance().MediaSharingFilePath = mediaFiles[0].mFilePath;
                 AppUIState.getIntance().UIDualStreamSharingType = UIDualStreamSharingType.MediaLocal;
 
                 //파일 형식에 따라 모드를 결정
