@@ -120,8 +120,7 @@ namespace NemoClient.ViewModel
             // layout is fully redrawn instead of diffed.
             if (mMaxELemNum > 0)
             {
-                int numElem = info.layoutInfos.Length;
-                if (numElem == 0)
+                if (info.layoutInfos.Length == 0)
                 {
                     mMaxELemNum = -1;
                 }

@@ -218,11 +218,11 @@ namespace NemoClient.ViewModel
                     texSP.Children.Add(usrTextAirView);
 
                     //添加是否静音语音激励标识
-                    Image image2 = new Image();
-                    image2.Margin = new Thickness(0, -20, 0, 0);
-                    image2.Stretch = Stretch.None;
-                    image2.Source = Application.Current.FindResource("imgAudioFluctuation") as BitmapImage;
-                    texSP.Children.Add(image2);
+                    Image audioFluctuationImage = new Image();
+                    audioFluctuationImage.Margin = new Thickness(0, -20, 0, 0);
+                    audioFluctuationImage.Stretch = Stretch.None;
+                    audioFluctuationImage.Source = Application.Current.FindResource("imgAudioFluctuation") as BitmapImage;
+                    texSP.Children.Add(audioFluctuationImage);
                 }
                 else
                 {
@@ -752,8 +752,7 @@ namespace NemoClient.ViewModel
             // cell's screen rectangle.
             if (AppUIState.getIntance().AnnotationWindow.Visibility == Visibility.Visible)
             {
-                System.Windows.Rect rect = GetContentWindowRect();
-                AppUIState.getIntance().AnnotationWindow.SetWindowSize(rect);
+                AppUIState.getIntance().AnnotationWindow.SetWindowSize(GetContentWindowRect());
             }
         }
 

@@ -37,8 +37,7 @@ namespace NemoClient.ViewModel
 			if (AppUIState.getIntance().LiveInfoQuery.Length > 0 &&
 						AppUIState.getIntance().Html5Urls.liveInfoUrl.Length > 0)
 			{
-				Random ran = new Random();
-				int iRandomValue = ran.Next(1000, 9999);
+				int iRandomValue = new Random().Next(1000, 9999);
 				// Random.Next excludes its upper bound, so the value is 1000 to 9998. The locale
 				// and the enterprise flag are appended after the formatted URL.
 				String temp = string.Format("&random={0}&locale={1}&userInEnterprise={2}", iRandomValue, Thread.CurrentThread.CurrentCulture.ToString(), AppUIState.getIntance().UserInEnterprise);
@@ -192,7 +191,7 @@ namespace NemoClient.ViewModel
 		/// This applies the same chairman restrictions as UpdateConfMgrState. The screen list
 		/// argument is not read.
 		/// </summary>
-		public void dealWithScreenList(ObservableCollection<ScreenInfo> mScreenList)
+		public void dealWithScreenList(ObservableCollection<ScreenInfo> screenList)
 		{
 			if (mConfInfo == null)
 			{
