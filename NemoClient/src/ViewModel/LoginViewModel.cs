@@ -476,11 +476,11 @@ namespace NemoClient.ViewModel
                     // to INIT. A new attempt or a reset cancels it.
                     if (mLoginState == ELoginState.E_LOGIN_FAIL_UNKNOWN)
                     {
-                        startFailureStartTimer();
+                        startFailureCleanTimer();
                     }
                     else if (mLoginState == ELoginState.E_LOGIN_LOGING || mLoginState == ELoginState.E_LOGIN_INIT)
                     {
-                        stopFailureStartTimer();
+                        stopFailureCleanTimer();
                     }
 
                 }
@@ -801,18 +801,18 @@ namespace NemoClient.ViewModel
         {
             UsersInfo.Clear();
 
-            var sortTaskList = new List<DBLoginUserInfo>(userList);
+            var sortedUsers = new List<DBLoginUserInfo>(userList);
 
             // Newest first, comparing the tick values. Only the first MAX_USER_HISTORY_COUNT rows
             // are loaded, and every later row is deleted from the database.
-            sortTaskList.Sort((x, y) =>
+            sortedUsers.Sort((x, y) =>
             {
                 return y.date.CompareTo(x.date);
             });
 
-            for (int i = 0; i < sortTaskList.Count; i++)
+            for (int i = 0; i < sortedUsers.Count; i++)
             {
-                DBLoginUserInfo dbinfo = sortTaskList.ElementAt(i);
+                DBLoginUserInfo dbinfo = sortedUsers.ElementAt(i);
                 if (i < MAX_USER_HISTORY_COUNT)
                 {
                     try
@@ -942,7 +942,7 @@ namespace NemoClient.ViewModel
             }
         }
 
-        private void startFailureStartTimer()
+        private void startFailureCleanTimer()
         {
             // A timer that is already running is not restarted, so the 5 seconds count from the
             // first failure.
@@ -963,7 +963,7 @@ namespace NemoClient.ViewModel
         {
             // Elapsed runs on a pool thread, so the reset is made on the UI thread, and only while
             // this timer is still the current one (a new attempt stops and drops it). Setting INIT
-            // goes through the setter, which calls stopFailureStartTimer and clears the field.
+            // goes through the setter, which calls stopFailureCleanTimer and clears the field.
             System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(() =>
             {
                 if (source == failureCleanTimer)
@@ -973,7 +973,7 @@ namespace NemoClient.ViewModel
             }));
         }
 
-        private void stopFailureStartTimer()
+        private void stopFailureCleanTimer()
         {
             if (failureCleanTimer != null)
             {
@@ -1197,10 +1197,9 @@ namespace NemoClient.ViewModel
             string[] countryCodes = (string[])Application.Current.FindResource("CountryCodes");
             foreach (string ccode in countryCodes)
             {
-                // An entry without a comma throws at array[1].
-                string[] array = ccode.Split(',');
-                CountryCode c = new CountryCode(array[0], array[1]);
-                CountryCodeList.Add(c);
+                // An entry without a comma throws at fields[1].
+                string[] fields = ccode.Split(',');
+                CountryCodeList.Add(new CountryCode(fields[0], fields[1]));
             }
 
             SelectedCountryCode = CountryCodeList.ElementAt(0);
@@ -1321,8 +1320,8 @@ namespace NemoClient.ViewModel
             log.Info("===RegisterUserInfoExecute===: mRegisterName: " + mRegisterName + ", Email:" + mRegisterEmail);
             // Names containing any of these punctuation, bracket or whitespace characters are
             // rejected silently.
-            bool rantFormat = Regex.IsMatch(mRegisterName, @"[\;\:\,\=\-\(\)\@\#*\\\r\n\t\]\[\}\{]+");
-            if (mRegisterName.Length > 0 && mRegisterPassword.Length > 0 && mRegisterEmail.Length > 0 && !rantFormat)
+            bool hasForbiddenChar = Regex.IsMatch(mRegisterName, @"[\;\:\,\=\-\(\)\@\#*\\\r\n\t\]\[\}\{]+");
+            if (mRegisterName.Length > 0 && mRegisterPassword.Length > 0 && mRegisterEmail.Length > 0 && !hasForbiddenChar)
             {
                 // The email is encoded with the system ANSI code page, then Base64, before the
                 // format check.
