@@ -542,9 +542,7 @@ namespace NemoClient.ViewModel
             {
                 log.Warn("password length is error");
                 LoginState = ELoginState.E_LOGIN_FAIL_USER_PASSWORD;
-                UserPasswordErrorWindow userPasswordErrorWindow = new UserPasswordErrorWindow();
-
-                userPasswordErrorWindow.ShowDialog();
+                new UserPasswordErrorWindow().ShowDialog();
             }
             else
             {
@@ -621,23 +619,17 @@ namespace NemoClient.ViewModel
                 if (RestAPIResults.E_400_2030_PasswordExpired == err)
                 {
                     LoginState = ELoginState.E_LOGIN_FAIL_USER_PASSWORD;
-                    PasswordExpireWindow passwordExpireWindow = new PasswordExpireWindow();
-
-                    passwordExpireWindow.ShowDialog();
+                    new PasswordExpireWindow().ShowDialog();
                 }
                 else if (RestAPIResults.E_403_UserPasswordError == err)
                 {
                     LoginState = ELoginState.E_LOGIN_FAIL_USER_PASSWORD;
-                    UserPasswordErrorWindow userPasswordErrorWindow = new UserPasswordErrorWindow();
-
-                    userPasswordErrorWindow.ShowDialog();
+                    new UserPasswordErrorWindow().ShowDialog();
                 }
                 else if (RestAPIResults.E_403_2036_NotRegistered == err)
                 {
                     LoginState = ELoginState.E_LOGIN_FAIL_USER_PASSWORD;
-                    UserPasswordErrorWindow userPasswordErrorWindow = new UserPasswordErrorWindow();
-
-                    userPasswordErrorWindow.ShowDialog();
+                    new UserPasswordErrorWindow().ShowDialog();
                 }
                 else if (RestAPIResults.E_403_2018_NotEnterpriseUser == err)
                 {
