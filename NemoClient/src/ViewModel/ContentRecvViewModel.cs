@@ -1165,7 +1165,6 @@ namespace NemoClient.ViewModel
             // UpdateConfMgrState are lost until it runs again at the end.
             AppList.Clear();
             int i = 1;
-            Dictionary<string, System.Drawing.Rectangle> preview = new Dictionary<string, System.Drawing.Rectangle>();
             System.Windows.Forms.Screen screen = null;
             IntPtr interIntPtr = IntPtr.Zero;
             // With no receive window the handle stays IntPtr.Zero, and Screen.FromHandle then
