@@ -37,8 +37,7 @@ namespace NemoClient.ViewModel
 			if (AppUIState.getIntance().LiveInfoQuery.Length > 0 &&
 						AppUIState.getIntance().Html5Urls.liveInfoUrl.Length > 0)
 			{
-				Random ran = new Random();
-				int iRandomValue = ran.Next(1000, 9999);
+				int iRandomValue = new Random().Next(1000, 9999);
 				// Random.Next excludes its upper bound, so the value is 1000 to 9998. The locale
 				// and the enterprise flag are appended after the formatted URL.
 				String temp = string.Format("&random={0}&locale={1}&userInEnterprise={2}", iRandomValue, Thread.CurrentThread.CurrentCulture.ToString(), AppUIState.getIntance().UserInEnterprise);
@@ -192,7 +191,7 @@ namespace NemoClient.ViewModel
 		/// This applies the same chairman restrictions as UpdateConfMgrState. The screen list
 		/// argument is not read.
 		/// </summary>
-		public void dealWithScreenList(ObservableCollection<ScreenInfo> mScreenList)
+		public void dealWithScreenList(ObservableCollection<ScreenInfo> screenList)
 		{
 			if (mConfInfo == null)
 			{
@@ -295,21 +294,17 @@ namespace NemoClient.ViewModel
 
 			}
 
-			ScreenInfo info1 = new ScreenInfo { name = (string)Application.Current.FindResource("MEDIA_SHARING_FILE"), Tag = eContentSendType.MEDIA_SHARING, IsOriginal = "1" };
+			ScreenList.Add(new ScreenInfo { name = (string)Application.Current.FindResource("MEDIA_SHARING_FILE"), Tag = eContentSendType.MEDIA_SHARING, IsOriginal = "1" });
 
-			ScreenList.Add(info1);
-
-			ScreenInfo info2 = new ScreenInfo { name = (string)Application.Current.FindResource("OTHER_SHARING_VIDEO"), Tag = eContentSendType.VIDEO_SHARING, IsOriginal = "1" };
-
-			ScreenList.Add(info2);
+			ScreenList.Add(new ScreenInfo { name = (string)Application.Current.FindResource("OTHER_SHARING_VIDEO"), Tag = eContentSendType.VIDEO_SHARING, IsOriginal = "1" });
 
 			if (DataManager.GetInstance().ClientConfigs.enableWhiteboard&& DataManager.GetInstance().ShowWhiteboard)
 			{
-				ScreenInfo info3 = new ScreenInfo();
-				info3.Tag = eContentSendType.WHITE_BOARD;
-				info3.name = (string)Application.Current.FindResource("WHITE_BOARD");
+				ScreenInfo whiteboardInfo = new ScreenInfo();
+				whiteboardInfo.Tag = eContentSendType.WHITE_BOARD;
+				whiteboardInfo.name = (string)Application.Current.FindResource("WHITE_BOARD");
 				// Unlike the other entries, the whiteboard entry does not set IsOriginal.
-				ScreenList.Add(info3);
+				ScreenList.Add(whiteboardInfo);
 			}
 		}
 
@@ -665,7 +660,7 @@ namespace NemoClient.ViewModel
             // In NemoLive mode, while the full-screen button is visible, 380 units of width are
             // kept out of the video area.
             if (AppUIState.getIntance().CallSessionMode == UICallSessionMode.NemoLive && fullScreenBtn.IsVisible)
-                videolayout_width = srcWin.ActualWidth - 380;
+                videolayout_width = srcWin.ActualWidth - NEMO_LIVE_COLUMN_WIDTH;
 
 
             // The grid is fitted inside the available area while keeping mRatioTemplate. For an
@@ -676,9 +671,9 @@ namespace NemoClient.ViewModel
             float videolayout_recommened_width = (float)videolayout_width;
 			float videolayout_recommened_height = (float)videolayout_height;
 			if (layout_ratio > mRatioTemplate)
-				videolayout_recommened_width = (float)videolayout_height * (float)mRatioTemplate;
+				videolayout_recommened_width = (float)videolayout_height * mRatioTemplate;
 			else
-				videolayout_recommened_height = (float)videolayout_width / (float)mRatioTemplate;
+				videolayout_recommened_height = (float)videolayout_width / mRatioTemplate;
 
 			videoGrid.Width = videolayout_recommened_width;
 			videoGrid.Height = videolayout_recommened_height;
@@ -749,31 +744,25 @@ namespace NemoClient.ViewModel
 					ClearRemoteElem(k, i);
 				}
 
-				string localVideoElemName = "cameraCellName";
-				DeleteLayoutImageItem(localVideoElemName);
+				DeleteLayoutImageItem("cameraCellName");
 			}
 		}
 
 		private void ClearRemoteElem(int i, int newVideListLength)
 		{
-			String videoElemName = "videoCell" + i;
-			DeleteLayoutImageItem(videoElemName);
+			DeleteLayoutImageItem("videoCell" + i);
 
-			String audioStateElemName = "audioIconName" + i;
-			DeleteLayoutStackPanelItem(audioStateElemName);
+			DeleteLayoutStackPanelItem("audioIconName" + i);
 
-			String remoteInfoElemName = "remoteInfoName" + i;
-			DeleteLayoutStackPanelItem(remoteInfoElemName);
+			DeleteLayoutStackPanelItem("remoteInfoName" + i);
 
 			// Labels are reset only for indices at or past the new list length. Elements below it
 			// lose their image and panels but keep their labels.
 			if (i >= newVideListLength)
 			{
-				string remoteLabElemNameDisplay = "VideoLabDisplayName" + i;
-				ResetVideoLabItem(remoteLabElemNameDisplay);
+				ResetVideoLabItem("VideoLabDisplayName" + i);
 
-				string remoteLabElemNameMute = "VideoLabAudioMute" + i;
-				ResetVideoLabItem(remoteLabElemNameMute);
+				ResetVideoLabItem("VideoLabAudioMute" + i);
 			}
 		}
 
@@ -803,18 +792,14 @@ namespace NemoClient.ViewModel
 				ClearRemoteElem(j, i);
 			}
 
-			string localVideoElemName = "cameraCellName";
-			DeleteLayoutImageItem(localVideoElemName);
+			DeleteLayoutImageItem("cameraCellName");
 
-			string localAudioElemName = "audioIconName";
-			DeleteLayoutStackPanelItem(localAudioElemName);
+			DeleteLayoutStackPanelItem("audioIconName");
 
 
-			string localInfoElemName = "cameraInfoName";
-			DeleteLayoutStackPanelItem(localInfoElemName);
+			DeleteLayoutStackPanelItem("cameraInfoName");
 
-			string cameraMuteElemName = "LocalCameraVideoLabAudioMute";
-			ResetVideoLabItem(cameraMuteElemName);
+			ResetVideoLabItem("LocalCameraVideoLabAudioMute");
 		}
 
 		private void ResetVideoLabItem(string labName)

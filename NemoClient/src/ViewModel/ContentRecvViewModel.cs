@@ -198,7 +198,7 @@ namespace NemoClient.ViewModel
                     {
                         // Categories 0, 2, 3 and 4 are the content sources; category 1 is the
                         // whiteboard and is handled on its own below.
-                        if (item.category == 0 || item.category == 2 || item.category == 3 || item.category == 4)
+                        if (item.category == ConfAppCategory.PLUGIN_SCREENSHARING || item.category == ConfAppCategory.PLUGIN_CAMERASHARING || item.category == ConfAppCategory.PLUGIN_FILESHARING || item.category == ConfAppCategory.PLUGIN_APPLICATIONSHARING)
                         {
                             item.IsVisible = "hide";
                         }
@@ -212,7 +212,7 @@ namespace NemoClient.ViewModel
                 {
                     foreach (var item in AppList)
                     {
-                        if (item.category == 0 || item.category == 2 || item.category == 3 || item.category == 4)
+                        if (item.category == ConfAppCategory.PLUGIN_SCREENSHARING || item.category == ConfAppCategory.PLUGIN_CAMERASHARING || item.category == ConfAppCategory.PLUGIN_FILESHARING || item.category == ConfAppCategory.PLUGIN_APPLICATIONSHARING)
                         {
                             item.IsVisible = "";
                         }
@@ -226,7 +226,7 @@ namespace NemoClient.ViewModel
                 {
                     foreach (var item in AppList)
                     {
-                        if (item.category == 1)
+                        if (item.category == ConfAppCategory.PLUGIN_WHITEBOARD)
                         {
                             item.IsVisible = "hide";
                         }
@@ -240,7 +240,7 @@ namespace NemoClient.ViewModel
                 {
                     foreach (var item in AppList)
                     {
-                        if (item.category == 1)
+                        if (item.category == ConfAppCategory.PLUGIN_WHITEBOARD)
                         {
                             item.IsVisible = "";
                         }
@@ -816,10 +816,10 @@ namespace NemoClient.ViewModel
                     };
 
                     //换行
-                    String[] arr = caption.content.Split(new string[] { "\r\n" }, StringSplitOptions.None);
+                    String[] parts = caption.content.Split(new string[] { "\r\n" }, StringSplitOptions.None);
                     // The line count is one more than the number of parts: "a\r\nb" gives 2 parts,
                     // 3 lines, and a MaxTextHeight of 90.
-                    int lines = 1 + (arr != null ? arr.Length : 0);
+                    int lines = 1 + (parts != null ? parts.Length : 0);
 
                     captioContent.Text = caption.content;
                     captioContent.Font = new System.Windows.Media.FontFamily("Microsoft YaHei Bold");
@@ -1143,7 +1143,7 @@ namespace NemoClient.ViewModel
             // to 4 pass, and the final row is never shared from here.
             if (-1 != AppUIState.getIntance().CallIndex && index < ScreenList.Count - 1 && index >= 0)
             {
-                System.Drawing.Rectangle rect = (System.Drawing.Rectangle)ScreenList.ElementAt(index).rect;
+                System.Drawing.Rectangle rect = ScreenList.ElementAt(index).rect;
                 AppUIState.getIntance().setContentSharingScreen(ScreenList.ElementAt(index).name);
                 NemoServiceFactory.getNemoService().setSeleteScreenRect(rect);
                 AppUIState.getIntance().UIDualStreamSharingType = UIDualStreamSharingType.Screen;
@@ -1165,7 +1165,6 @@ namespace NemoClient.ViewModel
             // UpdateConfMgrState are lost until it runs again at the end.
             AppList.Clear();
             int i = 1;
-            Dictionary<string, System.Drawing.Rectangle> preview = new Dictionary<string, System.Drawing.Rectangle>();
             System.Windows.Forms.Screen screen = null;
             IntPtr interIntPtr = IntPtr.Zero;
             // With no receive window the handle stays IntPtr.Zero, and Screen.FromHandle then
@@ -1187,7 +1186,7 @@ namespace NemoClient.ViewModel
                     // other monitor gets the shareContent text plus a number.
                     if (screen != null && monitor.monitorName.Equals(screen.DeviceName))
                     {
-                        item.category = 0;
+                        item.category = ConfAppCategory.PLUGIN_SCREENSHARING;
                         item.AppName = mWorkingScreen;
                         item.Thumbnail = monitor.thumbnail;
                         item.monitorRect = monitor.monitorRect;
@@ -1196,7 +1195,7 @@ namespace NemoClient.ViewModel
                     {
                         // Each other monitor gets the next number: 1, 2, ...
                         string displayName = (String)Application.Current.FindResource("shareContent") + " " + i.ToString();
-                        item.category = 0;
+                        item.category = ConfAppCategory.PLUGIN_SCREENSHARING;
                         item.AppName = displayName;
                         item.Thumbnail = monitor.thumbnail;
                         item.monitorRect = monitor.monitorRect;
@@ -1211,20 +1210,20 @@ namespace NemoClient.ViewModel
             {
                 AppList.Add(new AppInfoManagedWrapped
                 {
-                    category = 1,
+                    category = ConfAppCategory.PLUGIN_WHITEBOARD,
                     AppName = (String)Application.Current.FindResource("WHITE_BOARD"),
                     Thumbnail = (BitmapImage)Application.Current.FindResource("imgWhiteIcon")
                 });
             }
             AppList.Add(new AppInfoManagedWrapped
             {
-                category = 2,
+                category = ConfAppCategory.PLUGIN_CAMERASHARING,
                 AppName = (String)Application.Current.FindResource("OTHER_SHARING_VIDEO"),
                 Thumbnail = (BitmapImage)Application.Current.FindResource("imgOtherMediaFileIcon")
             });
             AppList.Add(new AppInfoManagedWrapped
             {
-                category = 3,
+                category = ConfAppCategory.PLUGIN_FILESHARING,
                 AppName = (String)Application.Current.FindResource("MEDIA_SHARING_FILE"),
                 Thumbnail = (BitmapImage)Application.Current.FindResource("imgMediaFileIcon")
             });
@@ -1293,7 +1292,6 @@ namespace NemoClient.ViewModel
             // An empty password sends no request at all.
             if (Password.Length > 0)
             {
-                string validPassword = Password.Replace("\"", "\\\"");
                 NemoServiceFactory.getNemoService().restValidateCalleePassword(UserNumber, Password);
             }
         }
@@ -1397,10 +1395,10 @@ namespace NemoClient.ViewModel
             // 2 camera/other video, 3 media file; 4 is an application window.
             switch (ShareAppSelectedItem.category)
             {
-                case 0:
-                    bool cameraChanged1 = NemoClient.AppUIState.getIntance().PrePlayDualStream(UIDualStreamSharingType.Screen);
+                case ConfAppCategory.PLUGIN_SCREENSHARING:
+                    bool canStartScreen = NemoClient.AppUIState.getIntance().PrePlayDualStream(UIDualStreamSharingType.Screen);
                     (AppUIState.getIntance().CaptureContentWindow.FindName("uc_toolbar") as NemoClient.Controls.UserControl.ToolBarUC).DisplayAnotation(true);
-                    curCategory = 0;
+                    curCategory = ConfAppCategory.PLUGIN_SCREENSHARING;
 
                     DataManager.GetInstance().Rect = ShareAppSelectedItem.monitorRect;
                     AppUIState.getIntance().setContentSharingScreen(ShareAppSelectedItem.AppName);
@@ -1411,10 +1409,10 @@ namespace NemoClient.ViewModel
                     // The stream is started only when PrePlayDualStream reports a change;
                     // otherwise the screen rect set above is applied to the stream that is already
                     // running.
-                    if (cameraChanged1)
+                    if (canStartScreen)
                         NemoServiceFactory.getNemoService().dualStreamStart(AppUIState.getIntance().CallIndex, mode, WinXYSDK.DualStreamTypeManaged.eDualStreamTypeContent);
                     break;
-                case 1:
+                case ConfAppCategory.PLUGIN_WHITEBOARD:
                     // Opening the whiteboard first stops any screen or app capture and closes a
                     // media share, so only one content source is active.
                     if ((AppUIState.getIntance().UIDualStreamSharingType == UIDualStreamSharingType.Screen)
@@ -1431,10 +1429,10 @@ namespace NemoClient.ViewModel
                     }
                     AppUIState.getIntance().UIDualStreamSharingType = UIDualStreamSharingType.NONE;
                     ContentSendBorderBrush = Brush_transparent;
-                    curCategory = 1;
+                    curCategory = ConfAppCategory.PLUGIN_WHITEBOARD;
                     NemoServiceFactory.getNemoService().startWhiteboard(AppUIState.getIntance().CallIndex, "whiteboard");
                     break;
-                case 2:
+                case ConfAppCategory.PLUGIN_CAMERASHARING:
                     // If the camera setting dialog does not return true, the method returns before
                     // CloseShareContentWindow, leaving the picker open. Value is read directly, so
                     // a null result from the dialog would throw.
@@ -1443,20 +1441,20 @@ namespace NemoClient.ViewModel
                         return;
                     }
                     ContentSendBorderBrush = Brush_transparent;
-                    curCategory = 2;
+                    curCategory = ConfAppCategory.PLUGIN_CAMERASHARING;
                     break;
-                case 3:
-                    curCategory = 3;
+                case ConfAppCategory.PLUGIN_FILESHARING:
+                    curCategory = ConfAppCategory.PLUGIN_FILESHARING;
                     OpenMediaFile();
                     break;
-                case 4:
+                case ConfAppCategory.PLUGIN_APPLICATIONSHARING:
                     ContentSendBorderBrush = Brush_transparent;
-                    bool cameraChanged3 = NemoClient.AppUIState.getIntance().PrePlayDualStream(UIDualStreamSharingType.App);
+                    bool canStartApp = NemoClient.AppUIState.getIntance().PrePlayDualStream(UIDualStreamSharingType.App);
                     AppUIState.getIntance().UIDualStreamSharingType = UIDualStreamSharingType.App;
                     // A previous screen or app share (curCategory 0 or 4) means a stream is
                     // already running; only the target window is switched. Any other previous
                     // state starts a new stream.
-                    if (curCategory == 4 || curCategory == 0)
+                    if (curCategory == ConfAppCategory.PLUGIN_APPLICATIONSHARING || curCategory == ConfAppCategory.PLUGIN_SCREENSHARING)
                     {
                         // A minimized window is restored before it is brought to the front, so the
                         // capture does not get an iconic window.
@@ -1470,7 +1468,7 @@ namespace NemoClient.ViewModel
                     }
                     else
                     {
-                        curCategory = 4;
+                        curCategory = ConfAppCategory.PLUGIN_APPLICATIONSHARING;
                         NemoServiceFactory.getNemoService().dualStreamStart(AppUIState.getIntance().CallIndex, mode, WinXYSDK.DualStreamTypeManaged.eDualStreamTypeContent);
                     }
                     break;
@@ -1517,28 +1515,28 @@ namespace NemoClient.ViewModel
                         NemoServiceFactory.getNemoService().stopScreenCapture();
                     }
                 }
-                ObservableCollection<DataManager.MediaFileInfo> list = new ObservableCollection<DataManager.MediaFileInfo>();
+                ObservableCollection<DataManager.MediaFileInfo> mediaFiles = new ObservableCollection<DataManager.MediaFileInfo>();
                 // SafeFileNames and FileNames are read by the same index, so the two arrays are
                 // taken to be the same length and in the same order.
                 for (int i = 0; i < dlg.SafeFileNames.Length; i++)
                 {
-                    DataManager.MediaFileInfo model = new DataManager.MediaFileInfo();
-                    model.mSafeFileName = dlg.SafeFileNames[i];
-                    model.mFilePath = dlg.FileNames[i];
-                    model.CurPlaying = "";
+                    DataManager.MediaFileInfo mediaFile = new DataManager.MediaFileInfo();
+                    mediaFile.mSafeFileName = dlg.SafeFileNames[i];
+                    mediaFile.mFilePath = dlg.FileNames[i];
+                    mediaFile.CurPlaying = "";
                     // Only the first file starts marked as playing; every other entry keeps an
                     // empty CurPlaying.
                     if (i == 0)
                     {
-                        model.CurPlaying = "playing";
+                        mediaFile.CurPlaying = "playing";
                     }
-                    list.Add(model);
+                    mediaFiles.Add(mediaFile);
                 }
-                DataManager.GetInstance().MediaFilePlayList = list;
-                // list[0] always exists here because ShowDialog returned true, so at least one
+                DataManager.GetInstance().MediaFilePlayList = mediaFiles;
+                // mediaFiles[0] always exists here because ShowDialog returned true, so at least one
                 // file was chosen.
-                AppUIState.getIntance().MediaSharingFileName = list[0].mSafeFileName;
-                AppUIState.getIntance().MediaSharingFilePath = list[0].mFilePath;
+                AppUIState.getIntance().MediaSharingFileName = mediaFiles[0].mSafeFileName;
+                AppUIState.getIntance().MediaSharingFilePath = mediaFiles[0].mFilePath;
                 AppUIState.getIntance().UIDualStreamSharingType = UIDualStreamSharingType.MediaLocal;
 
                 //파일 형식에 따라 모드를 결정

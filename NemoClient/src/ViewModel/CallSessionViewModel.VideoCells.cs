@@ -218,11 +218,11 @@ namespace NemoClient.ViewModel
                     texSP.Children.Add(usrTextAirView);
 
                     //添加是否静音语音激励标识
-                    Image image2 = new Image();
-                    image2.Margin = new Thickness(0, -20, 0, 0);
-                    image2.Stretch = Stretch.None;
-                    image2.Source = Application.Current.FindResource("imgAudioFluctuation") as BitmapImage;
-                    texSP.Children.Add(image2);
+                    Image audioFluctuationImage = new Image();
+                    audioFluctuationImage.Margin = new Thickness(0, -20, 0, 0);
+                    audioFluctuationImage.Stretch = Stretch.None;
+                    audioFluctuationImage.Source = Application.Current.FindResource("imgAudioFluctuation") as BitmapImage;
+                    texSP.Children.Add(audioFluctuationImage);
                 }
                 else
                 {
@@ -437,8 +437,7 @@ namespace NemoClient.ViewModel
             {
                 UpdateVideoGridLayout(16.0f / 9.0f);
 
-                LayoutElemArea layout = new LayoutElemArea(0, 0, 24, 24);
-                mlayoutAreaList.Add(layout);
+                mlayoutAreaList.Add(new LayoutElemArea(0, 0, 24, 24));
 
             }
 
@@ -504,11 +503,9 @@ namespace NemoClient.ViewModel
                 layoutGrid.Children.Add(image);
 
                 // 如果存在意义不明的图层，先删除
-                String layoutIconElem = "audioIconName";
-                DeleteLayoutStackPanelItem(layoutIconElem);
+                DeleteLayoutStackPanelItem("audioIconName");
 
-                String layoutMuteElem = "cameraInfoName";
-                DeleteLayoutStackPanelItem(layoutMuteElem);
+                DeleteLayoutStackPanelItem("cameraInfoName");
 
                 StackPanel texSP = new StackPanel();
                 if (mlayoutAreaList[0].rSpan > 8) // 窗口大小大于483以后，头像显示
@@ -718,8 +715,7 @@ namespace NemoClient.ViewModel
             }
             else // 最大化远端视频 到cell-1
             {
-                String elemName = "cameraCellName";
-                DeleteLayoutImageItem(elemName);
+                DeleteLayoutImageItem("cameraCellName");
 
                 begin = 1;
                 mlayoutAreaList[1] = new LayoutElemArea(0, 0, 24, 24);
@@ -756,8 +752,7 @@ namespace NemoClient.ViewModel
             // cell's screen rectangle.
             if (AppUIState.getIntance().AnnotationWindow.Visibility == Visibility.Visible)
             {
-                System.Windows.Rect rect = GetContentWindowRect();
-                AppUIState.getIntance().AnnotationWindow.SetWindowSize(rect);
+                AppUIState.getIntance().AnnotationWindow.SetWindowSize(GetContentWindowRect());
             }
         }
 
