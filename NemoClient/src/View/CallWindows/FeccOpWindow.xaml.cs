@@ -56,7 +56,7 @@ namespace NemoClient.View.CallWindows
             // A press held for 0.8 s becomes a continuous move; releasing earlier sends only the
             // matching stop command.
             feccTimer.Interval = TimeSpan.FromSeconds(0.8);
-            feccTimer.Tick += delegate (object ssender, EventArgs args)
+            feccTimer.Tick += delegate (object sender, EventArgs args)
             {
                 if (pid == -1)
                 {
@@ -138,7 +138,7 @@ namespace NemoClient.View.CallWindows
             }
             else if (AppUIState.getIntance().MaxCell != 0)
             {
-                pid = (int)AppUIState.getIntance().MaxCell;
+                pid = AppUIState.getIntance().MaxCell;
                 feccOri = AppUIState.getIntance().MaxCellOri;
                 mIsVideoMute = AppUIState.getIntance().MaxCellIsVideoMute;
 			}
@@ -147,7 +147,7 @@ namespace NemoClient.View.CallWindows
 				content.IsEnabled = false;
 			}
 
-            GetFeccCapability(feccOri);
+            ApplyFeccCapability(feccOri);
         }
 
         public void updatePidDevCapability()
@@ -159,7 +159,7 @@ namespace NemoClient.View.CallWindows
         /// feccOri bits: 0x10 shows zoom, 0x02 enables left/right, 0x04 enables up/down. Pan and
         /// tilt stay off while the remote video is muted. Example: 0x16 enables all.
         /// </summary>
-        private void GetFeccCapability(uint feccOri)
+        private void ApplyFeccCapability(uint feccOri)
         {
             btn_zoom_in.Visibility = btn_zoom_out.Visibility = Visibility.Hidden;
             left.IsEnabled = top.IsEnabled = right.IsEnabled = bottom.IsEnabled = false;
