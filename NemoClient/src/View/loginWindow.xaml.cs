@@ -118,8 +118,7 @@ namespace NemoClient.View
 
         protected void OnLoaded(object sender, RoutedEventArgs e)
         {
-            ControlTemplate templ = comboUserHistory.Template;
-            TextBox ownedTextbox = (TextBox)templ.FindName("PART_EditableTextBox", comboUserHistory);
+            TextBox ownedTextbox = (TextBox)comboUserHistory.Template.FindName("PART_EditableTextBox", comboUserHistory);
             if (ownedTextbox != null)
             {
                 ownedTextbox.SetValue(InputMethod.IsInputMethodEnabledProperty, false);
@@ -142,10 +141,10 @@ namespace NemoClient.View
 
         public void unLoginAnonymousCall(string url)
         {
-            string parseResult;
+            string baseUrl;
             try
             {
-                nvc = NemoClient.View.Utils.AppUtils.ParseUrl(url, out parseResult);
+                nvc = NemoClient.View.Utils.AppUtils.ParseUrl(url, out baseUrl);
             }
             catch (Exception)
             {
@@ -276,8 +275,7 @@ namespace NemoClient.View
                     log.Info("Scheme call------------ anonymous ---have no displayname");
                 }
 
-                ControlTemplate templ = comboUserHistory.Template;
-                TextBox ownedTextbox = (TextBox)templ.FindName("PART_EditableTextBox", comboUserHistory);
+                TextBox ownedTextbox = (TextBox)comboUserHistory.Template.FindName("PART_EditableTextBox", comboUserHistory);
                 if (ownedTextbox != null)
                 {
                     ownedTextbox.SetValue(InputMethod.IsInputMethodEnabledProperty, false);
@@ -323,11 +321,11 @@ namespace NemoClient.View
             String addr = StringHandle.AnalysisCommon(AppUIState.getIntance().mAnonFulllStr, "addr=");
             if (addr != null && addr.Length > 0 && AppUtils.IsBase64Formatted(addr))
             {
-                byte[] strBaseDecode = Convert.FromBase64String(addr);
-                UTF8Encoding strDecode = new UTF8Encoding(false); // with no BOM    
-                string strDecodeString = strDecode.GetString(strBaseDecode);
-                NemoServiceFactory.getNemoService().dbUpdateServerAddress(strDecodeString);
-                NemoServiceFactory.getNemoService().setServerAddress(strDecodeString);
+                byte[] addrBytes = Convert.FromBase64String(addr);
+                UTF8Encoding utf8 = new UTF8Encoding(false); // with no BOM    
+                string serverAddress = utf8.GetString(addrBytes);
+                NemoServiceFactory.getNemoService().dbUpdateServerAddress(serverAddress);
+                NemoServiceFactory.getNemoService().setServerAddress(serverAddress);
             }
 
             if (AppUIState.getIntance().mAnonFulllStr.IndexOf("code=") > -1)
@@ -449,9 +447,9 @@ namespace NemoClient.View
         private void tbAbout_MouseUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             tbMenu.IsChecked = false;
-            AboutWindow patchDetails = new AboutWindow();
-            patchDetails.Owner = this;
-            patchDetails.Show();
+            AboutWindow aboutWindow = new AboutWindow();
+            aboutWindow.Owner = this;
+            aboutWindow.Show();
         }
 
         private void tbServer_MouseUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
@@ -548,9 +546,9 @@ namespace NemoClient.View
                 return;
             }
 
-            bool notMatch = Regex.IsMatch(displayName, @"[\;\:\,\=\-\(\)\@\#*\\\r\n\t\]\[\}\{]+");
-            notMatch |= Regex.IsMatch(callNumber, @"[\;\:\,\=\-\(\)\@\#*\\\r\n\t\]\[\}\{]+");
-            if (notMatch)
+            bool hasIllegalChar = Regex.IsMatch(displayName, @"[\;\:\,\=\-\(\)\@\#*\\\r\n\t\]\[\}\{]+");
+            hasIllegalChar |= Regex.IsMatch(callNumber, @"[\;\:\,\=\-\(\)\@\#*\\\r\n\t\]\[\}\{]+");
+            if (hasIllegalChar)
             {
                 log.Info("AnonymousCall_Click, displayname or callNumber is not valid ");
                 (this.DataContext as LoginViewModel).LoginState = ELoginState.E_LOGIN_FAIL_UNKNOWN;
