@@ -179,8 +179,8 @@ namespace NemoClient.View
                 string newName = DisplayNameTB.Text;
                 // Any of ; : , = - ( ) @ # * \ [ ] { } or a tab or newline anywhere in the name
                 // rejects it. The hint is shown and the old name is kept.
-                bool mValidate = System.Text.RegularExpressions.Regex.IsMatch(newName, "[\\;\\:\\,\\=\\-\\(\\)\\@\\#*\\\\\\r\\n\\t\\]\\[\\}\\{]+");
-                if (mValidate)
+                bool hasIllegalChar = System.Text.RegularExpressions.Regex.IsMatch(newName, "[\\;\\:\\,\\=\\-\\(\\)\\@\\#*\\\\\\r\\n\\t\\]\\[\\}\\{]+");
+                if (hasIllegalChar)
                     DisplayNameInputErrorHint.Visibility = Visibility.Visible;
                 else
                 {
@@ -233,14 +233,14 @@ namespace NemoClient.View
                 
                 ServerRouteList.Items.Clear();
                 // Any language other than "CN" or "EN" uses the traditional-Chinese names.
-                string[] mRouteNameList = AppUtils.slanguage == "CN" ? mRouteListCh : (AppUtils.slanguage == "EN" ? mRouteListEn : mRouteListTw);
+                string[] routeNames = AppUtils.slanguage == "CN" ? mRouteListCh : (AppUtils.slanguage == "EN" ? mRouteListEn : mRouteListTw);
 
                 // Stays 0, the default route, when no site code is stored for the logged-in user
                 // or the stored code matches no entry.
                 int selectIndex = 0;
-                for (int i = 0; i < mRouteNameList.Length; i++)
+                for (int i = 0; i < routeNames.Length; i++)
                 {
-                    ServerRouteList.Items.Add(mRouteNameList[i]);
+                    ServerRouteList.Items.Add(routeNames[i]);
                     
                     if ( routeInfo.mUserSelectedSiteCode != null && AppUIState.getIntance().LoginUserInfo != null && routeInfo.mUserSelectedSiteCode.ContainsKey(AppUIState.getIntance().LoginUserInfo.Name)
                         && routeInfo.mUserSelectedSiteCode[AppUIState.getIntance().LoginUserInfo.Name] == mRouteSiteCode[i])

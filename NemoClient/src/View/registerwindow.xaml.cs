@@ -190,8 +190,8 @@ namespace NemoClient.View
             // The pattern is unanchored, so any single listed character anywhere rejects the name.
             // For example, "a-b" or "x@y" fails. Name is checked before password, so the password
             // hint only appears once the name passes.
-            bool succeed = System.Text.RegularExpressions.Regex.IsMatch(tbRegisterName.Text, @"[\;\:\,\=\-\(\)\@\#*\\\r\n\t\]\[\}\{]+");
-            if (succeed || tbRegisterName.Text.Length <= 0)
+            bool hasIllegalChar = System.Text.RegularExpressions.Regex.IsMatch(tbRegisterName.Text, @"[\;\:\,\=\-\(\)\@\#*\\\r\n\t\]\[\}\{]+");
+            if (hasIllegalChar || tbRegisterName.Text.Length <= 0)
             {
                 tbRegisterNameErrorHint.Visibility = Visibility.Visible;
                 tbRegisterPasswordErrorHint.Visibility = Visibility.Collapsed;
