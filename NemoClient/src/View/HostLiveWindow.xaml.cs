@@ -61,14 +61,14 @@ namespace NemoClient.View
                     string liveId = StringHandle.AnalysisCommon(e.Uri.Query, "liveId=");
                     if (number != string.Empty && number.Length > 0)
                     {
-                        string enterpriseNumber2 = System.Web.HttpUtility.UrlEncode(number, Encoding.GetEncoding("GB2312"));
+                        string encodedNumber = System.Web.HttpUtility.UrlEncode(number, Encoding.GetEncoding("GB2312"));
                         AppUIState.getIntance().CallType = UIDialType.AudioVideo;
                         AppUIState.getIntance().IsScheduledMeeetingControl = false;
                         AppUIState.getIntance().CallSessionMode = UICallSessionMode.NemoLive;
                         AppUIState.getIntance().NemoLiveId = liveId;
                         AppUIState.getIntance().LiveInfoQuery = AppUIState.getIntance().HostLiveQuery;
                         AppUIState.getIntance().mAnonymousCall = false;
-                        AppUIState.getIntance().PrepareToMakeCall(enterpriseNumber2, false);
+                        AppUIState.getIntance().PrepareToMakeCall(encodedNumber, false);
                         log.Info("live call-------------callNumber: " + number + " liveId: " + liveId);
                     }
                 }

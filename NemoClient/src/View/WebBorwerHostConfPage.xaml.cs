@@ -77,7 +77,7 @@ namespace NemoClient.View
                     if (number != string.Empty && number.Length > 0)
                     {
                         // The number is URL-encoded as GB2312 before it is passed on.
-                        string enterpriseNumber2 = System.Web.HttpUtility.UrlEncode(number, Encoding.GetEncoding("GB2312"));
+                        string encodedNumber = System.Web.HttpUtility.UrlEncode(number, Encoding.GetEncoding("GB2312"));
                         AppUIState.getIntance().IsScheduledMeeetingControl = false;
                         // The scheduled-meeting fields are cleared, so a host call started here
                         // does not carry over an earlier scheduled meeting.
@@ -86,7 +86,7 @@ namespace NemoClient.View
                         AppUIState.getIntance().mAnonymousCall = false;
                         // This path goes through prepareMeetingMgrCall, not PrepareToMakeCall,
                         // with CallType set to MeetingMgr just before.
-                        AppUIState.getIntance().prepareMeetingMgrCall(enterpriseNumber2);
+                        AppUIState.getIntance().prepareMeetingMgrCall(encodedNumber);
                     }
                 }
                 else if (e.Uri.Host.Equals("log"))

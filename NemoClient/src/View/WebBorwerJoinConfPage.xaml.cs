@@ -76,7 +76,7 @@ namespace NemoClient.View
                     {
                         // The GB2312-encoded form is what is dialed, but DataManager.callNumber
                         // keeps the unencoded number.
-                        string enterpriseNumber2 = System.Web.HttpUtility.UrlEncode(number, Encoding.GetEncoding("GB2312"));
+                        string encodedNumber = System.Web.HttpUtility.UrlEncode(number, Encoding.GetEncoding("GB2312"));
                         // The in-call mute settings are stored in DataManager before the call is
                         // prepared, so they are in place when PrepareToMakeCall runs.
                         DataManager.GetInstance().callNumber = number;
@@ -87,7 +87,7 @@ namespace NemoClient.View
                         AppUIState.getIntance().IsScheduledMeeetingControl = false;
                         AppUIState.getIntance().CallSessionMode = UICallSessionMode.CallOnly;
                         AppUIState.getIntance().mAnonymousCall = false;
-                        AppUIState.getIntance().PrepareToMakeCall(enterpriseNumber2, false);
+                        AppUIState.getIntance().PrepareToMakeCall(encodedNumber, false);
                         log.Info("call-------------callNumber: " + number + "  micMute: " + micMute + "  videoMute: " + videoMute);
                     }
                 }
@@ -100,14 +100,14 @@ namespace NemoClient.View
 
                     if (number != string.Empty && number.Length > 0)
                     {
-                        string enterpriseNumber2 = System.Web.HttpUtility.UrlEncode(number, Encoding.GetEncoding("GB2312"));
+                        string encodedNumber = System.Web.HttpUtility.UrlEncode(number, Encoding.GetEncoding("GB2312"));
                         // ContentOnly joins just to share content; the other call flags match the
                         // normal call path.
                         AppUIState.getIntance().CallType = UIDialType.ContentOnly;
                         AppUIState.getIntance().IsScheduledMeeetingControl = false;
                         AppUIState.getIntance().CallSessionMode = UICallSessionMode.CallOnly;
                         AppUIState.getIntance().mAnonymousCall = false;
-                        AppUIState.getIntance().PrepareToMakeCall(enterpriseNumber2, false);
+                        AppUIState.getIntance().PrepareToMakeCall(encodedNumber, false);
                         log.Info("sharecontent-------------callNumber: " + number);
                     }
                 }

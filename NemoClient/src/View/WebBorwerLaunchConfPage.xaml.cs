@@ -99,14 +99,14 @@ namespace NemoClient.View
                     {
                         // The number is URL-encoded with GB2312 before dialing, so non-ASCII
                         // digits or names reach PrepareToMakeCall as percent escapes.
-                        string enterpriseNumber2 = System.Web.HttpUtility.UrlEncode(number, Encoding.GetEncoding("GB2312"));
+                        string encodedNumber = System.Web.HttpUtility.UrlEncode(number, Encoding.GetEncoding("GB2312"));
                         // The call type and flags are set on the shared AppUIState before
                         // PrepareToMakeCall, which is given only the number.
                         AppUIState.getIntance().CallType = UIDialType.AudioVideo;
                         AppUIState.getIntance().IsScheduledMeeetingControl = false;
                         AppUIState.getIntance().CallSessionMode = UICallSessionMode.CallOnly;
                         AppUIState.getIntance().mAnonymousCall = false;
-                        AppUIState.getIntance().PrepareToMakeCall(enterpriseNumber2, false);
+                        AppUIState.getIntance().PrepareToMakeCall(encodedNumber, false);
                     }
                 }
                 else if (e.Uri.Host.Equals("log"))
