@@ -64,8 +64,7 @@ namespace NemoClient.View
             if (AppUIState.getIntance().Html5Urls.pcEditScheduledMeetingUrl.Length != 0)
             {
                 // Same anti-cache query as the meeting pages, placed into the {0} slot.
-                Random rd = new Random();
-                int val = rd.Next(1000, 9999);
+                int val = new Random().Next(1000, 9999);
                 string queryParams = "?random=" + val + "&locale=" + Thread.CurrentThread.CurrentCulture.ToString() + "&userInEnterprise=" + (AppUIState.getIntance().UserInEnterprise == true ? "true" : "false");
                 return String.Format(AppUIState.getIntance().Html5Urls.pcEditScheduledMeetingUrl, queryParams);
             }

@@ -130,13 +130,11 @@ namespace NemoClient.View
             if (AppUIState.getIntance().Html5Urls.pcScheduledMeetingUrl.Length != 0)
             {
                 //防止浏览器缓存，增加随机数
-                Random rd = new Random();
-                int val = rd.Next(1000, 9999);
+                int val = new Random().Next(1000, 9999);
                 // Four-digit anti-cache value placed into the {0} placeholder of the configured
                 // address.
                 string queryParams = "?random=" + val + "&locale=" + System.Threading.Thread.CurrentThread.CurrentCulture.ToString() + "&userInEnterprise=" + (AppUIState.getIntance().UserInEnterprise == true ? "true" : "false");
-                String urlstring = String.Format(AppUIState.getIntance().Html5Urls.pcScheduledMeetingUrl, queryParams);
-                return urlstring;
+                return String.Format(AppUIState.getIntance().Html5Urls.pcScheduledMeetingUrl, queryParams);
             }
             else
             {

@@ -101,8 +101,7 @@ namespace NemoClient.View
         {
             if (AppUIState.getIntance().Html5Urls.liveListUrl.Length != 0)
             {
-                Random rd = new Random();
-                int val = rd.Next(1000, 9999);
+                int val = new Random().Next(1000, 9999);
                 // This query starts with "&", so liveListUrl must already contain a "?"; unlike
                 // the other pages the address is appended to, not formatted. UserInEnterprise is
                 // written with ToString, giving "True" or "False".

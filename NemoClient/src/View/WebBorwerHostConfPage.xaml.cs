@@ -105,13 +105,11 @@ namespace NemoClient.View
             if (AppUIState.getIntance().Html5Urls.pcHostMeetingUrl.Length != 0)
             {
                 //防止浏览器缓存，增加随机数
-                Random rd = new Random();
-                int val = rd.Next(1000, 9999);
+                int val = new Random().Next(1000, 9999);
                 // Four-digit random value against browser caching; the result fills the {0}
                 // placeholder, so the configured address must contain one.
                 string queryParams = "?random=" + val + "&locale=" + Thread.CurrentThread.CurrentCulture.ToString() + "&userInEnterprise=" + (AppUIState.getIntance().UserInEnterprise == true ? "true" : "false");
-                String urlstring = String.Format(AppUIState.getIntance().Html5Urls.pcHostMeetingUrl, queryParams);
-                return urlstring;
+                return String.Format(AppUIState.getIntance().Html5Urls.pcHostMeetingUrl, queryParams);
             }
             else
             {

@@ -124,16 +124,14 @@ namespace NemoClient.View
             if (AppUIState.getIntance().Html5Urls.pcInviteMeetingUrl.Length != 0)
             {
                 //防止浏览器缓存，增加随机数
-                Random rd = new Random();
                 // Next(1000, 9999) gives 1000..9998, a four-digit value added so the browser does
                 // not serve a cached page.
-                int val = rd.Next(1000, 9999);
+                int val = new Random().Next(1000, 9999);
 				string queryParams = "?random=" + val + "&locale=" + Thread.CurrentThread.CurrentCulture.ToString() + "&userInEnterprise=" + (AppUIState.getIntance().UserInEnterprise == true ? "true" : "false");
                 // The configured address must hold a {0} placeholder, which receives the query
                 // string starting with "?", e.g.
                 // "?random=4821&locale=zh-CN&userInEnterprise=true".
-                String urlstring = String.Format(AppUIState.getIntance().Html5Urls.pcInviteMeetingUrl, queryParams);
-                return urlstring;
+                return String.Format(AppUIState.getIntance().Html5Urls.pcInviteMeetingUrl, queryParams);
             }
             else
             {
