@@ -75,8 +75,7 @@ namespace NemoClient.View
                     e.Cancel = true;
                     // The target address travels Base64-encoded in the url= parameter and is
                     // decoded as UTF-8.
-                    string str = StringHandle.AnalysisCommon(e.Uri.Query, "url=");
-                    AppUIState.getIntance().ShareCenterUrl = StringHandle.DecodeBase64(Encoding.UTF8, str);
+                    AppUIState.getIntance().ShareCenterUrl = StringHandle.DecodeBase64(Encoding.UTF8, StringHandle.AnalysisCommon(e.Uri.Query, "url="));
                     // ShareCenterUrl must be set first, since the play window is opened after it.
                     AppUIState.getIntance().OpenShareCenterPlayWindow();
                 }

@@ -24,9 +24,9 @@ namespace NemoClient.View.Common
             if (desStrIndex != -1)
             {
                 desStr = src.Substring(desStrIndex + filterLen);
-                int nextChar = desStr.IndexOf("&");
-                if (nextChar != -1)
-                    desStr = desStr.Substring(0, nextChar);
+                int ampIndex = desStr.IndexOf("&");
+                if (ampIndex != -1)
+                    desStr = desStr.Substring(0, ampIndex);
             }
 
             return desStr;
@@ -35,25 +35,25 @@ namespace NemoClient.View.Common
         /// <summary>
         /// 对于从NRS端传过来的存储于字符串中的Base64编码格式，都用该方法进行处理
         /// </summary>
-        /// <param name="encode">编码类型：UTF8/Unicode/ASCII</param>
-        /// <param name="result">需要被转换的Base64编码的字符串</param>
+        /// <param name="encoding">编码类型：UTF8/Unicode/ASCII</param>
+        /// <param name="base64">需要被转换的Base64编码的字符串</param>
         /// <returns>自然语言的字符串</returns>
-        public static string DecodeBase64(System.Text.Encoding encode, string result)
+        public static string DecodeBase64(System.Text.Encoding encoding, string base64)
         {
             // Invalid Base64 is returned unchanged instead of failing, so callers may receive raw
             // text.
-            string decode = string.Empty;
+            string decoded = string.Empty;
 
             try
             {
-                byte[] bytes = Convert.FromBase64String(result);
-                decode = encode.GetString(bytes);
+                byte[] bytes = Convert.FromBase64String(base64);
+                decoded = encoding.GetString(bytes);
             }
             catch
             {
-                decode = result;
+                decoded = base64;
             }
-            return decode;
+            return decoded;
         }
     }
 }
