@@ -27,12 +27,12 @@ namespace NemoClient.View
         /// otherwise to CallSessionVM. Show and Window_Closed branch on the same flag so the same
         /// toolbar is hidden and later restored.
         /// </summary>
-        public ContentSendWindow(bool mIsContentOnly = false)
+        public ContentSendWindow(bool isContentOnly = false)
         {
             this.InitializeComponent();
 
-            this.IsContentOnly = mIsContentOnly;
-            if (mIsContentOnly)
+            this.IsContentOnly = isContentOnly;
+            if (isContentOnly)
             {
                 // The toolbar gets the mode through Tag: "1" for content-only, "0" otherwise.
                 uc_toolbar.Tag = "1";
@@ -273,11 +273,11 @@ namespace NemoClient.View
         /// Same minimize, move, maximize sequence as Window_Loaded, used to move the window to
         /// another capture rectangle.
         /// </summary>
-        public void SetLocation(System.Drawing.Rectangle mRect)
+        public void SetLocation(System.Drawing.Rectangle rect)
         {
             this.WindowState = System.Windows.WindowState.Minimized;
-            this.Left = mRect.Left;
-            this.Top = mRect.Top;
+            this.Left = rect.Left;
+            this.Top = rect.Top;
             if (this.WindowState != System.Windows.WindowState.Maximized)
             {
                 this.WindowState = System.Windows.WindowState.Maximized;
