@@ -49,8 +49,7 @@ namespace NemoClient.View
 
         private void HideContentBar()
         {
-            Storyboard HideContentBarStoryboard = this.FindResource("SB_Content_Sharing_Bar_Hiding") as Storyboard;
-            HideContentBarStoryboard.Begin();
+            (this.FindResource("SB_Content_Sharing_Bar_Hiding") as Storyboard).Begin();
             mIsContentBarHide = true;
         }
 
@@ -61,8 +60,7 @@ namespace NemoClient.View
         {
             if (mIsContentBarHide)
             {
-                Storyboard ShowContentBarStoryboard = this.FindResource("SB_Content_Sharing_Bar_Showing") as Storyboard;
-                ShowContentBarStoryboard.Begin();
+                (this.FindResource("SB_Content_Sharing_Bar_Showing") as Storyboard).Begin();
                 mIsContentBarHide = false;
             }
         }
