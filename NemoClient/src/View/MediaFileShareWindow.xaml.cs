@@ -54,12 +54,12 @@ namespace NemoClient.View
         /// </summary>
         public void updateMediaNumbers()
         {
-            ObservableCollection<DataManager.MediaFileInfo> list = DataManager.GetInstance().MediaFilePlayList;
+            ObservableCollection<DataManager.MediaFileInfo> files = DataManager.GetInstance().MediaFilePlayList;
             playList.Items.Clear();
             int count = 0;
-            if (list != null)
+            if (files != null)
             {
-                foreach (DataManager.MediaFileInfo file in list)
+                foreach (DataManager.MediaFileInfo file in files)
                 {
                     playList.Items.Add(file.mSafeFileName);
                     if (file.CurPlaying == "playing")
@@ -127,18 +127,18 @@ namespace NemoClient.View
 
         private int PlayListCount()
         {
-            ObservableCollection<DataManager.MediaFileInfo> list = DataManager.GetInstance().MediaFilePlayList;
-            return list == null ? 0 : list.Count;
+            ObservableCollection<DataManager.MediaFileInfo> files = DataManager.GetInstance().MediaFilePlayList;
+            return files == null ? 0 : files.Count;
         }
 
         private int CurrentIndex()
         {
-            ObservableCollection<DataManager.MediaFileInfo> list = DataManager.GetInstance().MediaFilePlayList;
-            if (list != null)
+            ObservableCollection<DataManager.MediaFileInfo> files = DataManager.GetInstance().MediaFilePlayList;
+            if (files != null)
             {
-                for (int i = 0; i < list.Count; i++)
+                for (int i = 0; i < files.Count; i++)
                 {
-                    if (list[i].CurPlaying == "playing")
+                    if (files[i].CurPlaying == "playing")
                     {
                         return i;
                     }
@@ -153,18 +153,18 @@ namespace NemoClient.View
         /// </summary>
         private void PlayFile(int index)
         {
-            ObservableCollection<DataManager.MediaFileInfo> list = DataManager.GetInstance().MediaFilePlayList;
-            if (list == null || index < 0 || index >= list.Count)
+            ObservableCollection<DataManager.MediaFileInfo> files = DataManager.GetInstance().MediaFilePlayList;
+            if (files == null || index < 0 || index >= files.Count)
             {
                 return;
             }
-            for (int i = 0; i < list.Count; i++)
+            for (int i = 0; i < files.Count; i++)
             {
-                list[i].CurPlaying = (i == index) ? "playing" : "";
+                files[i].CurPlaying = (i == index) ? "playing" : "";
             }
             AppUIState uiState = AppUIState.getIntance();
-            uiState.MediaSharingFileName = list[index].mSafeFileName;
-            uiState.MediaSharingFilePath = list[index].mFilePath;
+            uiState.MediaSharingFileName = files[index].mSafeFileName;
+            uiState.MediaSharingFilePath = files[index].mFilePath;
             SetTitleName();
             updateMediaNumbers();
 
@@ -272,15 +272,15 @@ namespace NemoClient.View
             {
                 DataManager.GetInstance().MediaFilePlayList = new ObservableCollection<DataManager.MediaFileInfo>();
             }
-            ObservableCollection<DataManager.MediaFileInfo> list = DataManager.GetInstance().MediaFilePlayList;
-            int firstNew = list.Count;
+            ObservableCollection<DataManager.MediaFileInfo> files = DataManager.GetInstance().MediaFilePlayList;
+            int firstNew = files.Count;
             for (int i = 0; i < dlg.FileNames.Length; i++)
             {
-                DataManager.MediaFileInfo model = new DataManager.MediaFileInfo();
-                model.mSafeFileName = dlg.SafeFileNames[i];
-                model.mFilePath = dlg.FileNames[i];
-                model.CurPlaying = "";
-                list.Add(model);
+                DataManager.MediaFileInfo file = new DataManager.MediaFileInfo();
+                file.mSafeFileName = dlg.SafeFileNames[i];
+                file.mFilePath = dlg.FileNames[i];
+                file.CurPlaying = "";
+                files.Add(file);
             }
             updateMediaNumbers();
             // With nothing playing (the list had been cleared) the first added file starts.
