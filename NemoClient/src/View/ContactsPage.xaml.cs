@@ -16,7 +16,7 @@ namespace NemoClient.View
     {
         private static log4net.ILog log = log4net.LogManager.GetLogger((typeof(ContactsPage)).Name);
         private EnterpriseContacts mEnterpriseContacts = new EnterpriseContacts();
-        private object pageObj = null;
+        private object mShownPage = null;
     
         public ContactsPage()
         {
@@ -91,7 +91,7 @@ namespace NemoClient.View
             reset_status();
             JoinConferenceBtn.Visibility = Visibility.Collapsed;
             JoinConferenceOnBtn.Visibility = Visibility.Visible;
-            pageObj = mEnterpriseContacts;
+            mShownPage = mEnterpriseContacts;
             PageFrame.NavigationService.Navigate(mEnterpriseContacts);
 
             // Queued rather than run inline, so the local display (cached devices, or the database
