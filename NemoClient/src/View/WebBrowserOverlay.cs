@@ -14,7 +14,7 @@ namespace NemoClient.View
     {
         private readonly FrameworkElement mPlacementTarget;
 
-        public WebBrowser _wb = new WebBrowser();
+        public WebBrowser Browser = new WebBrowser();
 
         public WebBrowserOverlay(FrameworkElement placementTarget)
         {
@@ -25,7 +25,7 @@ namespace NemoClient.View
             ResizeMode = ResizeMode.NoResize;
             ShowInTaskbar = false;
             ShowActivated = false;
-            Content = _wb;
+            Content = Browser;
             Owner = owner;
 
             owner.LocationChanged += OnPlacementChanged;

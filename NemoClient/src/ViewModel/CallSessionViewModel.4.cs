@@ -454,7 +454,7 @@ namespace NemoClient.ViewModel
                 && mWebBrowserOverlay != null)
             {
                 HostBtnTxt = (string)Application.Current.FindResource("CtlConfBtnTxt");
-                mWebBrowserOverlay._wb.Dispose();
+                mWebBrowserOverlay.Browser.Dispose();
                 mWebBrowserOverlay.Close();
                 mWebBrowserOverlay = null;
                 DropCallBtn.Visibility = Visibility.Visible;
