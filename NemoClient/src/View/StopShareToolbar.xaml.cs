@@ -107,8 +107,8 @@ namespace NemoClient.View
         public WhiteboardColorData(string rgbaStr)
         {
             mRgbaStr = rgbaStr;
-            System.Drawing.Color temp = System.Drawing.ColorTranslator.FromHtml(mRgbaStr);
-            mColor = System.Windows.Media.Color.FromArgb(temp.B, temp.A, temp.R, temp.G);
+            System.Drawing.Color htmlColor = System.Drawing.ColorTranslator.FromHtml(mRgbaStr);
+            mColor = System.Windows.Media.Color.FromArgb(htmlColor.B, htmlColor.A, htmlColor.R, htmlColor.G);
         }
 
         /// <summary>
