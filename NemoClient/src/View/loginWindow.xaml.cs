@@ -330,8 +330,7 @@ namespace NemoClient.View
 
             if (AppUIState.getIntance().mAnonFulllStr.IndexOf("code=") > -1)
             {
-                string validCode = StringHandle.AnalysisCommon(AppUIState.getIntance().mAnonFulllStr, "code=");
-                CallNumberTB.Text = validCode;
+                CallNumberTB.Text = StringHandle.AnalysisCommon(AppUIState.getIntance().mAnonFulllStr, "code=");
             }
 
             (this.DataContext as LoginViewModel).AnonymousNumber = CallNumberTB.Text;
