@@ -49,8 +49,7 @@ namespace NemoClient.View
 
         private void HideContentBar()
         {
-            Storyboard HideContentBarStoryboard = this.FindResource("SB_Content_Sharing_Bar_Hiding") as Storyboard;
-            HideContentBarStoryboard.Begin();
+            (this.FindResource("SB_Content_Sharing_Bar_Hiding") as Storyboard).Begin();
             mIsContentBarHide = true;
         }
 
@@ -61,8 +60,7 @@ namespace NemoClient.View
         {
             if (mIsContentBarHide)
             {
-                Storyboard ShowContentBarStoryboard = this.FindResource("SB_Content_Sharing_Bar_Showing") as Storyboard;
-                ShowContentBarStoryboard.Begin();
+                (this.FindResource("SB_Content_Sharing_Bar_Showing") as Storyboard).Begin();
                 mIsContentBarHide = false;
             }
         }
@@ -109,8 +107,8 @@ namespace NemoClient.View
         public WhiteboardColorData(string rgbaStr)
         {
             mRgbaStr = rgbaStr;
-            System.Drawing.Color temp = System.Drawing.ColorTranslator.FromHtml(mRgbaStr);
-            mColor = System.Windows.Media.Color.FromArgb(temp.B, temp.A, temp.R, temp.G);
+            System.Drawing.Color htmlColor = System.Drawing.ColorTranslator.FromHtml(mRgbaStr);
+            mColor = System.Windows.Media.Color.FromArgb(htmlColor.B, htmlColor.A, htmlColor.R, htmlColor.G);
         }
 
         /// <summary>

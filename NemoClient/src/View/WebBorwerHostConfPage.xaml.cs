@@ -77,7 +77,7 @@ namespace NemoClient.View
                     if (number != string.Empty && number.Length > 0)
                     {
                         // The number is URL-encoded as GB2312 before it is passed on.
-                        string enterpriseNumber2 = System.Web.HttpUtility.UrlEncode(number, Encoding.GetEncoding("GB2312"));
+                        string encodedNumber = System.Web.HttpUtility.UrlEncode(number, Encoding.GetEncoding("GB2312"));
                         AppUIState.getIntance().IsScheduledMeeetingControl = false;
                         // The scheduled-meeting fields are cleared, so a host call started here
                         // does not carry over an earlier scheduled meeting.
@@ -86,7 +86,7 @@ namespace NemoClient.View
                         AppUIState.getIntance().mAnonymousCall = false;
                         // This path goes through prepareMeetingMgrCall, not PrepareToMakeCall,
                         // with CallType set to MeetingMgr just before.
-                        AppUIState.getIntance().prepareMeetingMgrCall(enterpriseNumber2);
+                        AppUIState.getIntance().prepareMeetingMgrCall(encodedNumber);
                     }
                 }
                 else if (e.Uri.Host.Equals("log"))
@@ -105,13 +105,11 @@ namespace NemoClient.View
             if (AppUIState.getIntance().Html5Urls.pcHostMeetingUrl.Length != 0)
             {
                 //防止浏览器缓存，增加随机数
-                Random rd = new Random();
-                int val = rd.Next(1000, 9999);
+                int val = new Random().Next(1000, 9999);
                 // Four-digit random value against browser caching; the result fills the {0}
                 // placeholder, so the configured address must contain one.
                 string queryParams = "?random=" + val + "&locale=" + Thread.CurrentThread.CurrentCulture.ToString() + "&userInEnterprise=" + (AppUIState.getIntance().UserInEnterprise == true ? "true" : "false");
-                String urlstring = String.Format(AppUIState.getIntance().Html5Urls.pcHostMeetingUrl, queryParams);
-                return urlstring;
+                return String.Format(AppUIState.getIntance().Html5Urls.pcHostMeetingUrl, queryParams);
             }
             else
             {
