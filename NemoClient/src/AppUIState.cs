@@ -1529,7 +1529,7 @@ namespace NemoClient
         public bool IsCameraOn()
         {
             if (mCallSessionWindow != null)
-                return mCallSessionWindow.GetCameraStatus();
+                return mCallSessionWindow.IsCameraOn();
             return false;
         }
 

@@ -95,7 +95,7 @@ namespace NemoClient.View
 
 
 
-        public bool GetCameraStatus()
+        public bool IsCameraOn()
         {
             // The camera counts as on when the close-camera button is visible.
             return (ViewModelLocator.Instance.CallSessionVM.CloseCameraVisible == Visibility.Visible);

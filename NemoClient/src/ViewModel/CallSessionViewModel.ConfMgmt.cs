@@ -488,7 +488,7 @@ namespace NemoClient.ViewModel
         /// <summary>
         /// The camera counts as on when the close-camera button is the one shown.
         /// </summary>
-        public bool GetCameraStatus()
+        public bool IsCameraOn()
         {
             return CloseCameraVisible == Visibility.Visible;
         }
