@@ -10,7 +10,7 @@ using Xunit;
 
 namespace VellaLix.Tests
 {
-    /// <summary>The local database's jobs, each through DatabaseMgr as NemoServiceImpl creates it, on a fresh folder.</summary>
+    /// <summary>The local database's operations, each through DatabaseMgr as NemoServiceImpl creates it, on a fresh folder.</summary>
     public class DatabaseMgrTests : IDisposable
     {
         readonly string folder = Path.Combine(Path.GetTempPath(), "vl-db-" + Guid.NewGuid().ToString("N"));

@@ -13,7 +13,7 @@ using Xunit;
 namespace VellaLix.Tests
 {
     /// <summary>
-    /// The REST jobs end to end: RestAPI joined as NemoServiceImpl joins it (observer, DatabaseMgr,
+    /// The REST calls end to end: RestAPI joined as NemoServiceImpl joins it (observer, DatabaseMgr,
     /// PC_CLIENT), pointed at the cloud stand-in with setServerAddress, results read from the
     /// callbacks.
     /// </summary>
