@@ -3180,86 +3180,86 @@ namespace NemoClient
                 
                 // Only keys present in the message are changed; every other setting keeps its
                 // value.
-                Dictionary<String, Boolean> mDicTemp = (Dictionary<String, Boolean>)JsonUtil.toObject(uiStateInfo, typeof(Dictionary<String, Boolean>));
-                if (mDicTemp != null)
+                Dictionary<String, Boolean> uiStates = (Dictionary<String, Boolean>)JsonUtil.toObject(uiStateInfo, typeof(Dictionary<String, Boolean>));
+                if (uiStates != null)
                 {
-                    if (mDicTemp.ContainsKey("showLive"))
+                    if (uiStates.ContainsKey("showLive"))
                     {
-                        DataManager.GetInstance().ShowLive = mDicTemp["showLive"];
+                        DataManager.GetInstance().ShowLive = uiStates["showLive"];
                     }
-                    if (mDicTemp.ContainsKey("showShareCenter"))
+                    if (uiStates.ContainsKey("showShareCenter"))
                     {
-                        DataManager.GetInstance().ShowShareCenter = mDicTemp["showShareCenter"];
+                        DataManager.GetInstance().ShowShareCenter = uiStates["showShareCenter"];
                     }
-                    if (mDicTemp.ContainsKey("showJoinMeeting"))
+                    if (uiStates.ContainsKey("showJoinMeeting"))
                     {
-                        DataManager.GetInstance().ShowJoinMeeting = mDicTemp["showJoinMeeting"];
+                        DataManager.GetInstance().ShowJoinMeeting = uiStates["showJoinMeeting"];
                     }
-                    if (mDicTemp.ContainsKey("showInviteMeeting"))
+                    if (uiStates.ContainsKey("showInviteMeeting"))
                     {
-                        DataManager.GetInstance().ShowInviteMeeting = mDicTemp["showInviteMeeting"];
+                        DataManager.GetInstance().ShowInviteMeeting = uiStates["showInviteMeeting"];
                     }
-                    if (mDicTemp.ContainsKey("showHostMeeting"))
+                    if (uiStates.ContainsKey("showHostMeeting"))
                     {
-                        DataManager.GetInstance().ShowHostMeeting = mDicTemp["showHostMeeting"];
+                        DataManager.GetInstance().ShowHostMeeting = uiStates["showHostMeeting"];
                     }
-                    if (mDicTemp.ContainsKey("showScheduleMeeting"))
+                    if (uiStates.ContainsKey("showScheduleMeeting"))
                     {
-                        DataManager.GetInstance().ShowScheduleMeeting = mDicTemp["showScheduleMeeting"];
+                        DataManager.GetInstance().ShowScheduleMeeting = uiStates["showScheduleMeeting"];
                     }
-                    if (mDicTemp.ContainsKey("showRecordInCall"))
+                    if (uiStates.ContainsKey("showRecordInCall"))
                     {
-                        DataManager.GetInstance().ShowRecordInCall = mDicTemp["showRecordInCall"];
+                        DataManager.GetInstance().ShowRecordInCall = uiStates["showRecordInCall"];
                     }
-                    if (mDicTemp.ContainsKey("showInviteCall"))
+                    if (uiStates.ContainsKey("showInviteCall"))
                     {
-                        DataManager.GetInstance().ShowInviteCall = mDicTemp["showInviteCall"];
+                        DataManager.GetInstance().ShowInviteCall = uiStates["showInviteCall"];
                     }
-                    if (mDicTemp.ContainsKey("showWhiteboard"))
+                    if (uiStates.ContainsKey("showWhiteboard"))
                     {
-                        DataManager.GetInstance().ShowWhiteboard = mDicTemp["showWhiteboard"];
+                        DataManager.GetInstance().ShowWhiteboard = uiStates["showWhiteboard"];
                     }
-                    if (mDicTemp.ContainsKey("showImageShare"))
+                    if (uiStates.ContainsKey("showImageShare"))
                     {
-                        DataManager.GetInstance().ShowImageShare = mDicTemp["showImageShare"];
+                        DataManager.GetInstance().ShowImageShare = uiStates["showImageShare"];
                     }
-                    if (mDicTemp.ContainsKey("showUserName"))
+                    if (uiStates.ContainsKey("showUserName"))
                     {
-                        DataManager.GetInstance().ShowUserName = mDicTemp["showUserName"];
-                    }
-
-                    if (mDicTemp.ContainsKey("showPassword"))
-                    {
-                        DataManager.GetInstance().ShowPassword = mDicTemp["showPassword"];
-                    }
-                    if (mDicTemp.ContainsKey("showMailbox"))
-                    {
-                        DataManager.GetInstance().ShowMailbox = mDicTemp["showMailbox"];
-                    }
-                    if (mDicTemp.ContainsKey("enableChangeName"))
-                    {
-                        DataManager.GetInstance().EnableChangeName = mDicTemp["enableChangeName"];
+                        DataManager.GetInstance().ShowUserName = uiStates["showUserName"];
                     }
 
-                    if (mDicTemp.ContainsKey("enableChangePassword"))
+                    if (uiStates.ContainsKey("showPassword"))
                     {
-                        DataManager.GetInstance().EnableChangePassword = mDicTemp["enableChangePassword"];
+                        DataManager.GetInstance().ShowPassword = uiStates["showPassword"];
                     }
-                    if (mDicTemp.ContainsKey("enableChangeMail"))
+                    if (uiStates.ContainsKey("showMailbox"))
                     {
-                        DataManager.GetInstance().EnableChangeMail = mDicTemp["enableChangeMail"];
+                        DataManager.GetInstance().ShowMailbox = uiStates["showMailbox"];
                     }
-                    if (mDicTemp.ContainsKey("enableCreateLive"))
+                    if (uiStates.ContainsKey("enableChangeName"))
                     {
-                        DataManager.GetInstance().EnableCreateLive = mDicTemp["enableCreateLive"];
+                        DataManager.GetInstance().EnableChangeName = uiStates["enableChangeName"];
                     }
-                    if (mDicTemp.ContainsKey("enableCreateMeeting"))
+
+                    if (uiStates.ContainsKey("enableChangePassword"))
                     {
-                        DataManager.GetInstance().EnableCreateMeeting = mDicTemp["enableCreateMeeting"];
+                        DataManager.GetInstance().EnableChangePassword = uiStates["enableChangePassword"];
                     }
-                    if (mDicTemp.ContainsKey("enableHrRecord"))
+                    if (uiStates.ContainsKey("enableChangeMail"))
                     {
-                        DataManager.GetInstance().EnableHrRecord = mDicTemp["enableHrRecord"];
+                        DataManager.GetInstance().EnableChangeMail = uiStates["enableChangeMail"];
+                    }
+                    if (uiStates.ContainsKey("enableCreateLive"))
+                    {
+                        DataManager.GetInstance().EnableCreateLive = uiStates["enableCreateLive"];
+                    }
+                    if (uiStates.ContainsKey("enableCreateMeeting"))
+                    {
+                        DataManager.GetInstance().EnableCreateMeeting = uiStates["enableCreateMeeting"];
+                    }
+                    if (uiStates.ContainsKey("enableHrRecord"))
+                    {
+                        DataManager.GetInstance().EnableHrRecord = uiStates["enableHrRecord"];
                     }
                 }
             }));
